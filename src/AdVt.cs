@@ -126,7 +126,7 @@ public abstract class Advt
     public abstract void LogAnalyticEventWithProperties(string eventName, Dictionary<string, string> userProperties,
         params string[] data);
     public abstract void LogAnalyticEvent(string eventName, params string[] data);
-    public abstract void LogRevenueEvent(string purchaseId, double price, string currency, double priceUSD);
+    public abstract void LogRevenueEvent(string purchaseId, double price, string currency, double priceUSD = 0);
 
     public abstract string GetPriceSum(string[] priceArray, long[] priceMicrosArray, string currency);
 

@@ -88,7 +88,7 @@ public class CategoriesStore : MonoBehaviour
 			// A zero info pointer on completion is treated as a load error.
 			if (info != IntPtr.Zero)
 			{
-				UPJJson upjJson = new UPJJson(info);
+				LORRONEXJson upjJson = new LORRONEXJson(info);
 				SetContentJson(upjJson, stamp);
 			}
 			else
@@ -107,9 +107,9 @@ public class CategoriesStore : MonoBehaviour
 		}
 	}
 
-	private void SetContentJson(UPJJson upjJson, int stamp)
+	private void SetContentJson(LORRONEXJson upjJson, int stamp)
 	{
-		UPJJson packs_json = upjJson["pack_list"];
+		LORRONEXJson packs_json = upjJson["pack_list"];
 		StorePackItem.StorePackInfo[] array = RequestData.ParseStorePackInfos(packs_json, stamp);
 		// An empty list still shows the error popup and then proceeds with empty content.
 		if (array.Length == 0)

@@ -61,7 +61,7 @@ public class CategoriesStoreController : MonoBehaviour
 			}
 			if (!flag)
 			{
-				storePackItems[i].SetState(true);
+				storePackItems[i].SetState(true, -2f);
 			}
 		}
 	}

@@ -88,7 +88,7 @@ public class ConfigManager : MonoBehaviour {
 
                 if (contentDataPtr != IntPtr.Zero) {
                     SharedData.StabilityLog("configParsing", string.Empty);
-                    UPJJson json = new UPJJson(contentDataPtr);
+                    LORRONEXJson json = new LORRONEXJson(contentDataPtr);
 
                     GameboardSettings.SettingsConfig config = RequestData.ParseGameboardSettingsConfig(json);
                     if (config != null) {
@@ -134,7 +134,7 @@ public class ConfigManager : MonoBehaviour {
                 startSessionLoadObj = IntPtr.Zero;
 
                 if (contentDataPtr != IntPtr.Zero) {
-                    UPJJson json = new UPJJson(contentDataPtr);
+                    LORRONEXJson json = new LORRONEXJson(contentDataPtr);
 
                     GeneralSettings.AllowRate = RequestData.ParseStartSession(json);
                     GeneralSettings.InterstitialBlockShow = json["intads_block_show"].asInt;

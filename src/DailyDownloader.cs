@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using JalteVio;
 
-public class DailyDownloader : MonoBehaviour, UPJThreadedSprite.IHandler {
+public class DailyDownloader : MonoBehaviour, LORRONEXThreadedSprite.IHandler {
     public event Action ImageLoaded;
 
     public bool fakeDelay;
@@ -21,7 +21,7 @@ public class DailyDownloader : MonoBehaviour, UPJThreadedSprite.IHandler {
 
     public int PictureId { get; internal set; }
 
-    public UPJThreadedSprite sprite;
+    public LORRONEXThreadedSprite sprite;
     private bool imageLoaded = false;
     private bool error = false;
 
@@ -67,7 +67,7 @@ public class DailyDownloader : MonoBehaviour, UPJThreadedSprite.IHandler {
     /// ImageLoaded fires on both success and failure, so subscribers must check IsImageLoaded or
     /// Error.
     /// </summary>
-    public void threadedSpriteLoaded(UPJThreadedSprite upjSprite, bool loaded) {
+    public void threadedSpriteLoaded(LORRONEXThreadedSprite upjSprite, bool loaded) {
         Debug.Log("daily threadedSpriteLoaded " + loaded);
         if (loaded && !imageLoaded) {
             imageLoaded = true;

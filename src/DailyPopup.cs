@@ -80,7 +80,7 @@ public class DailyPopup : MonoBehaviour
                 }
                 else if (dailyObject != IntPtr.Zero) // success
                 {
-                    var j = new UPJJson(dailyObject);
+                    var j = new LORRONEXJson(dailyObject);
                     var daily = RequestData.ParseDaily(j);
                     // If parsing returns null, the popup stays closed and only a log line is
                     // written.

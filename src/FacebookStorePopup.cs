@@ -97,7 +97,7 @@ public class FacebookStorePopup : MonoBehaviour {
 
                 if (content != IntPtr.Zero)
                 {
-                    var giftsCJSON = new UPJJson(content);
+                    var giftsCJSON = new LORRONEXJson(content);
                     fbPackInfos = RequestData.ParseGifts(giftsCJSON).ToList();
 
                     lastGiftCode = null;

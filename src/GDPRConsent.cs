@@ -38,3 +38,16 @@ public struct GDPRConsent
                                false);
     }
 }
+
+/// <summary>
+/// Consent purposes; the value is the purpose's bit position in the consent string's 24-bit
+/// purposes field, counted from the left from 0 (purpose number less one), as
+/// GDPRConsentStringSettings.PurposesAllowedBitMask reads it.
+/// </summary>
+public enum GDPRPurpose
+{
+	GDPRPurposeStorageAndAccess = 0,
+	GDPRPurposeAdPersonalisation = 1,
+	GDPRPurposeAdSelectionAndDelivery = 2,
+	GDPRPurposeMeasurement = 4
+}

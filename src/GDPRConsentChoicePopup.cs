@@ -66,7 +66,7 @@ public class GDPRConsentChoicePopup : Popup
     public Toggle AdSelectionAndDelivery;
     public Toggle Measurement;
 
-    public void Init(UPJJson jSettings)
+    public void Init(LORRONEXJson jSettings)
     {
         // A null or empty settings object leaves the existing texts as they are. Missing keys are
         // read as whatever asString gives.

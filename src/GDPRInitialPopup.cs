@@ -29,7 +29,7 @@ public class GDPRInitialPopup : Popup
     [SerializeField]
     Text BtnManageText;
 
-    public void Init(UPJJson jSettings)
+    public void Init(LORRONEXJson jSettings)
     {
         // On null or empty settings, the texts already set on the popup stay as they are and
         // EulaUrl is left unchanged.

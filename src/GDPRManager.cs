@@ -44,7 +44,7 @@ public class GDPRManager : MonoBehaviour
     }
 
     private IntPtr gdprSettingsLoadObject = IntPtr.Zero;
-    private UPJJson jSettings;
+    private LORRONEXJson jSettings;
 
     [SerializeField]
     private GDPRInitialPopup InitialPopup;
@@ -259,12 +259,12 @@ public class GDPRManager : MonoBehaviour
                               "\tconsentUpdateDateTimeStamp: " + consentUpdateDateTimeStamp);
     }
 
-    public void debugPrintResponce(UPJJson jResponse)
+    public void debugPrintResponce(LORRONEXJson jResponse)
     {
         string text = "===DEBUG===\n";
         try
         {
-            UPJJson gdprNode = jResponse[RESPONSE_TAG_GDPR];
+            LORRONEXJson gdprNode = jResponse[RESPONSE_TAG_GDPR];
             UnityEngine.Debug.Log("===DEBUG=== response[" + RESPONSE_TAG_GDPR + "] is present\n");
         }
         catch (Exception)
@@ -272,7 +272,7 @@ public class GDPRManager : MonoBehaviour
             UnityEngine.Debug.Log("===DEBUG=== Exception: gdpr[" + RESPONSE_TAG_GDPR + "] is broken ");
         }
 
-        UPJJson gdpr = jResponse[RESPONSE_TAG_GDPR];
+        LORRONEXJson gdpr = jResponse[RESPONSE_TAG_GDPR];
         text += "gdpr[" + RESPONSE_TAG_CONSENT_REQUIRED + "]: " + gdpr[RESPONSE_TAG_CONSENT_REQUIRED].asBool + "\n";
         text += "gdpr[" + RESPONSE_TAG_DIALOG_REQUIRED + "]: " + gdpr[RESPONSE_TAG_DIALOG_REQUIRED].asBool + "\n";
         text += "gdpr[" + RESPONSE_TAG_NEXT_UPDATE_DELAY_TS + "]: " + gdpr[RESPONSE_TAG_NEXT_UPDATE_DELAY_TS].asInt + "\n";
@@ -304,7 +304,7 @@ public class GDPRManager : MonoBehaviour
                 StopDownloading();
                 if (zero != IntPtr.Zero)
                 {
-                    UPJJson jResponse = new UPJJson(zero);
+                    LORRONEXJson jResponse = new LORRONEXJson(zero);
                     this.DownloadedGDPRSettings(jResponse);
                 }
                 else
@@ -386,7 +386,7 @@ public class GDPRManager : MonoBehaviour
     /// Handles a settings reply. A missing or empty "gdpr" node leaves the stored state as it is
     /// and returns it. If consent_required is absent, the status stored earlier is used.
     /// </summary>
-    public void DownloadedGDPRSettings(UPJJson jResponse)
+    public void DownloadedGDPRSettings(LORRONEXJson jResponse)
     {
         if (jResponse.empty || jResponse[RESPONSE_TAG_GDPR].empty)
         {

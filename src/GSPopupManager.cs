@@ -455,7 +455,7 @@ public class GSPopupManager
 		{
 			var tk2dcam = (tk2dCamera)Camera.main.GetComponent<tk2dCamera>();
 
-			GSTouchManager.shared.cancelTouches();
+			GSTouchManager.shared.cancelTouches(null, null);
 
 			if(oc)
 			{

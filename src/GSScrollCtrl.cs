@@ -280,7 +280,7 @@ public class GSScrollCtrl : MonoBehaviour, GSTouchPerformer.IHandler
     public virtual void touchMoved(GSTouchPerformer touchPerformer, GSTouch touch, bool isRayCast)
     {
         var pos = _mover.localPosition;
-        var npos = _moverStartPosition + touch.positionWorld() - touch.beganPositionWorld();
+        var npos = (Vector3)_moverStartPosition + touch.positionWorld() - touch.beganPositionWorld();
         
         switch(direction)
         {

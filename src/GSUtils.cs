@@ -170,7 +170,7 @@ public static class GSUtils
 		mesh.tangents = array3;
 	}
 
-	public static void DestroyObject(Object obj, bool withUndo)
+	public static void DestroyObject(Object obj, bool withUndo = false)
 	{
 		if (!(obj == null))
 		{

@@ -546,7 +546,7 @@ public class Gameboard :
                 }
             }
 
-            _actionPreviewHide.reinit();
+            _actionPreviewHide.reinit(gameObject);
             _actionPreviewShow.cancel();
         } else {
             if (user)
@@ -560,7 +560,7 @@ public class Gameboard :
                 }
             }
 
-            _actionPreviewShow.reinit();
+            _actionPreviewShow.reinit(gameObject);
             _actionPreviewHide.cancel();
         }
 
@@ -597,7 +597,7 @@ public class Gameboard :
         _pincher.touchEnded(touch);
         if (GSTouchManager.shared.touchesCount <= 1) {
             if (_actionAccent.completed || !_actionAccent.inited) {
-                _actionAccent.reinit();
+                _actionAccent.reinit(gameObject);
             }
         }
     }

@@ -103,7 +103,7 @@ public class GameData : SharedData
 		return frameSaves;
 	}
 
-	public void SaveDelete(int saveid, bool deleteSourcePic)
+	public void SaveDelete(int saveid, bool deleteSourcePic = false)
 	{
         if (fake)
         {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using JalteVio;
-using LORRONEXPlugin;
+using static UPJPlugin;
 
 public class GameProcessorObject : MonoBehaviour
 {
@@ -25,6 +25,8 @@ public class GameProcessorObject : MonoBehaviour
 		// Keeps this object alive across scene loads, so the pause, resume and quit handlers run
 		// for the whole app lifetime.
 		DontDestroyOnLoad (this);
+		// Pumps the native library each frame, so texture and purchase callbacks arrive.
+		gameObject.AddComponent<LORRONEXTextureProcessor> ();
 		Advt.Intance.Init ();
 		Processor.initializeShared ();
 		Processor.SetInAppCallback (InAppState);
@@ -58,7 +60,7 @@ public class GameProcessorObject : MonoBehaviour
 			Advt.Intance.LogAnalyticEvent (EventNames.PushNotification_Transition, 
                 EventParameterNames.Type, mInfo.type.ToString (), 
                 EventParameterNames.Item_Id, mInfo.value == null ? "None" : mInfo.value);
-			if (mInfo.type != MessageInfo.Type.NONE)
+			if (mInfo.type != InstantMessageType.NONE)
 				Messenger.AddInstantMessage (mInfo.type, mInfo.value);
 			if (!string.IsNullOrEmpty(mInfo.linkId))
 				sharedData.PushOpened (mInfo.linkId);
@@ -281,10 +283,10 @@ public class GameProcessorObject : MonoBehaviour
         WELLATRODeepLink.Initialize(DeeplinkHandle, name);
 		// Facebook data collection is enabled when consent is not required, or when
 		// personalisation, selection and delivery, and measurement are all allowed.
-		FBManager.Instance.Initialize(gdprManager.CurrentGDPRRequired == GDPRRequired.No || (consent.AllowedPurposeAdPersonalisation && consent.AllowedPurposeAdSelectionAndDelivery && consent.AllowedPurposeMeasurement));
+		FBManager.Instance.Initialize(gdprManager.CurrentGDPRRequired == GDPRManager.GDPRRequiredType.No || (consent.AllowedPurposeAdPersonalisation && consent.AllowedPurposeAdSelectionAndDelivery && consent.AllowedPurposeMeasurement));
 		ConfigManager.Instance.Init ();
 		Advt.Intance.SessionStarted (sharedData.GetAppIdentifier ());
-		Advt.Intance.StartServices(gdprManager.CurrentGDPRRequired == GDPRRequired.No ? false : true, consent);
+		Advt.Intance.StartServices(gdprManager.CurrentGDPRRequired == GDPRManager.GDPRRequiredType.No ? false : true, consent);
 		// Reports the first session once consent is known. On later resumes this is done from
 		// OnApplicationPause.
 		RestartSession ();

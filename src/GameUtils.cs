@@ -1,5 +1,4 @@
 using UnityEngine;
-using GSSceneLoader;
 
 public static class GameUtils
 {
@@ -84,7 +83,7 @@ public static class GameUtils
     {
         if(content != System.IntPtr.Zero)
         {
-            UPJJson progress = new UPJJson(content);
+            LORRONEXJson progress = new LORRONEXJson(content);
             if(progressWholeContent == false){
                 progressWholeContent = progress["whole_content"].asBool;
                 if(progressWholeContent){
@@ -206,7 +205,7 @@ public static class GameUtils
             int pack_id = UPJPlugin.upjLinkGet("link_pack", true);
             if(pack_id != 0) {
                 loadingStorePackId = pack_id;
-                GSSceneLoader.GSSceneLoader.sceneLoad(sceneStore, "load", null);
+                GSSceneLoader.sceneLoad(sceneStore, "load", null);
             }
             return true;
         }
@@ -216,7 +215,7 @@ public static class GameUtils
             int pack_id = UPJPlugin.upjLinkGet("push_pack", true);
             if(pack_id != 0) {
                 loadingStorePackId = pack_id;
-                GSSceneLoader.GSSceneLoader.sceneLoad(sceneStore, "load", null);
+                GSSceneLoader.sceneLoad(sceneStore, "load", null);
             }
             return true;
         }

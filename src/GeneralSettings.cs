@@ -136,7 +136,7 @@ public class GeneralSettings
     {
         get
         {
-			return LORRONEXPlugin.lorronexPacksCount();
+			return UPJPlugin.upjPacksCount();
         }
     }
     public static int MaxOwnedPacks
@@ -165,18 +165,18 @@ public class GeneralSettings
     {
         get
         {
-			return LORRONEXPlugin.lorronexCompletedCount();
+			return UPJPlugin.upjCompletedCount();
         }
     }
     public static int CompletedCountOfSize(int size)
     {
-		return LORRONEXPlugin.lorronexCompletedCountOfSize(size);
+		return UPJPlugin.upjCompletedCountOfSize(size);
     }
     public static int InAppPurchasesCount
     {
         get
         {
-			return LORRONEXPlugin.lorronexPurchasesCount();
+			return UPJPlugin.upjPurchasesCount();
         }
     }
     public static int InGameTime
@@ -185,7 +185,7 @@ public class GeneralSettings
         {
 			// Rounds the plugin's in-game time to whole units of 60. For example, 150 becomes 2.5
 			// and rounds to 2, because Math.Round uses banker's rounding.
-			return Convert.ToInt32(Math.Round((LORRONEXPlugin.lorronexInGameTime() / 60d)));
+			return Convert.ToInt32(Math.Round((UPJPlugin.upjInGameTime() / 60d)));
         }
     }
     public static int ActiveUserStepsCompleted

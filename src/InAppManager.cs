@@ -58,7 +58,7 @@ public class InAppManager
 
         // Set so that the resume after the store UI closes skips its normal resume action.
         GameProcessorObject.IgnoreNextOnResumeAction = true;
-        LORRONEXPlugin.lorronexInAppBuy(purchaseId);
+        UPJPlugin.upjInAppBuy(purchaseId);
     }
     public static void InAppPremiumUpgrade(params string[] data)
     {
@@ -70,14 +70,14 @@ public class InAppManager
     /// Tracks completion only for the pending purchase id. InAppEnded clears it, so a late
     /// InAppPurchased is not tracked.
     /// </summary>
-    public static void InAppState(string inapp, LORRONEXPlugin.InAppState state)
+    public static void InAppState(string inapp, UPJPlugin.InAppState state)
     {
-        if (state == LORRONEXPlugin.InAppState.InAppPurchased && 
+        if (state == UPJPlugin.InAppState.InAppPurchased && 
             info != null && info.Id == inapp)
         {
             TrackPurchase();
         }
-        if (state == LORRONEXPlugin.InAppState.InAppEnded)
+        if (state == UPJPlugin.InAppState.InAppEnded)
         {
             info = null;
         }

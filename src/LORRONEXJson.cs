@@ -21,39 +21,39 @@ public struct LORRONEXJson {
 	/// </summary>
 	public bool empty { get { return _content == IntPtr.Zero ? true : false;	} }
 	
-	public bool isNull { get { return LORRONEXPlugin.lorronexContentIsNull(_content); } }
+	public bool isNull { get { return UPJPlugin.upjContentIsNull(_content); } }
 	
-	public bool isObject { get { return LORRONEXPlugin.lorronexContentIsObject(_content);	} }
+	public bool isObject { get { return UPJPlugin.upjContentIsObject(_content);	} }
 	
-	public bool isArray { get { return LORRONEXPlugin.lorronexContentIsArray(_content); } }
+	public bool isArray { get { return UPJPlugin.upjContentIsArray(_content); } }
 	
-	public bool isString { get { return LORRONEXPlugin.lorronexContentIsString(_content);	} }
+	public bool isString { get { return UPJPlugin.upjContentIsString(_content);	} }
 	
 	public LORRONEXJson this[string name] { get { 
-		return new LORRONEXJson(LORRONEXPlugin.lorronexContentChildName( _content, name)); 
+		return new LORRONEXJson(UPJPlugin.upjContentChildName( _content, name)); 
 	} }
 	
 	public LORRONEXJson this[int index] { get { 
-		return new LORRONEXJson(LORRONEXPlugin.lorronexContentChildIndex( _content, index)); 
+		return new LORRONEXJson(UPJPlugin.upjContentChildIndex( _content, index)); 
 	} }
 	
 	public string asString { get {
-		return LORRONEXPlugin.lorronexContentString( _content);
+		return UPJPlugin.upjContentString( _content);
 	} }
 	
 	public int asInt { get {
-		return LORRONEXPlugin.lorronexContentInt(_content);
+		return UPJPlugin.upjContentInt(_content);
 	} }
 	
 	public long asLong { get {
-		return LORRONEXPlugin.lorronexContentLong(_content);
+		return UPJPlugin.upjContentLong(_content);
 	} }
 	
 	public bool asBool { get {
-		return LORRONEXPlugin.lorronexContentBool(_content);
+		return UPJPlugin.upjContentBool(_content);
 	} }
 	
 	public int count { get {
-		return LORRONEXPlugin.lorronexContentCount(_content);
+		return UPJPlugin.upjContentCount(_content);
 	} }	
 }

@@ -22,12 +22,12 @@ public class LORRONEXTextureProcessor : MonoBehaviour {
 	void Update () {
 		// Native code is polled each frame; callbacks such as delegateLoadedTexture are expected
 		// to arrive on this thread.
-		LORRONEXPlugin.lorronexUpdate();
+		UPJPlugin.upjUpdate();
 	}
 	
 	/// [HANDLER]: 앱 종료.
 	void OnApplicationQuit () {
 	    JalteVio.Processor.shared.deinitialize();
-		LORRONEXPlugin.lorronexDeinitialize();
+		UPJPlugin.upjDeinitialize();
 	}
 }

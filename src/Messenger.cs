@@ -303,3 +303,28 @@ public class MessageInfo
 		return null;
 	}
 }
+
+public enum SceneMessageType
+{
+	Pack,
+	Category,
+	Gift,
+	News,
+	FailedPacks,
+	FailedLoadGameboardPicture,
+	InProgressTab,
+	OwnTabFromGame,
+	OwnTabFromCamera,
+	Terms
+}
+
+public enum InstantMessageType
+{
+	NONE,
+	Pack,
+	Category,
+	Offer,
+	RateApp,
+	News,
+	Gift
+}

@@ -8,10 +8,10 @@ using JalteVio;
 /// One bundle offer card in a scrolling list. It is filled by InitOffer, but prices stay hidden
 /// until the offer image has finished loading, and only then is the layout applied.
 /// </summary>
-public class OfferItem : MonoBehaviour,IScrollItem, GSInstantiatePoolItem.IHandler, UPJThreadedSprite.IHandler
+public class OfferItem : MonoBehaviour,IScrollItem, GSInstantiatePoolItem.IHandler, LORRONEXThreadedSprite.IHandler
 {
     [SerializeField]
-    private UPJThreadedSprite sprite;
+    private LORRONEXThreadedSprite sprite;
 
     private float previousHeigth;
 
@@ -369,7 +369,7 @@ public class OfferItem : MonoBehaviour,IScrollItem, GSInstantiatePoolItem.IHandl
     /// Layout runs before prices are shown, so they appear already in position. If the image fails
     /// to load, the prices stay hidden.
     /// </summary>
-    public void threadedSpriteLoaded(UPJThreadedSprite upjSprite, bool loaded)
+    public void threadedSpriteLoaded(LORRONEXThreadedSprite upjSprite, bool loaded)
     {
 		UpdateLayout(offerInfo.inapps.Count);
 		if (loaded) {

@@ -71,7 +71,7 @@ public class OfferManager : MonoBehaviour
         {
             IntPtr pSharedJson = IntPtr.Zero;
             int size = 0;
-            forceReload = !sharedData.ContentState(offerLoadObject, out pSharedJson, out size);
+            forceReload = !sharedData.ContentState(offerLoadObject, ref pSharedJson, ref size);
         }
 
         anim = GetComponent<Animation>();
@@ -85,7 +85,7 @@ public class OfferManager : MonoBehaviour
             IntPtr jsonBufferPtr = IntPtr.Zero;
             int jsonBufferSize = 0;
 
-            bool jsonStringIsReady = sharedData.ContentState(offerLoadObject, out jsonBufferPtr, out jsonBufferSize);
+            bool jsonStringIsReady = sharedData.ContentState(offerLoadObject, ref jsonBufferPtr, ref jsonBufferSize);
             if (jsonStringIsReady)
             {
                 // The handle is cleared before parsing, so a parse failure is not retried on every
@@ -96,7 +96,7 @@ public class OfferManager : MonoBehaviour
 
                 if (jsonBufferPtr != IntPtr.Zero)
                 {
-                    UPJJson json = new UPJJson(jsonBufferPtr);
+                    LORRONEXJson json = new LORRONEXJson(jsonBufferPtr);
 
                     OfferResponse data = RequestData.ParseOffersResponse(json);
                     if (data == null)
@@ -128,7 +128,7 @@ public class OfferManager : MonoBehaviour
             IntPtr jsonBufferPtr = IntPtr.Zero;
             int jsonBufferSize = 0;
 
-            bool jsonStringIsReady = sharedData.ContentState(offerSingleLoadObject, out jsonBufferPtr, out jsonBufferSize);
+            bool jsonStringIsReady = sharedData.ContentState(offerSingleLoadObject, ref jsonBufferPtr, ref jsonBufferSize);
             // The single-offer handle is kept until every price for that offer is cached. Until
             // then this block re-parses on every frame, and the price request is sent only once
             // per Open.
@@ -141,7 +141,7 @@ public class OfferManager : MonoBehaviour
                 }
                 if (jsonBufferPtr != IntPtr.Zero)
                 {
-                    UPJJson json = new UPJJson(jsonBufferPtr);
+                    LORRONEXJson json = new LORRONEXJson(jsonBufferPtr);
                     OfferInfo offerInfo = RequestData.ParseSingleOffersResponse(json);
 
                     if (forceReloadSingleOffer)
@@ -267,7 +267,7 @@ public class OfferManager : MonoBehaviour
         {
             IntPtr pSharedJson = IntPtr.Zero;
             int size = 0;
-            forceReloadSingleOffer = !sharedData.ContentState(offerSingleLoadObject, out pSharedJson, out size);
+            forceReloadSingleOffer = !sharedData.ContentState(offerSingleLoadObject, ref pSharedJson, ref size);
         }
     }
 

@@ -116,7 +116,7 @@ public class PackPreviewStore : MonoBehaviour {
 	}
 
     void ParsePackPreview(IntPtr content, int stamp){ 
-        var packPreviewCJSON = new UPJJson(content);
+        var packPreviewCJSON = new LORRONEXJson(content);
         
 		PackPreviewStore.PackPreviewInfo packInfo = RequestData.ParsePreviewInfos(packPreviewCJSON, stamp);
 

@@ -55,8 +55,8 @@ public class PauseMenu : MonoBehaviour
     {
         // Set is used to mirror the stored state when the menu is shown; the toggles show the
         // negated enabled flags.
-        soundToggle.Set(!AudioUtils.SoundEnabled);
-        musicToggle.Set(!AudioUtils.MusicEnabled);
+        soundToggle.Set(!AudioUtils.SoundEnabled, false);
+        musicToggle.Set(!AudioUtils.MusicEnabled, false);
         slider.value = GameboardSettings.ThemeColorIndex;
         Advt.Intance.LogAnalyticEvent(EventNames.Popup_Showed,
             EventParameterNames.Source, "Gameboard", EventParameterNames.PopupName,

@@ -49,7 +49,7 @@ public class PremiumPopup : MonoBehaviour
     /// Called back from native code with a JSON pointer; a zero pointer leaves the loading
     /// indicator showing and the price hidden.
     /// </summary>
-    [MonoPInvokeCallback(typeof(LORRONEXPlugin.DelegateInAppPricesLoaded))]
+    [MonoPInvokeCallback(typeof(UPJPlugin.DelegateInAppPricesLoaded))]
     public void delegateInAppPricesLoaded(System.IntPtr price_json)
     {
         try

@@ -150,7 +150,7 @@ public class PuzzleElement : MonoBehaviour, GSTouchPerformer.IHandler
 		}
 	}
 
-	public static Vector2 elementJoinDistance(PuzzleElement element, PuzzleElement elementTo, bool strong)
+	public static Vector2 elementJoinDistance(PuzzleElement element, PuzzleElement elementTo, bool strong = true)
 	{
 		if (element.rotation != elementTo.rotation)
 		{
@@ -406,7 +406,7 @@ public class PuzzleElement : MonoBehaviour, GSTouchPerformer.IHandler
 
 		moveHorizontalIn = new EvbeLio.MoveToBounds(GbParams.PuzzleFlushTime, GameboardAnchors.moveInBounds, transform);
 		moveHorizonalOut = new EvbeLio.MoveToBounds(GbParams.PuzzleFlushTime, GameboardAnchors.moveOutBounds, transform);
-		offsetElement = new EvbeLio.Position(0, EvbeLio.DirectionMode.Absolute, 0, EvbeLio.DirectionMask.XYZ);
+		offsetElement = new EvbeLio.Position(0, EvbeLio.DirectionMode.Absolute, 0, EvbeLio.DirectionMask.XYZ, true);
 	}
 
 	public void startAnimation(bool animateJoined)
@@ -500,12 +500,12 @@ public class PuzzleElement : MonoBehaviour, GSTouchPerformer.IHandler
 
 		if (_mesh != null)
 		{
-			_actionFadeOut.process(null, Time.deltaTime);
-			_actionFadeIn.process(null, Time.deltaTime);
+			_actionFadeOut.process(null, Time.deltaTime, false);
+			_actionFadeIn.process(null, Time.deltaTime, false);
 
-			moveHorizontalIn.process(null, Time.deltaTime);
-			moveHorizonalOut.process(null, Time.deltaTime);
-			offsetElement.process(gameObject, Time.deltaTime);
+			moveHorizontalIn.process(null, Time.deltaTime, false);
+			moveHorizonalOut.process(null, Time.deltaTime, false);
+			offsetElement.process(gameObject, Time.deltaTime, false);
 
 			if (_animatingJoined)
 			{

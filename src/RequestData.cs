@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Static parsers that turn server JSON (UPJJson) into the game's data objects. Each parser sizes
+/// Static parsers that turn server JSON (LORRONEXJson) into the game's data objects. Each parser sizes
 /// its result from the JSON array count, so an empty array gives an empty result, not null.
 /// </summary>
 public class RequestData {
@@ -11,10 +11,10 @@ public class RequestData {
     /// The stamp is copied only onto items that carry "saleleft", so the sale countdown can be
     /// measured from the time of this response.
     /// </summary>
-    public static FeaturedItem.FeaturedItemInfo[] ParseFeaturedContentJson (UPJJson jFeatured, int stamp) {
+    public static FeaturedItem.FeaturedItemInfo[] ParseFeaturedContentJson (LORRONEXJson jFeatured, int stamp) {
         FeaturedItem.FeaturedItemInfo[] featured_responce = new FeaturedItem.FeaturedItemInfo[jFeatured.count];
         for (int i = 0; i < jFeatured.count; i++) {
-            UPJJson jItem = jFeatured[i];
+            LORRONEXJson jItem = jFeatured[i];
 
             featured_responce[i] = new FeaturedItem.FeaturedItemInfo {
                 featured_image_path = jItem["featured_image_path"].asString,
@@ -43,10 +43,10 @@ public class RequestData {
         return (featured_responce);
     }
 
-    public static CategoryCellItem.CategoryCellInfo[] ParseMainCategoriesResponce(UPJJson mainJson, int stamp) {
+    public static CategoryCellItem.CategoryCellInfo[] ParseMainCategoriesResponce(LORRONEXJson mainJson, int stamp) {
         CategoryCellItem.CategoryCellInfo[] mainResponce = new CategoryCellItem.CategoryCellInfo[mainJson.count];
         for (int i = 0; i < mainJson.count; i++) {
-            UPJJson jItem = mainJson[i];
+            LORRONEXJson jItem = mainJson[i];
 
             // Writes into the array slot's field in place with no constructor call, which works
             // only while CategoryCellInfo is a struct; as a class the slot would be null here.
@@ -54,16 +54,16 @@ public class RequestData {
                 name_category = jItem["name_category"].asString,
                 id_category = jItem["id_category"].asInt
             };
-            UPJJson mainPackJson = jItem["main_items"];
+            LORRONEXJson mainPackJson = jItem["main_items"];
             mainResponce[i].packInfos = ParseStorePackInfos(mainPackJson, stamp);
         }
         return mainResponce;
     }
 
-    public static StorePackItem.StorePackInfo[] ParseStorePackInfos(UPJJson packJson, int stamp) {
+    public static StorePackItem.StorePackInfo[] ParseStorePackInfos(LORRONEXJson packJson, int stamp) {
         StorePackItem.StorePackInfo[] storePackInfo = new StorePackItem.StorePackInfo[packJson.count];
         for (int i = 0; i < packJson.count; i++) {
-            UPJJson jPack = packJson[i];
+            LORRONEXJson jPack = packJson[i];
 
             storePackInfo[i] = new StorePackItem.StorePackInfo {
                 name = jPack["name"].asString,
@@ -89,11 +89,11 @@ public class RequestData {
     /// pack, so tabs for empty categories are dropped. If the same category appears twice in
     /// categoryCellInfos, the toggle is added twice.
     /// </summary>
-    public static CategoryTabItem.CategoryTabInfo[] ParseCategoriesToggleResponce(UPJJson jToggles,
+    public static CategoryTabItem.CategoryTabInfo[] ParseCategoriesToggleResponce(LORRONEXJson jToggles,
                                                                        CategoryCellItem.CategoryCellInfo[] categoryCellInfos) {
         List<CategoryTabItem.CategoryTabInfo> toggleInfo = new List<CategoryTabItem.CategoryTabInfo>();
         for (int i = 0; i < jToggles.count; i++) {
-            UPJJson jItem = jToggles[i];
+            LORRONEXJson jItem = jToggles[i];
 
             string name_category = jItem["name_category"].asString;
             int id_category = jItem["id_category"].asInt;
@@ -112,7 +112,7 @@ public class RequestData {
         return toggleInfo.ToArray();
     }
 
-    public static PackPreviewStore.PackPreviewInfo ParsePreviewInfos(UPJJson jPack, int stamp) {
+    public static PackPreviewStore.PackPreviewInfo ParsePreviewInfos(LORRONEXJson jPack, int stamp) {
         PackPreviewStore.PackPreviewInfo previewInfo = new PackPreviewStore.PackPreviewInfo {
             name = jPack["name"].asString,
             icon_pack = jPack["icon_pack"].asString,
@@ -130,7 +130,7 @@ public class RequestData {
             previewInfo.stamp = stamp;
         }
 
-        UPJJson jPreviewUrls = jPack["preview_image_path"];
+        LORRONEXJson jPreviewUrls = jPack["preview_image_path"];
         previewInfo.preview_image_path = new string[jPreviewUrls.count];
         for (int i = 0; i < jPreviewUrls.count; i++) {
             previewInfo.preview_image_path[i] = jPreviewUrls[i].asString;
@@ -143,13 +143,13 @@ public class RequestData {
     /// Every offer and setting is read; a response with no "offers" or "settings" entries gives
     /// empty lists, never null.
     /// </summary>
-    public static OfferResponse ParseOffersResponse(UPJJson jResp) {
+    public static OfferResponse ParseOffersResponse(LORRONEXJson jResp) {
         OfferResponse response = new OfferResponse {
             offers = new List<OfferInfo>(),
             settings = new List<OfferPlace>(),
         };
 
-        UPJJson jOffers = jResp["offers"];
+        LORRONEXJson jOffers = jResp["offers"];
         for (int i = 0; i < jOffers.count; i++) {
             response.offers.Add(new OfferInfo {
                 id = jOffers[i]["offer_id"].asString,
@@ -162,7 +162,7 @@ public class RequestData {
             });
         }
 
-        UPJJson jSettins = jResp["settings"];
+        LORRONEXJson jSettins = jResp["settings"];
         for (int i = 0; i < jSettins.count; i++) {
             response.settings.Add(new OfferPlace () {
                 chance = jSettins[i]["chance"].asInt,
@@ -174,7 +174,7 @@ public class RequestData {
         return response;
     }
 
-    static List<string> PasreStringList (UPJJson jPlaces) {
+    static List<string> PasreStringList (LORRONEXJson jPlaces) {
         List<string> list = new List<string>();
         for (int i = 0; i < jPlaces.count; i++) {
             list.Add(jPlaces[i].asString);
@@ -182,7 +182,7 @@ public class RequestData {
         return list;
     }
 
-    public static List<OfferInappInfo> ParseOfferInapps(UPJJson jInapps) {
+    public static List<OfferInappInfo> ParseOfferInapps(LORRONEXJson jInapps) {
         List<OfferInappInfo> list = new List<OfferInappInfo>();
         for (int i = 0; i < jInapps.count; i++) {
             OfferInappInfo info = new OfferInappInfo(jInapps[i]);
@@ -195,7 +195,7 @@ public class RequestData {
     /// Unlike ParseOffersResponse, this leaves places unset, so a single offer carries no place
     /// list.
     /// </summary>
-    public static OfferInfo ParseSingleOffersResponse(UPJJson jOffers) {
+    public static OfferInfo ParseSingleOffersResponse(LORRONEXJson jOffers) {
         OfferInfo info = new OfferInfo {
             id = jOffers["offer_id"].asString,
             discount_image = jOffers["composite_view"]["discount_image"].asString,
@@ -207,11 +207,11 @@ public class RequestData {
         return info;
     }
 
-    public static NewsItem.NewsInfo[] ParseNews(UPJJson upjJson) {
-        UPJJson tempJson = upjJson["news"];
+    public static NewsItem.NewsInfo[] ParseNews(LORRONEXJson upjJson) {
+        LORRONEXJson tempJson = upjJson["news"];
         NewsItem.NewsInfo[] news = new NewsItem.NewsInfo[tempJson.count];
         for (int i = 0; i < tempJson.count; i++) {
-            UPJJson jItem = tempJson[i];
+            LORRONEXJson jItem = tempJson[i];
             news[i] = new NewsItem.NewsInfo() {
                 id = jItem["news_id"].asInt,
                 title = jItem["title"].asString,
@@ -229,10 +229,10 @@ public class RequestData {
     /// the server value is missing or unknown, and then the matching value field is left at its
     /// default.
     /// </summary>
-    public static GameboardSettings.SettingsConfig ParseGameboardSettingsConfig(UPJJson upjJson) {
+    public static GameboardSettings.SettingsConfig ParseGameboardSettingsConfig(LORRONEXJson upjJson) {
         if (!upjJson["config"].isNull) {
             GameboardSettings.SettingsConfig config = new GameboardSettings.SettingsConfig() ;
-            UPJJson jConfig = upjJson["config"];
+            LORRONEXJson jConfig = upjJson["config"];
 
             string shape = jConfig["default_shape"].asString;
             if (shape.Equals("classic")) {
@@ -278,11 +278,11 @@ public class RequestData {
     /// Gift packs reuse the news item shape with type "pack" and the pack id as the value, so they
     /// can be shown and opened the same way news of that type is.
     /// </summary>
-    public static NewsItem.NewsInfo[] ParseGifts (UPJJson upjJson) {
-        UPJJson tempJson = upjJson["gift_packs"];
+    public static NewsItem.NewsInfo[] ParseGifts (LORRONEXJson upjJson) {
+        LORRONEXJson tempJson = upjJson["gift_packs"];
         NewsItem.NewsInfo[] news = new NewsItem.NewsInfo[tempJson.count];
         for (int i = 0; i < tempJson.count; i++) {
-            UPJJson jItem = tempJson[i];
+            LORRONEXJson jItem = tempJson[i];
             news[i] = new NewsItem.NewsInfo() {
                 id = jItem["id"].asInt,
                 title = jItem["name"].asString,
@@ -295,13 +295,13 @@ public class RequestData {
         return news;
     }
 
-    public static bool ParseStartSession (UPJJson upjJson) {
+    public static bool ParseStartSession (LORRONEXJson upjJson) {
         // Only the exact value 1 allows rating; any other number, or a missing key, means no.
         bool allow_rate = upjJson["allow_rate"].asInt == 1;
         return allow_rate;
     }
 
-    public static DailyInfo ParseDaily(UPJJson json) {
+    public static DailyInfo ParseDaily(LORRONEXJson json) {
         // Both image paths must be present; otherwise null is returned and the daily puzzle is
         // treated as absent.
         if (!json["day_free_preview"].isNull && !json["day_free"].isNull) {
@@ -314,9 +314,9 @@ public class RequestData {
         return null;
     }
 
-    public static ConfigManager.TermsPopupData ParseTermsPopup(UPJJson j) {
+    public static ConfigManager.TermsPopupData ParseTermsPopup(LORRONEXJson j) {
         if (!j["tos"].isNull) {
-            UPJJson jData = j["tos"];
+            LORRONEXJson jData = j["tos"];
             ConfigManager.TermsPopupData data = new ConfigManager.TermsPopupData {
                 id = jData["id"].asInt,
                 bodyText = jData["text"].asString,
@@ -333,7 +333,7 @@ public class RequestData {
     /// Returns -1 when "inapps" is missing, which callers can tell apart from any value the server
     /// sends.
     /// </summary>
-    public static int ParseInAppState(UPJJson j) {
+    public static int ParseInAppState(LORRONEXJson j) {
         int inAppState = -1;
         if (!j["inapps"].isNull) {
             inAppState = j["inapps"].asInt;
@@ -345,7 +345,7 @@ public class RequestData {
     /// Position codes: 0 left, 1 right, 2 top, 3 bottom, and -1 when the key is missing or the
     /// value is unknown. Top and bottom are accepted only on tablets.
     /// </summary>
-    public static int ParseBannerPosition(UPJJson j) {
+    public static int ParseBannerPosition(LORRONEXJson j) {
         int pos = -1;
         if (GeneralSettings.IsTablet) {
             if (!j["banner_pos_tablet"].isNull) {
@@ -380,10 +380,10 @@ public class RequestData {
     /// ["daily","pack_store"] gives 10. Values are added, not ORed, so a repeated entry carries
     /// into the next bit; unknown values are ignored.
     /// </summary>
-    public static int ParseShareMask(UPJJson j) {
+    public static int ParseShareMask(LORRONEXJson j) {
         int mask = 0;
         if (!j["allow_share"].isNull) {
-            UPJJson ja = j["allow_share"];
+            LORRONEXJson ja = j["allow_share"];
             for (int i = 0; i < ja.count; i++) {
                 string val = ja[i].asString;
                 if (val.Equals("pack_default")) {
@@ -404,13 +404,13 @@ public class RequestData {
     /// Returns null when "events" is missing, so callers can tell "no config" apart from an empty
     /// event list.
     /// </summary>
-    public static ConfigManager.ServerEventResponse ParseConfig(UPJJson json) {
+    public static ConfigManager.ServerEventResponse ParseConfig(LORRONEXJson json) {
         if (!json["events"].isNull) {
             ConfigManager.ServerEventResponse response = new ConfigManager.ServerEventResponse();
             response.events = new List<ConfigManager.ServerEvent>();
-            UPJJson events = json["events"];
+            LORRONEXJson events = json["events"];
             for (int i = 0; i < events.count; i++) {
-                UPJJson e = events[i];
+                LORRONEXJson e = events[i];
                 response.events.Add(new ConfigManager.ServerEvent {
                     eventName = e["name"].asString,
                     service = e["sdk"].asString,

@@ -32,7 +32,7 @@ public class ResultPopup : Popup {
 	private Button btnBack;
 
 	[SerializeField]
-	private UPJThreadedSprite previewImage;
+	private LORRONEXThreadedSprite previewImage;
 
 	private bool zoomWasLogged;
 

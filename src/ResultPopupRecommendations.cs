@@ -63,10 +63,10 @@ public class ResultPopupRecommendations : MonoBehaviour {
 			int stamp = 0;
 			// A true result means finished. The handle is cleared so the result is handled once. A
 			// zero pointer means no data, but the loading flag is still cleared.
-			if (storeData.ContentState(loadObjectRecomendations, out jsonObjectReferencePointer, out stamp)) {
+			if (storeData.ContentState(loadObjectRecomendations, ref jsonObjectReferencePointer, ref stamp)) {
 				loadObjectRecomendations = IntPtr.Zero;
 				if (jsonObjectReferencePointer != IntPtr.Zero) {
-					var jsonObject = new UPJJson(jsonObjectReferencePointer);
+					var jsonObject = new LORRONEXJson(jsonObjectReferencePointer);
 					SetSimilarJson(jsonObject, stamp);
 				}
 				isRecommendationsLoading = false;
@@ -75,10 +75,10 @@ public class ResultPopupRecommendations : MonoBehaviour {
 		if (loadObjectDiscount != IntPtr.Zero) {
 			IntPtr jsonObjectReferencePointer = IntPtr.Zero;
 			int stamp = 0;
-			if (storeData.ContentState(loadObjectDiscount, out jsonObjectReferencePointer, out stamp)) {
+			if (storeData.ContentState(loadObjectDiscount, ref jsonObjectReferencePointer, ref stamp)) {
 				loadObjectDiscount = IntPtr.Zero;
 				if (jsonObjectReferencePointer != IntPtr.Zero) {
-					var jsonObject = new UPJJson(jsonObjectReferencePointer);
+					var jsonObject = new LORRONEXJson(jsonObjectReferencePointer);
 					SetSaleJson(jsonObject, stamp);
 				}
 				isDiscountLoading = false;
@@ -105,7 +105,7 @@ public class ResultPopupRecommendations : MonoBehaviour {
 		}
 	}
 
-	private void SetSimilarJson(UPJJson upjJson, int stamp) {
+	private void SetSimilarJson(LORRONEXJson upjJson, int stamp) {
 		var jSimilar = upjJson["recommendations"]["packs"];
 		StorePackItem.StorePackInfo[] similarPacks = RequestData.ParseStorePackInfos(jSimilar, stamp);
 		// An empty similar result clears the old list, while an empty sale result keeps the
@@ -117,7 +117,7 @@ public class ResultPopupRecommendations : MonoBehaviour {
 		similarInfos = FilterPackList(similarPacks);
 	}
 
-	private void SetSaleJson(UPJJson upjJson, int stamp) {
+	private void SetSaleJson(LORRONEXJson upjJson, int stamp) {
 		var jSale = upjJson["packs_on_sale"];
 		StorePackItem.StorePackInfo[] salePacks = RequestData.ParseStorePackInfos(jSale, stamp);
 		if (salePacks.Length < 1) {

@@ -13,6 +13,7 @@ public class SceneLoader : MonoBehaviour {
 
     public event EventHandler SceneLoaded;
     public bool IsAnimating { get; private set; }
+    private GameScene sceneToLoad;
 
     public static readonly GameScene selectScene = new GameScene("Select");
     public static readonly GameScene mainScene = new GameScene("Main");
@@ -32,16 +33,17 @@ public class SceneLoader : MonoBehaviour {
                 SceneLoaded(null, EventArgs.Empty);
             }
         };
+        // One handler for the loader's lifetime: the open animation finishing loads the scene
+        // requested last.
+        loadingAnimation.OnOpenAnimationFinished += (object sender, EventArgs args) => {
+            LoadSceneImmidietly(sceneToLoad);
+        };
     }
 
     public void LoadScene(GameScene scene) {
         IsAnimating = true;
+        sceneToLoad = scene;
         loadingAnimation.Open();
-        // A new handler is added on every call and never removed, so after several loads one open
-        // animation finishing triggers every scene requested so far.
-        loadingAnimation.OnOpenAnimationFinished += (object sender, EventArgs args) => {
-            LoadSceneImmidietly(scene);
-        };
     }
 
     public void LoadSceneImmidietly(GameScene scene) {

@@ -749,7 +749,7 @@ public class SharedData : MonoBehaviour {
     /// int.MaxValue come out negative, and SettingsSetInt stores negative values as large unsigned
     /// numbers.
     /// </summary>
-    public static int SettingsGetInt(string paramName, uint defaultValue) {
+    public static int SettingsGetInt(string paramName, uint defaultValue = 0) {
         return (int)UPJPlugin.upjSettingsGetInt(paramName, defaultValue);
     }
 
@@ -757,7 +757,7 @@ public class SharedData : MonoBehaviour {
         UPJPlugin.upjSettingsSetInt(paramName, (uint)value);
     }
 
-    public static bool SettingsGetBool(string paramName, bool defaultValue) {
+    public static bool SettingsGetBool(string paramName, bool defaultValue = false) {
         return UPJPlugin.upjSettingsGetBool(paramName, defaultValue);
     }
 

@@ -111,7 +111,7 @@ public class StoreMenu : MonoBehaviour {
                 } else if(contentStore != IntPtr.Zero) {
                     // A completed load with a null content pointer is treated the same as
                     // unparsable content and shows the failure popup.
-                    UPJJson jStore = new UPJJson(contentStore);
+                    LORRONEXJson jStore = new LORRONEXJson(contentStore);
                     if (SetContentJson(jStore, state)) {
                         // reloadingStore gates scene message handling to the first successful
                         // load; later reloads from MainCategoryOpen do not replay messages or
@@ -205,11 +205,11 @@ public class StoreMenu : MonoBehaviour {
 	/// <summary>
 	/// stamp is the state returned with the content and is passed to the parsers unchanged.
 	/// </summary>
-	bool SetContentJson (UPJJson jStore, int stamp) {
-		UPJJson jFeatured = jStore["featured"];
-		UPJJson jFeaturedSettings = jStore["featured_settings"];
-		UPJJson jCategories = jStore["categories"];
-		UPJJson jMainCategories = jStore["main_categories"];
+	bool SetContentJson (LORRONEXJson jStore, int stamp) {
+		LORRONEXJson jFeatured = jStore["featured"];
+		LORRONEXJson jFeaturedSettings = jStore["featured_settings"];
+		LORRONEXJson jCategories = jStore["categories"];
+		LORRONEXJson jMainCategories = jStore["main_categories"];
 		storeData.cellInfo = RequestData.ParseMainCategoriesResponce(jMainCategories, stamp);
 		storeData.featured = FilterFeatured (RequestData.ParseFeaturedContentJson(jFeatured, stamp), jFeaturedSettings);
 		// toggleInfo is parsed against cellInfo, so the main categories must be parsed first.
@@ -261,7 +261,7 @@ public class StoreMenu : MonoBehaviour {
 	/// FeaturedLimit. Example: 10 items with a limit of 4, where items 1 and 3 match packs: items
 	/// 0, 2, 4 and 5 are kept.
 	/// </summary>
-	FeaturedItem.FeaturedItemInfo[] FilterFeatured (FeaturedItem.FeaturedItemInfo[] featuredItems, UPJJson jFeaturedSettings) {
+	FeaturedItem.FeaturedItemInfo[] FilterFeatured (FeaturedItem.FeaturedItemInfo[] featuredItems, LORRONEXJson jFeaturedSettings) {
 		// A server limit, when present, overwrites the shared FeaturedLimit for the rest of the
 		// session. Any error while reading the settings is ignored and the previous limit stays.
 		try {

@@ -5,14 +5,14 @@ namespace EvbeLio {
     /// Base for actions that drive one Vector3 of a transform. The mask selects which axes are
     /// changed.
     /// </summary>
-    public abstract class Transform : Action {
+    public abstract class TransformAction : Action {
         public Vector3 _direction;
         protected Vector3 _start = Vector3.zero;
         protected bool _local;
         protected DirectionMask _mask;
         protected DirectionMode _mode;
         
-        public Transform(float duration, DirectionMode mode, Vector3 direction, bool local) : base() {
+        public TransformAction(float duration, DirectionMode mode, Vector3 direction, bool local) : base() {
             _duration = duration;
             _mode = mode;
             _direction = direction;
@@ -23,7 +23,7 @@ namespace EvbeLio {
         /// <summary>
         /// A 2D direction affects only X and Y; Z is left as it is.
         /// </summary>
-        public Transform(float duration, DirectionMode mode, Vector2 directionXY, bool local) : base() {
+        public TransformAction(float duration, DirectionMode mode, Vector2 directionXY, bool local) : base() {
             _duration = duration;
             _mode = mode;
             _direction = new Vector3(directionXY.x, directionXY.y, 0f);
@@ -34,7 +34,7 @@ namespace EvbeLio {
         /// <summary>
         /// One value applied to every axis chosen by the mask.
         /// </summary>
-        public Transform(float duration, DirectionMode mode, float direction, DirectionMask mask, bool local) : base() {
+        public TransformAction(float duration, DirectionMode mode, float direction, DirectionMask mask, bool local) : base() {
             _duration = duration;
             _mode = mode;
             _direction = new Vector3(direction, direction, direction);
@@ -90,7 +90,7 @@ namespace EvbeLio {
         protected abstract void setCurrentState(GameObject target, Vector3 value);
     }
     
-    public class Position : Transform {
+    public class Position : TransformAction {
         public Position(float duration, DirectionMode mode, Vector3 direction, bool local) : base(duration, mode, direction, local) {
         }
         
@@ -116,7 +116,7 @@ namespace EvbeLio {
     /// <summary>
     /// Scale always works in local space.
     /// </summary>
-    public class Scale : Transform {
+    public class Scale : TransformAction {
         public Scale(float duration, DirectionMode mode, Vector3 direction) : base(duration, mode, direction, true) {
         }
         
@@ -135,7 +135,7 @@ namespace EvbeLio {
         }
     }
     
-    public class Rotation : Transform {
+    public class Rotation : TransformAction {
         public Rotation(float duration, DirectionMode mode, Vector3 direction, bool local) : base(duration, mode, direction, local) {
         }
         

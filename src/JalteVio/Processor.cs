@@ -29,7 +29,7 @@ public class Processor {
 				// The old native texture is released before its Unity wrapper is destroyed, so
 				// assigning null frees both.
 				if (_texture != null) {
-					LORRONEXPlugin.lorronexUnloadTexture( _texture.GetNativeTexturePtr());
+					UPJPlugin.upjUnloadTexture( _texture.GetNativeTexturePtr());
 					MonoBehaviour.DestroyImmediate(_texture);
 				}
 				_texture = value;
@@ -58,23 +58,28 @@ public class Processor {
 	public static void initializeShared(){
 		if (_shared == null) {
 			_shared = new Processor();
-			LORRONEXPlugin.lorronexInitialize_1();
+			UPJPlugin.upjInitialize_1();
 			// The callbacks passed to native code are static methods marked for AOT reverse calls,
 			// so native code can call them without an object.
-			LORRONEXPlugin.lorronexInitialize_2( methodLog, delegateLoadedTexture, delegateMemoryWarning, delegateAdsRemoved, delegatePackListChanged);
-			LORRONEXPlugin.lorronexInitializeInApps( delegateInAppState);
+			UPJPlugin.upjInitialize_2( _methodLog, _loadedTexture, _memoryWarning, _adsRemoved, _packListChanged);
+			UPJPlugin.upjInitializeInApps( _inAppStateCallback);
 		}
 	}
+	/// The delegates handed to native code, held here so that the runtime doesn't collect them.
+	static UPJPlugin.DelegateLog _methodLog = methodLog;
+	static UPJPlugin.DelegateLoadedTexture _loadedTexture = delegateLoadedTexture;
+	static UPJPlugin.DelegateApplicationAction _memoryWarning = delegateMemoryWarning, _adsRemoved = delegateAdsRemoved, _packListChanged = delegatePackListChanged;
+	static UPJPlugin.DelegateInAppState _inAppStateCallback = delegateInAppState;
 	
 	/// for inapp
 	static DelegateInAppState inAppState;	// static so callbacks don't freeze
 
-	public delegate void DelegateInAppState(string inapp, LORRONEXPlugin.InAppState state, string message);
+	public delegate void DelegateInAppState(string inapp, UPJPlugin.InAppState state, string message);
 	public static void SetInAppCallback(DelegateInAppState callback) {
 		inAppState = callback;
 	}
-	[MonoPInvokeCallbackAttribute( typeof(LORRONEXPlugin.DelegateInAppState))]
-	public static void delegateInAppState( string inapp, LORRONEXPlugin.InAppState state, string message) {
+	[MonoPInvokeCallbackAttribute( typeof(UPJPlugin.DelegateInAppState))]
+	public static void delegateInAppState( string inapp, UPJPlugin.InAppState state, string message) {
 		Debug.Log("in app delegate: " + inapp + " state: " + state + " ,m: "+((message==null)?string.Empty: message));
 		if (inAppState != null) {
 			inAppState( inapp, state, message);
@@ -83,18 +88,18 @@ public class Processor {
 	
 
 	/// [CALLBACK]: log out
-	[MonoPInvokeCallbackAttribute( typeof( LORRONEXPlugin.DelegateLog))] public static void methodLog(IntPtr message) {
+	[MonoPInvokeCallbackAttribute( typeof( UPJPlugin.DelegateLog))] public static void methodLog(IntPtr message) {
 		Debug.Log( Marshal.PtrToStringAuto( message));
 	}
 	
 	/// [CALLBACK]: Texture Loaded
-	[MonoPInvokeCallbackAttribute( typeof( LORRONEXPlugin.DelegateLoadedTexture))] public static void delegateLoadedTexture(IntPtr obj, IntPtr texture, int width, int height) {
+	[MonoPInvokeCallbackAttribute( typeof( UPJPlugin.DelegateLoadedTexture))] public static void delegateLoadedTexture(IntPtr obj, IntPtr texture, int width, int height) {
 		// obj is the GCHandle made in _loadSprite; the Texture it points to gets the result.
 		GCHandle handle = (GCHandle) obj;
 		Texture ut = handle.Target as Texture;
 		// A null pointer or a zero size is stored as a failed load: loaded is set and texture is
 		// null.
-		if (texture.ToInt32() == 0 || width == 0 || height == 0) {
+		if (texture == IntPtr.Zero || width == 0 || height == 0) {
 			ut.texture = null;
 			ut.width = 0;
 			ut.height = 0;
@@ -119,18 +124,18 @@ public class Processor {
 	}
 	
 	/// [CALLBACK]: memory warning.
-	[MonoPInvokeCallbackAttribute( typeof( LORRONEXPlugin.DelegateApplicationAction))] public static void delegateMemoryWarning() {
+	[MonoPInvokeCallbackAttribute( typeof( UPJPlugin.DelegateApplicationAction))] public static void delegateMemoryWarning() {
 		UnityEngine.Debug.Log("******memory warrning!");
 		shared.memoryWarning();
 	}
 	
 	/// [CALLBACK]: removedAds
-	[MonoPInvokeCallbackAttribute( typeof( LORRONEXPlugin.DelegateApplicationAction))] public static void delegateAdsRemoved() {
+	[MonoPInvokeCallbackAttribute( typeof( UPJPlugin.DelegateApplicationAction))] public static void delegateAdsRemoved() {
 		GeneralSettings.PremiumUpgraded();
 	}
 	
 	/// [CALLBACK]: PackListChanged
-	[MonoPInvokeCallbackAttribute( typeof( LORRONEXPlugin.DelegateApplicationAction))] public static void delegatePackListChanged() {
+	[MonoPInvokeCallbackAttribute( typeof( UPJPlugin.DelegateApplicationAction))] public static void delegatePackListChanged() {
 		// This uses _shared directly, so it assumes initializeShared has already run, which holds
 		// because native callbacks are set up there.
 		_shared.IsPackListChanged = true;
@@ -222,11 +227,11 @@ public class Processor {
 		utexture.handle = GCHandle.Alloc( utexture);
 		sprite.textureLoaded( false, null, 0, 0);
 		if (url != null) {
-			LORRONEXPlugin.lorronexUrlTexture( (IntPtr) utexture.handle, url, sprite.priority);
+			UPJPlugin.upjUrlTexture( (IntPtr) utexture.handle, url, sprite.priority);
 		} else if (file != null) {
-			LORRONEXPlugin.lorronexFileTexture( (IntPtr) utexture.handle, file, sprite.priority);
+			UPJPlugin.upjFileTexture( (IntPtr) utexture.handle, file, sprite.priority);
 		} else if (fbphoto != null) {
-			LORRONEXPlugin.lorronexFacebookPhotoTexture( (IntPtr) utexture.handle, fbphoto, fbIsUrl, sprite.priority);
+			UPJPlugin.upjFacebookPhotoTexture( (IntPtr) utexture.handle, fbphoto, fbIsUrl, sprite.priority);
 		}
 	}
 	
@@ -243,7 +248,7 @@ public class Processor {
 			// A request that is still loading is cancelled only when no sprite waits on it.
 			// Finished entries stay cached for later use.
 			if (item.Value.sprites.Count == 0 && item.Value.loading ) {
-				LORRONEXPlugin.lorronexCancelTexture( (IntPtr) item.Value.handle);
+				UPJPlugin.upjCancelTexture( (IntPtr) item.Value.handle);
 				item.Value.texture = null;
 				item.Value.handle.Free();
 				
@@ -296,7 +301,7 @@ public class Processor {
 				}
 			
 				if (item.Value.loading ) {
-					LORRONEXPlugin.lorronexCancelTexture( (IntPtr) item.Value.handle);
+					UPJPlugin.upjCancelTexture( (IntPtr) item.Value.handle);
 				}
 				item.Value.texture = null;
 				item.Value.handle.Free();
@@ -346,7 +351,7 @@ public class Processor {
 			// Only entries still loading are cancelled here. Finished entries are removed from the
 			// dictionary, and their native textures are not released.
 			if(item.Value.loading) {
-				LORRONEXPlugin.lorronexCancelTexture( (IntPtr) item.Value.handle);
+				UPJPlugin.upjCancelTexture( (IntPtr) item.Value.handle);
 				item.Value.texture = null;
 				item.Value.handle.Free();
 			}
