@@ -30,8 +30,6 @@ namespace Host
         public static void Boot()
         {
             EngineHost.Reset();
-            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("JALTEVIO_SERVER")))
-                Environment.SetEnvironmentVariable("JALTEVIO_SERVER", Path.Combine(AppContext.BaseDirectory, "server"));
             Directory.CreateDirectory(EngineHost.PersistentDataPath);
             Environment.SetEnvironmentVariable("JALTEVIO_DATA", EngineHost.PersistentDataPath);
             Scenes.Register();
@@ -186,7 +184,7 @@ namespace Host
         /// <summary>The scene's name and its active objects, with their texts and images.</summary>
         public static void Show(TextWriter output)
         {
-            output.WriteLine("scene " + SceneManagement.SceneManager.GetActiveScene().name);
+            output.WriteLine("scene " + EngineHost.ActiveSceneName);
             foreach (GameObject root in EngineHost.RootObjects)
                 Show(root.transform, 1, output);
         }

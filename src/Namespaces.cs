@@ -5,4 +5,3 @@ namespace UPJ.Internal.Json { }
 namespace UPJ.Internal.Utils { }
 namespace Mkey { }
 namespace Assets.Scripts.Managers { }
-namespace AOT { }

@@ -61,14 +61,14 @@ public class Processor {
 			UPJPlugin.upjInitialize_1();
 			// The callbacks passed to native code are static methods marked for AOT reverse calls,
 			// so native code can call them without an object.
-			UPJPlugin.upjInitialize_2( _methodLog, _loadedTexture, _memoryWarning, _adsRemoved, _packListChanged);
+			UPJPlugin.upjInitialize_2( _methodLog, _loadedTexture, _memoryWarningCallback, _adsRemoved, _packListChanged);
 			UPJPlugin.upjInitializeInApps( _inAppStateCallback);
 		}
 	}
 	/// The delegates handed to native code, held here so that the runtime doesn't collect them.
 	static UPJPlugin.DelegateLog _methodLog = methodLog;
 	static UPJPlugin.DelegateLoadedTexture _loadedTexture = delegateLoadedTexture;
-	static UPJPlugin.DelegateApplicationAction _memoryWarning = delegateMemoryWarning, _adsRemoved = delegateAdsRemoved, _packListChanged = delegatePackListChanged;
+	static UPJPlugin.DelegateApplicationAction _memoryWarningCallback = delegateMemoryWarning, _adsRemoved = delegateAdsRemoved, _packListChanged = delegatePackListChanged;
 	static UPJPlugin.DelegateInAppState _inAppStateCallback = delegateInAppState;
 	
 	/// for inapp

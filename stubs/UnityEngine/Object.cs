@@ -168,7 +168,7 @@ namespace UnityEngine
         {
             if (f.IsInitOnly || f.IsLiteral || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
             if (f.DeclaringType.Assembly == stubs) return true;
-            if (f.IsNotSerialized) return false;
+            if (f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 
@@ -198,7 +198,7 @@ namespace UnityEngine
             object copy = CopyPlain(v);
             for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
                 foreach (var f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsLiteral && !typeof(Delegate).IsAssignableFrom(f.FieldType) && (bt.Assembly == stubs || !f.IsNotSerialized))
+                    if (!f.IsLiteral && !typeof(Delegate).IsAssignableFrom(f.FieldType) && (bt.Assembly == stubs || !f.IsDefined(typeof(NonSerializedAttribute), false)))
                     {
                         object nv = CopyValue(f.GetValue(v), map, depth + 1, own);
                         if (nv != Skip) f.SetValue(copy, nv);

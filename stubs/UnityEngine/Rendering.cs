@@ -99,6 +99,21 @@ namespace UnityEngine
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) Pixels()[y * width + x] = c; }
         public Color[] GetPixels() => (Color[])Pixels().Clone();
         public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var r = new Color[Math.Max(0, blockWidth * blockHeight)];
+            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = GetPixel(x + i, y + j);
+            return r;
+        }
+        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+        {
+            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
+        }
+        // Nothing is rendered, so the screen reads back black.
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
+        {
+            for (int j = 0; j < (int)source.height; j++) for (int i = 0; i < (int)source.width; i++) SetPixel(destX + i, destY + j, Color.black);
+        }
         public bool Resize(int w, int h) { width = w; height = h; pixels = null; return true; }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
@@ -196,6 +211,7 @@ namespace UnityEngine
         int[] tris = new int[0];
         public int[] triangles { get => (int[])tris.Clone(); set => tris = (int[])(value ?? new int[0]).Clone(); }
         public Vector3[] normals { get; set; } = new Vector3[0];
+        public Vector4[] tangents { get; set; } = new Vector4[0];
         public int vertexCount => verts.Length;
         public Bounds bounds { get; set; }
         public void Clear() { verts = new Vector3[0]; uvs = new Vector2[0]; cols = new Color[0]; tris = new int[0]; normals = new Vector3[0]; bounds = default(Bounds); }
@@ -345,7 +361,9 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
-        public float scaleFactor { get; set; } = 1f;
+        float scale = 1f;
+        // A screen-space canvas is scaled by its scale factor, as in the engine.
+        public float scaleFactor { get => scale; set { scale = value; if (renderMode != RenderMode.WorldSpace) transform.localScale = new Vector3(value, value, value); } }
         public float referencePixelsPerUnit { get; set; } = 100f;
         public Camera worldCamera { get; set; }
         public float planeDistance { get; set; } = 100f;
@@ -380,6 +398,31 @@ namespace UnityEngine
         public Material material { get; private set; }
         public Texture texture { get; private set; }
         public void SetTexture(Texture texture) => this.texture = texture;
+    }
+
+    public static class RectTransformUtility
+    {
+        // Screen-space-overlay canvases live in screen pixels; with a camera the point goes through it first.
+        public static Vector3 ScreenToWorld(Camera cam, Vector2 screenPoint) => cam == null ? new Vector3(screenPoint.x, screenPoint.y, 0f) : cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 0f));
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            Vector3 p = rect.InverseTransformPoint(ScreenToWorld(cam, screenPoint));
+            localPoint = new Vector2(p.x, p.y);
+            return true;
+        }
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = ScreenToWorld(cam, screenPoint);
+            worldPoint.z = rect.position.z;
+            return true;
+        }
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var l);
+            return rect.rect.Contains(l);
+        }
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { Vector3 s = cam == null ? worldPoint : cam.WorldToScreenPoint(worldPoint); return new Vector2(s.x, s.y); }
     }
 
     // Legacy immediate-mode GUI: nothing is drawn and no button is ever pressed.

@@ -189,7 +189,7 @@ namespace UnityEngine
             if (parentRaw is RectTransform pr) return pr.rect;
             return new Rect(-Screen.width / 2f, -Screen.height / 2f, Screen.width, Screen.height);
         }
-        bool IsScreenCanvas() => (parentRaw == null || !(parentRaw is RectTransform)) && go.GetComponent<Canvas>() != null;
+        bool IsScreenCanvas() { if (parentRaw is RectTransform) return false; var c = go.GetComponent<Canvas>(); return c != null && c.renderMode != RenderMode.WorldSpace; }
 
         Vector2 Size()
         {
@@ -207,7 +207,7 @@ namespace UnityEngine
         }
         public override Vector3 localPosition
         {
-            get { if (IsScreenCanvas()) return localPos; Vector2 r = AnchorReference() + anchoredPos; return new Vector3(r.x, r.y, localZ); }
+            get { if (IsScreenCanvas()) return new Vector3(Screen.width / 2f, Screen.height / 2f, 0f); Vector2 r = AnchorReference() + anchoredPos; return new Vector3(r.x, r.y, localZ); }
             set { if (IsScreenCanvas()) { localPos = value; return; } anchoredPos = new Vector2(value.x, value.y) - AnchorReference(); localZ = value.z; }
         }
 

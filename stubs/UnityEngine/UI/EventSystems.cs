@@ -22,7 +22,7 @@ namespace UnityEngine.EventSystems
 
         public static EventSystem current => enabledSystems.Count > 0 ? enabledSystems[0] : null;
 
-        public int pixelDragThreshold = 10;
+        public int pixelDragThreshold { get; set; } = 10;
 
         protected override void OnEnable()
         {
