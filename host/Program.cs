@@ -99,7 +99,8 @@ namespace Host
 
         /// <summary>
         /// `Type.Method args` on the first active component of that type, `Type@path.Method args` on
-        /// the one at an object path: what a scene-wired button, toggle or animation event does.
+        /// the one at an object path: what a scene-wired button, toggle or animation event does. A static
+        /// method needs no component.
         /// </summary>
         public static object Call(string target, string[] args, TextWriter output)
         {
@@ -112,14 +113,6 @@ namespace Host
                 typeName = typeName.Substring(0, at);
             }
             Type type = FindType(typeName);
-            Component component = path == null
-                ? AllObjects().SelectMany(go => go.GetComponents(type)).FirstOrDefault(c => c is Behaviour b ? b.isActiveAndEnabled : c.gameObject.activeInHierarchy)
-                : Find(path)?.GetComponent(type);
-            if (component == null)
-            {
-                output.WriteLine("call: no active " + typeName + (path == null ? "" : " at " + path));
-                return null;
-            }
             MethodInfo info = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
                 .FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length);
             if (info == null)
@@ -127,11 +120,29 @@ namespace Host
                 output.WriteLine("call: no method " + method + " with " + args.Length + " arguments on " + typeName);
                 return null;
             }
+            Component component = info.IsStatic ? null : path == null
+                ? AllObjects().SelectMany(go => go.GetComponents(type)).FirstOrDefault(c => c is Behaviour b ? b.isActiveAndEnabled : c.gameObject.activeInHierarchy)
+                : Find(path)?.GetComponent(type);
+            if (component == null && !info.IsStatic)
+            {
+                output.WriteLine("call: no active " + typeName + (path == null ? "" : " at " + path));
+                return null;
+            }
             ParameterInfo[] parameters = info.GetParameters();
             object[] values = new object[args.Length];
             for (int i = 0; i < args.Length; i++)
                 values[i] = Convert(args[i], parameters[i].ParameterType);
-            object result = info.Invoke(info.IsStatic ? null : component, values);
+            object result;
+            try
+            {
+                result = info.Invoke(component, values);
+            }
+            catch (TargetInvocationException e)
+            {
+                // As the engine does for a script's exception: print it and go on.
+                output.WriteLine("Exception: " + e.InnerException);
+                return null;
+            }
             if (result is System.Collections.IEnumerator routine && component is MonoBehaviour behaviour)
                 behaviour.StartCoroutine(routine);
             return result;

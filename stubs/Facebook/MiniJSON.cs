@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace Facebook.MiniJSON
@@ -56,7 +57,7 @@ namespace Facebook.MiniJSON
         {
             using (var stream = new MemoryStream())
             {
-                using (var w = new Utf8JsonWriter(stream))
+                using (var w = new Utf8JsonWriter(stream, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
                     Write(w, obj);
                 return Encoding.UTF8.GetString(stream.ToArray());
             }

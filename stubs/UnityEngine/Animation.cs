@@ -46,8 +46,8 @@ namespace UnityEngine
     public class Animation : Behaviour, IEnumerable
     {
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-        AnimationState playing;
-        float lastTime;
+        [NonSerialized] AnimationState playing;
+        [NonSerialized] float lastTime;
 
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;

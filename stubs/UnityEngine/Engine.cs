@@ -298,9 +298,19 @@ namespace UnityEngine
                 try { moved = top.MoveNext(); }
                 catch (Exception ex) { Debug.LogException(ex); co.done = true; break; }
                 if (co.done) break;
-                if (!moved) { co.stack.Pop(); if (co.stack.Count == 0) co.done = true; continue; }
+                if (!moved)
+                {
+                    co.stack.Pop();
+                    if (co.stack.Count == 0)
+                    {
+                        co.done = true;
+                        foreach (var waiter in coroutines.ToArray()) if (!waiter.done && waiter.wait == co) Step(waiter, endOfFrame);
+                    }
+                    continue;
+                }
                 object cur = top.Current;
                 if (cur is IEnumerator nested) { co.stack.Push(nested); continue; }
+                if (cur is Coroutine finished && finished.done) continue;
                 co.wait = cur;
                 co.yieldFrame = frameCount;
                 co.yieldedAtEndOfFrame = endOfFrame;
@@ -408,6 +418,7 @@ namespace UnityEngine
             PlayerPrefs.Unload();
             EngineHost.QuitRequested = false;
             EngineHost.Exceptions.Clear();
+            Application.OpenedUrls.Clear();
             SceneManagement.SceneManager.ClearHandlers();
         }
     }

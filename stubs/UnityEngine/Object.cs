@@ -163,12 +163,12 @@ namespace UnityEngine
                     }
         }
 
-        // Unity copies serialized fields; the stand-ins' own state (in this assembly) is copied whole.
+        // Unity copies serialized fields; the stand-ins' own state (in this assembly) is copied whole, except [NonSerialized] fields.
         static bool Serialized(FieldInfo f)
         {
             if (f.IsInitOnly || f.IsLiteral || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
-            if (f.DeclaringType.Assembly == stubs) return true;
             if (f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
+            if (f.DeclaringType.Assembly == stubs) return true;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 

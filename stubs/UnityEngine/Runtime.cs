@@ -107,7 +107,7 @@ namespace UnityEngine
     {
         public static bool isDebugBuild => true;
         static string Ctx(Object context) => Object.IsNull(context) ? "" : " [" + context.name + "]";
-        public static void Log(object message) => Console.WriteLine(message);
+        public static void Log(object message) => Console.WriteLine(message ?? "Null");
         public static void Log(object message, Object context) => Console.WriteLine(message + Ctx(context));
         public static void LogFormat(string format, params object[] args) => Console.WriteLine(string.Format(format, args));
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);

@@ -56,8 +56,6 @@ namespace UnityEngine.UI
 
         public bool isOn { get => m_IsOn; set => Set(value, true); }
 
-        /// <summary>Sets isOn and notifies the listeners when it changes.</summary>
-        public void Set(bool value) => Set(value, true);
 
         /// <summary>Joining a group while on switches the group's other toggles off.</summary>
         public ToggleGroup group
