@@ -32,9 +32,13 @@ namespace Host
             EngineHost.Reset();
             Directory.CreateDirectory(EngineHost.PersistentDataPath);
             Environment.SetEnvironmentVariable("JALTEVIO_DATA", EngineHost.PersistentDataPath);
+            setenv("JALTEVIO_DATA", EngineHost.PersistentDataPath, 1); // the native library reads the C environment
             Scenes.Register();
             EngineHost.Start("Start");
         }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        static extern int setenv(string name, string value, int overwrite);
 
         public static void Frames(int count)
         {
@@ -145,6 +149,8 @@ namespace Host
             }
             if (result is System.Collections.IEnumerator routine && component is MonoBehaviour behaviour)
                 behaviour.StartCoroutine(routine);
+            else if (info.ReturnType != typeof(void))
+                output.WriteLine("=> " + (result ?? "null"));
             return result;
         }
 
@@ -155,6 +161,11 @@ namespace Host
             if (type == typeof(int)) return int.Parse(word, CultureInfo.InvariantCulture);
             if (type == typeof(float)) return float.Parse(word, CultureInfo.InvariantCulture);
             if (type.IsEnum) return Enum.Parse(type, word, true);
+            // A component argument (the item a button passes): its object by path, else the first active object of that name.
+            if (typeof(Component).IsAssignableFrom(type))
+                return (Find(word) ?? AllObjects().FirstOrDefault(go => go.name == word && go.activeInHierarchy && go.GetComponent(type) != null))?.GetComponent(type);
+            // A value made from its text (a scene to load, SceneLoader.LoadScene Game).
+            if (type.GetConstructor(new[] { typeof(string) }) is ConstructorInfo make) return make.Invoke(new object[] { word });
             return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
         }
 
@@ -226,6 +237,7 @@ namespace Host
                 case UnityEngine.UI.Toggle toggle: return toggle.isOn ? "on" : "off";
                 case tk2dTextMesh mesh: return Quote(mesh.text);
                 case tk2dBaseSprite sprite: return sprite.Collection == null ? null : "sprite " + sprite.spriteId;
+                case Popup popup: return popup.IsOpened ? "open" : null;
             }
             return null;
         }

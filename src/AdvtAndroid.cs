@@ -28,9 +28,8 @@ public class AdvtAndroid: Advt
 
 	public override void Init()
 	{
-        // Guards against re-running the plugin setup, but adsInitialized is only set in
-        // StartServices, so repeated Init calls before that still reach the plugin.
-        if (adsInitialized)
+        // Guards against re-running the plugin setup: the constructor already ran it.
+        if (_advtPlugin != null)
         {
             return;
         }

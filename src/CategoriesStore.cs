@@ -81,7 +81,7 @@ public class CategoriesStore : MonoBehaviour
 			if (fakeCategory)
 			{
 				StorePackItem.StorePackInfo[] array = storeData.FakeStoreCategory();
-				LoadPackPrices(array);
+				StartCoroutine(LoadPackPrices(array));
 				categoriesStoreController.SetCategoryContent(array);
 				loadingIndicator.SetActive(false);
 			}

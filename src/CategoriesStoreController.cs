@@ -108,7 +108,6 @@ public class CategoriesStoreController : MonoBehaviour
 	{
 		StorePackRow component = rowPool.instantiateUIItem(scrollRect.content).GetComponent<StorePackRow>();
 		component.InitRow(packInfos);
-		scrollDynamicLoader.AddItem(component);
 		component.gameObject.name = "row_";
 		storePackRows.Add(component);
 		scrollDynamicLoader.AddItem(component);

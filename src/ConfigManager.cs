@@ -15,8 +15,8 @@ public class ConfigManager : MonoBehaviour {
     private SharedData sharedData;
 
     /// <summary>
-    /// A scene instance found by search is returned without calling Init here. Only an instance
-    /// created here runs Init, and it survives scene loads.
+    /// A scene instance found by search is returned as it is; one created here survives scene
+    /// loads. Neither runs Init here: GameProcessorObject runs it once consent is known.
     /// </summary>
     public static ConfigManager Instance {
         get {
@@ -28,7 +28,6 @@ public class ConfigManager : MonoBehaviour {
                     instance = cm.AddComponent<ConfigManager>();
                     ConfigManager cms = cm.GetComponent<ConfigManager>();
                     cms.sharedData = FindObjectOfType<SharedData>();
-                    cms.Init();
                 }
             }
 
@@ -106,8 +105,8 @@ public class ConfigManager : MonoBehaviour {
                     }
 
                     int adPos = RequestData.ParseBannerPosition(json);
-                    // Only positive values are cast to BannerPosition.
-                    if (adPos > 0) {
+                    // -1 (missing or unknown) leaves the position; 0 (left) and up are applied.
+                    if (adPos >= 0) {
                         Advt.Intance.UpdateBannerPosition((Advt.BannerPosition)adPos);
                     }
 

@@ -611,7 +611,7 @@ public class GDPRManager : MonoBehaviour
     #region Public static methods
     /// <summary>
     /// Marks consent as revoked and clears all four purposes. The next update then always goes to
-    /// the backend. This does not notify the ad layer or the server.
+    /// the backend. The ad layer loses its consent string and the server is told at once.
     /// </summary>
     public static void RevokeConsent()
     {
@@ -620,6 +620,9 @@ public class GDPRManager : MonoBehaviour
         SharedData.SettingsSetBool(GDPR_AD_SELECTION_AND_DELIVERY_ALLOWED_KEY, false);
         SharedData.SettingsSetBool(GDPR_MEASUREMENT_ALLOWED_KEY, false);
         SharedData.SettingsSetBool(GDPR_STORAGE_AND_ACCESS_ALLOWED_KEY, false);
+        Advt.Intance.SaveGdprConsentParams(false, "1", string.Empty, string.Empty, string.Empty);
+        UPJPlugin.upjSendGdprConsent("action=gdpr_consent&allowed_purpose_storage_and_access=false&allowed_purpose_ad_personalisation=false" +
+            "&allowed_purpose_ad_selection_and_delivery=false&allowed_purpose_measurement=false");
     }
 
     /// <summary>

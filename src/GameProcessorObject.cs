@@ -32,7 +32,8 @@ public class GameProcessorObject : MonoBehaviour
 		Processor.SetInAppCallback (InAppState);
 		
 		GeneralSettings.Initialize ();
-		AchievementsManager.Instance.Init ();
+		// Instance creates the manager and runs its Init; a second Init would add its keys again.
+		AchievementsManager achievements = AchievementsManager.Instance;
 		Debug.Log ("aw");
 
 		SharedData.StabilityLog("processorObjInited", string.Empty);

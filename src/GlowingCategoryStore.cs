@@ -128,7 +128,7 @@ public class GlowingCategoryStore : MonoBehaviour {
 				case Direction.right: 
 				{
 					cValue -= realSpeed * Time.deltaTime;
-					material.SetFloat("_MyFloat", Mathf.Sign(k) * cValue);
+					material.SetFloat("_MyFloat", cValueSign * cValue);
 					if(cValue < minCoefValue - realWidth)
 					{
 						cValue = maxCoefValue + realWidth;

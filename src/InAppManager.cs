@@ -75,6 +75,8 @@ public class InAppManager
         if (state == UPJPlugin.InAppState.InAppPurchased && 
             info != null && info.Id == inapp)
         {
+            if (info.Type == PurchaseType.Pack)
+                EventManager.TrackDownloadsCount();
             TrackPurchase();
         }
         if (state == UPJPlugin.InAppState.InAppEnded)

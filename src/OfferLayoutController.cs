@@ -105,8 +105,8 @@ public class OfferLayoutController : MonoBehaviour
         count.text = String.Empty;
         count.transform.parent.gameObject.SetActive(false);
 
-        // Pages seen are reset with the content; SeenOffers is null until ClearData runs, so
-        // UpdatePageText fails if it is called first.
+        // Pages seen are reset with the content; SeenOffers is null until ClearData runs, while
+        // there are no items.
         SeenOffers = new List<string>();
     }
 
@@ -120,9 +120,8 @@ public class OfferLayoutController : MonoBehaviour
         lblHeader.text = SharedData.GetLocalizedString(LocalizationKeys.DiscountTitle);
         lblLoadingOffer.text = SharedData.GetLocalizedString(LocalizationKeys.DiscountWaitingText);
 
-        // CurrentPage is 1-based, so page 1 maps to offerItems[0]; with no items this index is out
-        // of range.
-        if (!SeenOffers.Contains(offerItems[calendarLayout.CurrentPage - 1].purchaseId))
+        // CurrentPage is 1-based, so page 1 maps to offerItems[0]; with no items no page is seen.
+        if (offerItems.Count > 0 && !SeenOffers.Contains(offerItems[calendarLayout.CurrentPage - 1].purchaseId))
         {
             SeenOffers.Add(offerItems[calendarLayout.CurrentPage - 1].purchaseId);
         }

@@ -137,12 +137,7 @@ public class PackPreviewStore : MonoBehaviour {
 			});
 		
 		packPreviewController.SetPreviewContent(packInfo.id, packInfo.preview_image_path);
-        // Price is set only for paid packs; free packs keep whatever price InitPack shows.
-        if(packInfo.app_store_price > 0)
-        {
-            packItem.SetPrice(packInfo.app_store_price);
-        }
-
+        // InitPack sets the price, once the pack's free state is known.
         SetPackDescriptionData(packInfo);
     }
 

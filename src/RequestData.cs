@@ -249,10 +249,10 @@ public class RequestData {
             }
 
             int pieces_count = jConfig["default_size"].asInt;
-            // A zero size, which is also what a missing key reads as, marks the shape, not the
-            // size, as a user setting; sizeType is left at its default.
+            // A zero size, which is also what a missing key reads as, marks the size as a user
+            // setting.
             if (pieces_count == 0) {
-                config.shapeType = GameboardSettings.SettingType.User;
+                config.sizeType = GameboardSettings.SettingType.User;
             } else {
                 config.size = GameboardSettings.PieceCountToGameSize(pieces_count);
                 config.sizeType = GameboardSettings.SettingType.Server;

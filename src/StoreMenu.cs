@@ -372,8 +372,6 @@ public class StoreMenu : MonoBehaviour {
 		// analytics tag. Example: "x new" gives "new"; a label of one or three words gives "None".
 		string[] tagSplit = packItem.packInfo.labels.Split (' ');
 		string packTag = (tagSplit.Length == 2) ? tagSplit [1] : "None";
-		
-		EventManager.TrackDownloadsCount ();
 
 		// Free packs log both Started and Completed right away, since no store transaction
 		// follows; paid packs pass the same parameters to InAppManager instead.
@@ -405,6 +403,7 @@ public class StoreMenu : MonoBehaviour {
 
 			achievementAnim.SetContent (AchievementsManager.Instance.CheckStoreFreePackAchievements (), null);
 
+			EventManager.TrackDownloadsCount ();
 			storeData.DownloadPack (packItem.packId);
 		} else {
             InAppManager.Purchase (

@@ -293,6 +293,9 @@ public class StorePackItem : MonoBehaviour, IScrollItem, GSInstantiatePoolItem.I
 		else
 		{
 			priceLabel.text = SharedData.GetLocalizedString(LocalizationKeys.PackGet);
+			buyButton.enabled = true;
+			priceLabel.gameObject.SetActive(true);
+			priceAnimation.gameObject.SetActive(false);
 		}
 	}
 

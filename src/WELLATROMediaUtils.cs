@@ -24,9 +24,8 @@ public class WELLATROMediaUtils : MonoBehaviour
 				// scene change still find a receiver.
 				DontDestroyOnLoad (go);
 
+				// AddComponent runs Awake, which initializes it.
 				instance = go.AddComponent<WELLATROMediaUtils> ();
-				WELLATROMediaUtils wellatroMedia = go.GetComponent<WELLATROMediaUtils>();
-				wellatroMedia.Initialize ();
 			}
 			return instance;
 		}

@@ -9,6 +9,10 @@ namespace Host
         {
             tk2dResources.Register();
             EngineHost.RegisterScene("Start", Start);
+            EngineHost.RegisterScene("Store", Store);
+            EngineHost.RegisterScene("Main", MainScene);
+            EngineHost.RegisterScene("Game", Game);
+            EngineHost.RegisterScene("Select", Select);
             // The loading screen of every scene: opening ends in loading the next scene, closing in SceneLoaded.
             EngineHost.RegisterClip("LoadScreenOpen", 0.5f, Event(0.5f, "OnOpenFinished"));
             EngineHost.RegisterClip("LoadingScreen", 0.5f, Event(0.5f, "OnClosingFinished"));

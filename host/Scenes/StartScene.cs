@@ -9,14 +9,22 @@ namespace Host
         static void Start()
         {
             var scene = new SceneSetup();
+            scene.Root<UnityEngine.EventSystems.EventSystem>();
             scene.Root<SharedData>();
             scene.Root<SceneLoader>();
             scene.Root<Assets.Scripts.UI.LoadingAnimation>();
             scene.Root<GDPRManager>();
-            scene.Root<GameProcessorObject>();
+            // The ads plug-in answers on "AdvtAndroidPlugin"; deep links and push on the processor's own object.
+            scene.Root<AdvtAndroidPlugin>();
+            GameProcessorObject processor = scene.Root<GameProcessorObject>();
+            scene.Add<WELLATRODeepLink>(processor.gameObject);
+            scene.Add<WELLATROPushNotifications>(processor.gameObject);
             scene.Root<StartScreen>();
             EngineHost.RegisterClip("startLoad", 2f, Event(2f, "OnStartScreenLoaded"));
             scene.Activate();
+            // The choice popup dims its accept-selected button's own image while nothing is chosen.
+            var acceptSelected = GameObject.Find("GDPRManager/ConsentChoicePopup/BtnAcceptSelected").GetComponent<UnityEngine.UI.Button>();
+            acceptSelected.targetGraphic = acceptSelected.gameObject.AddComponent<UnityEngine.UI.Image>();
         }
     }
 }

@@ -83,12 +83,9 @@ namespace UnityEngine
         public void CallStatic(string methodName, params object[] args) => instance.CallStatic(methodName, Unwrap(args));
         public T CallStatic<T>(string methodName, params object[] args) => Convert<T>(instance.CallStatic(methodName, Unwrap(args)));
         public T GetStatic<T>(string fieldName) => Convert<T>(instance.GetStatic(fieldName));
-        public T Get<T>(string fieldName) => Convert<T>(instance.Call("get:" + fieldName, new object[0]));
-        public void Set<T>(string fieldName, T val) => instance.Call("set:" + fieldName, new object[] { val is AndroidJavaObject o ? (object)o.instance : val });
 
         public IntPtr GetRawObject() => JniHandles.Add(instance);
         public IntPtr GetRawClass() => JniHandles.Add(instance);
-        public AndroidJavaStandIn StandIn => instance;
         public void Dispose() { }
     }
 

@@ -41,10 +41,6 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
         public static readonly List<Exception> Exceptions = new List<Exception>();
         public static string ActiveSceneName => Engine.activeScene;
-        /// Sends OnApplicationPause(paused) to every active behaviour, as the player does when the app is paused or resumed.
-        public static void ApplicationPause(bool paused) { foreach (var mb in Engine.LiveBehaviours()) Engine.SendTo(mb, "OnApplicationPause", paused); }
-        /// Sends OnApplicationQuit to every active behaviour.
-        public static void ApplicationQuit() { foreach (var mb in Engine.LiveBehaviours()) Engine.SendTo(mb, "OnApplicationQuit", null); }
     }
 
     internal static class Engine
@@ -55,7 +51,6 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly List<KeyValuePair<Object, double>> delayedDestroy = new List<KeyValuePair<Object, double>>();
         internal static GameObject constructingOwner;
@@ -65,22 +60,18 @@ namespace UnityEngine
         static AsyncOperation pendingOp;
 
         internal static int frameCount;
-        internal static double time, unscaledTime;
-        internal static float deltaTime, unscaledDeltaTime, timeScale = 1f;
-
-        class Invocation { public MonoBehaviour mb; public string name; public double due; public float rate; }
+        internal static double time;
+        internal static float deltaTime;
 
         // ---- registry ----
         internal static void Register(GameObject go) => objects.Add(go);
         internal static List<GameObject> AllObjects() => objects.Where(o => !o.destroyed).ToList();
         internal static List<GameObject> Roots() => objects.Where(o => !o.destroyed && o.transform.parent == null).ToList();
-        internal static IEnumerable<MonoBehaviour> LiveBehaviours() => behaviours.Where(b => b.live && !b.destroyed).ToList();
         internal static IEnumerable<Component> ActiveComponents(Type t)
         {
             foreach (var go in AllObjects())
                 if (go.activeInHierarchy) foreach (var c in go.Live(t)) yield return c;
         }
-        internal static int RootIndex(GameObject go) => Roots().IndexOf(go);
         internal static void SetRootIndex(GameObject go, int index)
         {
             var roots = Roots();
@@ -167,7 +158,6 @@ namespace UnityEngine
                     Disable(mb);
                     if (mb.awoken) Message(mb, "OnDestroy");
                     StopCoroutines(mb, x => true);
-                    CancelInvoke(mb, null);
                 }
                 c.destroyed = true;
                 c.go.components.Remove(c);
@@ -183,7 +173,6 @@ namespace UnityEngine
                 {
                     if (mb.awoken && !mb.destroyed) Message(mb, "OnDestroy");
                     StopCoroutines(mb, x => true);
-                    CancelInvoke(mb, null);
                     behaviours.Remove(mb);
                 }
                 c.destroyed = true;
@@ -234,7 +223,6 @@ namespace UnityEngine
                 if (p == typeof(float)) return ae.floatParameter;
                 if (p == typeof(int)) return ae.intParameter;
                 if (p.IsEnum) return Enum.ToObject(p, ae.intParameter);
-                if (typeof(Object).IsAssignableFrom(p)) return ae.objectReferenceParameter;
                 return null;
             }
             if (arg == null) return p.IsValueType ? Activator.CreateInstance(p) : null;
@@ -258,7 +246,7 @@ namespace UnityEngine
             var m = FindMethod(mb.GetType(), name, arg);
             if (m == null) return false;
             object r = Invoke(mb, m, arg);
-            if (r is IEnumerator e && typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) StartCoroutine(mb, e, name);
+            if (r is IEnumerator e && typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) StartCoroutine(mb, e);
             return true;
         }
         static void Message(MonoBehaviour mb, string name)
@@ -268,13 +256,13 @@ namespace UnityEngine
                 if (m.GetParameters().Length == 0)
                 {
                     object r = Invoke(mb, m, null);
-                    if (r is IEnumerator e) StartCoroutine(mb, e, name);
+                    if (r is IEnumerator e) StartCoroutine(mb, e);
                     return;
                 }
         }
 
         // ---- coroutines ----
-        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator e, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator e)
         {
             if (e == null) return null;
             if (mb.destroyed || !mb.go.activeInHierarchy)
@@ -282,7 +270,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = mb, methodName = name };
+            var co = new Coroutine { owner = mb, routine = e };
             co.stack.Push(e);
             coroutines.Add(co);
             Step(co, false);
@@ -339,31 +327,12 @@ namespace UnityEngine
             foreach (var co in coroutines) if (co.owner == (object)mb && !co.done && which(co)) co.done = true;
         }
 
-        // ---- Invoke ----
-        internal static void AddInvoke(MonoBehaviour mb, string name, float delay, float rate) => invokes.Add(new Invocation { mb = mb, name = name, due = time + delay, rate = rate });
-        internal static void CancelInvoke(MonoBehaviour mb, string name) => invokes.RemoveAll(i => i.mb == (object)mb && (name == null || i.name == name));
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => invokes.Any(i => i.mb == (object)mb && (name == null || i.name == name));
-        static void RunInvokes()
-        {
-            foreach (var inv in invokes.ToArray())
-            {
-                if (!invokes.Contains(inv) || inv.due > time + 1e-5) continue;
-                if (inv.rate > 0f) inv.due += inv.rate; else invokes.Remove(inv);
-                if (Object.IsNull(inv.mb)) { invokes.Remove(inv); continue; }
-                var m = FindMethod(inv.mb.GetType(), inv.name, null);
-                if (m == null) Debug.LogError("Trying to Invoke method: " + inv.mb.GetType().Name + "." + inv.name + " couldn't be called.");
-                else Invoke(inv.mb, m, null);
-            }
-        }
-
         // ---- frame ----
         internal static void Frame(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
-            deltaTime = dt * timeScale;
-            time += deltaTime;
-            unscaledTime += dt;
+            deltaTime = dt;
+            time += dt;
             Input.BeginFrame();
             for (int pass = 0; pass < 10; pass++)
             {
@@ -372,7 +341,6 @@ namespace UnityEngine
                 foreach (var mb in toStart) if (mb.live && !mb.started && !mb.destroyed) { mb.started = true; Message(mb, "Start"); }
             }
             foreach (var mb in behaviours.ToArray()) if (mb.live && mb.started && !mb.destroyed) Message(mb, "Update");
-            RunInvokes();
             RunCoroutines(false);
             foreach (Animation a in ActiveComponents(typeof(Animation)).ToList()) a.Advance(deltaTime);
             foreach (var mb in behaviours.ToArray()) if (mb.live && mb.started && !mb.destroyed) Message(mb, "LateUpdate");
@@ -383,7 +351,7 @@ namespace UnityEngine
                 string s = pendingScene; var op = pendingOp;
                 pendingScene = null; pendingOp = null;
                 LoadSceneNow(s);
-                op?.Finish();
+                if (op != null) op.isDone = true;
             }
         }
 
@@ -403,23 +371,20 @@ namespace UnityEngine
             foreach (var root in Roots()) if (!root.dontDestroyOnLoad) DestroyNow(root);
             activeScene = name;
             scenes[name]();
-            SceneManagement.SceneManager.FireLoaded();
         }
 
         internal static void Reset()
         {
             foreach (var root in Roots()) DestroyNow(root);
-            objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear();
+            objects.Clear(); behaviours.Clear(); coroutines.Clear();
             pendingDestroy.Clear(); delayedDestroy.Clear();
             scenes.Clear(); clips.Clear(); providers.Clear();
             activeScene = ""; pendingScene = null; pendingOp = null;
-            frameCount = 0; time = unscaledTime = 0; deltaTime = unscaledDeltaTime = 0; timeScale = 1f;
+            frameCount = 0; time = 0; deltaTime = 0;
             Input.ResetAll();
             PlayerPrefs.Unload();
             EngineHost.QuitRequested = false;
             EngineHost.Exceptions.Clear();
-            Application.OpenedUrls.Clear();
-            SceneManagement.SceneManager.ClearHandlers();
         }
     }
 }

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
-
     public class Transform : Component, IEnumerable
     {
         internal Transform parentRaw;
@@ -34,7 +32,6 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => ChildList().GetEnumerator();
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentRaw) if (t == p) return true; return false; }
-        public void DetachChildren() { foreach (var c in ChildList()) c.SetParent(null, true); }
 
         internal void SetParentRaw(Transform p)
         {
@@ -74,17 +71,13 @@ namespace UnityEngine
             }
             return cur;
         }
-        public Transform FindChild(string n) => Find(n);
 
-        public int GetSiblingIndex() => parentRaw != null ? parentRaw.children.IndexOf(this) : Engine.RootIndex(go);
         public void SetSiblingIndex(int index)
         {
             if (parentRaw == null) { Engine.SetRootIndex(go, index); return; }
             var l = parentRaw.children; l.Remove(this);
             l.Insert(Math.Max(0, Math.Min(index, l.Count)), this);
         }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         // ---- local values ----
         public virtual Vector3 localPosition { get => localPos; set => localPos = value; }
@@ -100,13 +93,7 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScl.x), Div(v.y, localScl.y), Div(v.z, localScl.z));
         }
         public Vector3 TransformPoint(Vector3 p) { var v = ToParent(p); return parentRaw != null ? parentRaw.TransformPoint(v) : v; }
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p) => FromParent(parentRaw != null ? parentRaw.InverseTransformPoint(p) : p);
-        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
 
         public Vector3 position
         {
@@ -120,42 +107,15 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentRaw != null ? Vector3.Scale(parentRaw.lossyScale, localScl) : localScl;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
-        public void Translate(Vector3 t) => Translate(t, Space.Self);
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
-        public void Translate(Vector3 t, Space relativeTo) => position += relativeTo == Space.World ? t : TransformDirection(t);
-        public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-        public void Rotate(float x, float y, float z, Space relativeTo) => Rotate(new Vector3(x, y, z), relativeTo);
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRot = localRot * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) localRot = localRot * q; else rotation = q * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
+        // Rotations are applied in local space (Space.Self), as the engine does by default.
+        public void Rotate(Vector3 eulers) => localRot = localRot * Quaternion.Euler(eulers);
+        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+        public void Rotate(Vector3 axis, float angle) => localRot = localRot * Quaternion.AngleAxis(angle, axis);
     }
 
     public class RectTransform : Transform
     {
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
-
         Vector2 anchorMinV = new Vector2(0.5f, 0.5f), anchorMaxV = new Vector2(0.5f, 0.5f);
         Vector2 anchoredPos = Vector2.zero, size = new Vector2(100f, 100f), pivotV = new Vector2(0.5f, 0.5f);
         float localZ;
@@ -163,7 +123,6 @@ namespace UnityEngine
         public Vector2 anchorMin { get => anchorMinV; set => anchorMinV = value; }
         public Vector2 anchorMax { get => anchorMaxV; set => anchorMaxV = value; }
         public Vector2 anchoredPosition { get => anchoredPos; set => anchoredPos = value; }
-        public Vector3 anchoredPosition3D { get => new Vector3(anchoredPos.x, anchoredPos.y, localZ); set { anchoredPos = new Vector2(value.x, value.y); localZ = value.z; } }
         public Vector2 sizeDelta { get => size; set => size = value; }
         public Vector2 pivot { get => pivotV; set => pivotV = value; }
         public Vector2 offsetMin
@@ -189,11 +148,11 @@ namespace UnityEngine
             if (parentRaw is RectTransform pr) return pr.rect;
             return new Rect(-Screen.width / 2f, -Screen.height / 2f, Screen.width, Screen.height);
         }
-        bool IsScreenCanvas() { if (parentRaw is RectTransform) return false; var c = go.GetComponent<Canvas>(); return c != null && c.renderMode != RenderMode.WorldSpace; }
+        bool IsScreenCanvas() => !(parentRaw is RectTransform) && go.GetComponent<Canvas>() != null;
 
         Vector2 Size()
         {
-            if (IsScreenCanvas()) { var c = go.GetComponent<Canvas>(); float s = c.scaleFactor <= 0 ? 1 : c.scaleFactor; return new Vector2(Screen.width / s, Screen.height / s); }
+            if (IsScreenCanvas()) return new Vector2(Screen.width, Screen.height);
             Rect p = ParentRect();
             return new Vector2(p.width * (anchorMaxV.x - anchorMinV.x) + size.x, p.height * (anchorMaxV.y - anchorMinV.y) + size.y);
         }
@@ -209,33 +168,6 @@ namespace UnityEngine
         {
             get { if (IsScreenCanvas()) return new Vector3(Screen.width / 2f, Screen.height / 2f, 0f); Vector2 r = AnchorReference() + anchoredPos; return new Vector3(r.x, r.y, localZ); }
             set { if (IsScreenCanvas()) { localPos = value; return; } anchoredPos = new Vector2(value.x, value.y) - AnchorReference(); localZ = value.z; }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float s)
-        {
-            Rect p = ParentRect();
-            int i = (int)axis;
-            size[i] = s - (i == 0 ? p.width : p.height) * (anchorMaxV[i] - anchorMinV[i]);
-        }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float s)
-        {
-            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float a = end ? 1f : 0f;
-            anchorMinV[axis] = a; anchorMaxV[axis] = a;
-            size[axis] = s;
-            anchoredPos[axis] = end ? -inset - s * (1f - pivotV[axis]) : inset + s * pivotV[axis];
-        }
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin, 0); corners[1] = new Vector3(r.xMin, r.yMax, 0);
-            corners[2] = new Vector3(r.xMax, r.yMax, 0); corners[3] = new Vector3(r.xMax, r.yMin, 0);
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            GetLocalCorners(corners);
-            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
         }
     }
 }

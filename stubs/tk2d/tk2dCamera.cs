@@ -1,4 +1,4 @@
-// Stand-in for 2D Toolkit's camera, camera anchors and the uGUI coordinate helper (not the add-on): an orthographic view of native-resolution pixels at orthographicPixelsPerMeter, centred on the camera; anchors sit at its edges and corners.
+// Stand-in for 2D Toolkit's camera and camera anchors (not the add-on): an orthographic view of native-resolution pixels at orthographicPixelsPerMeter, centred on the camera; anchors sit at its edges and corners.
 using UnityEngine;
 
 [System.Serializable]
@@ -125,25 +125,5 @@ public class tk2dCameraAnchor : MonoBehaviour
         float y = r.yMin + r.height * (a / 3) * 0.5f + offset.y / ppm;
         var p = transform.position;
         if (p.x != x || p.y != y) transform.position = new Vector3(x, y, p.z);
-    }
-}
-
-/// <summary>Converts tk2d world x to the uGUI canvas set by Init (canvas width, height); both
-/// are centred on the screen.</summary>
-public static class tk2dUIHelper
-{
-    static float canvasWidth;
-
-    public static void Init(float width, float height)
-    {
-        canvasWidth = width;
-    }
-
-    public static float ToUGuiXCoord(float x)
-    {
-        var cam = tk2dCamera.Instance;
-        if (cam == null || canvasWidth <= 0f) return x;
-        Rect r = cam.ScreenExtents;
-        return (x - r.center.x) * canvasWidth / r.width;
     }
 }

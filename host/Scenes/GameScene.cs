@@ -1,0 +1,234 @@
+// The Game scene, set up in code: the tk2d camera and its layout anchors, the board with its piece
+// pool, side list and buttons, and the uGUI screen with its popups.
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static void Game()
+        {
+            GameScene.Build();
+        }
+    }
+
+    public static class GameScene
+    {
+        public static void Build()
+        {
+            var scene = new SceneSetup();
+            scene.Root<UnityEngine.EventSystems.EventSystem>();
+            // The tk2d camera shows the screen's pixels, centred on the origin; UL and LR are its corner anchors.
+            var camera = scene.Root<tk2dCamera>("Camera");
+            camera.gameObject.AddComponent<Camera>().tag = "MainCamera";
+            var touches = scene.Root<GSTouchManager>();
+            scene.Root<GameData>();
+            scene.Root<StoreData>();
+            scene.Root<SceneLoader>();
+            scene.Root<Assets.Scripts.UI.LoadingAnimation>();
+            var anchors = scene.Root<GameboardAnchors>();
+            anchors.UL = Anchor(camera, "UL", tk2dBaseSprite.Anchor.UpperLeft).transform;
+            anchors.LR = Anchor(camera, "LR", tk2dBaseSprite.Anchor.LowerRight).transform;
+            Points(anchors);
+            anchors.banner.AddComponent<tk2dSprite>();
+
+            // The static camera renders the resting pieces into a texture shown on its View.
+            var staticCamera = scene.Root<GameStaticCamera>();
+            staticCamera.gameObject.AddComponent<Camera>().enabled = false;
+            staticCamera.View = Child<MeshFilter>(staticCamera, "View").transform;
+            staticCamera.StaticViewMaterial = new Material(Shader.Find("Unlit/Texture"));
+
+            var board = scene.Root<Gameboard>();
+            board.gameObject.AddComponent<GSTouchPerformer>();
+            Set(board, "_rootElements", new GameObject("Elements").transform, board);
+            Set(board, "trTopLeft", anchors.gb_gameArea_UL);
+            Set(board, "trBottomRight", anchors.gb_gameArea_LR);
+            Set(board, "_trBoardScreen_BannerTop_BottomRight", anchors.gb_gameArea_LR);
+            Set(board, "_trBoardScreen_BannerBottom_TopLeft", anchors.gb_gameArea_UL);
+            var preview = Child<JalteVio.LORRONEXThreadedSprite>(board, "Picture");
+            Set(board, "_spritePreview", preview);
+            var blink = Child<USpriteBlink>(board, "WinBlink");
+            blink.gameObject.AddComponent<UnityEngine.UI.Image>();
+            blink.gameObject.SetActive(false);
+            Set(board, "winBlink", blink);
+            Set(board, "tk2dTouchBlock", Child<Transform>(board, "TouchBlock").gameObject);
+            Get<GameObject>(board, "tk2dTouchBlock").SetActive(false);
+            var timer = Child<CompleteTimer>(board, "Timer");
+            timer.anchor = anchors.timerAnchor;
+            Set(board, "timer", timer);
+            Set(board, "timerButton", timer.gameObject.AddComponent<GSButton>());
+            // The piece prefab of the pool: a mesh with a touch box and an accent renderer.
+            var pool = Child<GSInstantiatePool>(board, "PiecePool");
+            var piece = Child<PuzzleElement>(pool, "Puzzle");
+            piece.gameObject.AddComponent<GSInstantiatePoolItem>();
+            piece.accentRenderer = Child<MeshRenderer>(piece, "Accent");
+            Set(pool, "_items", new[] { piece.GetComponent<GSInstantiatePoolItem>() });
+            Set(board, "_poolElements", pool);
+            // The side list: its touch box spans the list's anchors, below the pieces it holds.
+            var list = Child<SideListScroll>(board, "SideList");
+            list.anchorTL = anchors.list_UL;
+            list.anchorBR = anchors.list_LR;
+            var listBox = list.gameObject.AddComponent<GSTouchBoxScaler>();
+            listBox.UL = anchors.list_UL;
+            listBox.LR = anchors.list_LR;
+            list.transform.position = new Vector3(0f, 0f, -1f);
+            Set(board, "sideScroll", list);
+            // The buttons column under the list.
+            var group = Child<ButtonGroupGameboard>(board, "Buttons");
+            group.transform.position = new Vector3(0f, 0f, -5f);
+            group.UL = anchors.buttonGroupUL;
+            group.LR = anchors.buttonGroupLR;
+            group.previewButton = Button<GSButton>(group, "Preview");
+            group.borderButton = Button<GSSwitchButton>(group, "Borders");
+            group.menuButton = Button<GSButton>(group, "Menu");
+            group.lockButton = Button<GSSwitchButton>(group, "Lock");
+            group.buttonSprites = group.GetComponentsInChildren<tk2dSprite>(true);
+            Set(board, "btnPreview", group.previewButton);
+            Set(board, "btnBorders", group.borderButton);
+            Set(board, "menuButton", group.menuButton);
+            Set(board, "lockButton", group.lockButton);
+            // The board takes the buttons' clicks (GSTouchManager's default button handler in the scene).
+            touches.defaultButtonHandler = board;
+
+            scene.Root<OfferManager>();
+            scene.Root<AchievementAnimController>();
+            var screen = scene.Root<GameScreen>();
+            screen.gameObject.AddComponent<RectTransform>();
+            var picture = Child<PicturePreviewGameboard>(screen, "PicturePreview");
+            Set(picture, "sprite", preview);
+            screen.picturePreview = picture;
+            screen.gameboard = board;
+            screen.buttonGroup = group.gameObject;
+            var indicators = Child<GSInstantiatePool>(screen, "LoadIndicators");
+            Set(indicators, "_items", new[] { Child<LoadIndicator>(indicators, "LoadIndicator").GetComponent<GSInstantiatePoolItem>() });
+            Set(screen, "loadingIndcatorPool", indicators);
+            var result = Popup<ResultPopup>(screen, "ResultPopup");
+            Set(result, "winBlink", blink);
+            Set(result, "previewImage", preview);
+            screen.resultPopup = result.transform.parent.GetComponent<Popup>();
+            screen.recommendations = Child<ResultPopupRecommendations>(result, "Recommendations");
+            Set(result, "recommendations", screen.recommendations);
+            screen.pauseMenu = Popup<PauseMenu>(screen, "PauseMenu").transform.parent.GetComponent<Popup>();
+            screen.preview = Popup<UnityEngine.UI.RawImage>(screen, "Preview").transform.parent.GetComponent<Popup>();
+            screen.help = Popup<GbHelpController>(screen, "Help");
+            screen.premium = Popup<PremiumPopup>(screen, "Premium").transform.parent.GetComponent<Popup>();
+            screen.facebookLogin = Popup<FBLoginPopup>(screen, "FacebookLogin").transform.parent.GetComponent<Popup>();
+            screen.facebookShare = Popup<FBSharePopup>(screen, "FacebookShare").transform.parent.GetComponent<Popup>();
+            var back = scene.Root<GameBackButtonHandle>();
+            Set(back, "pauseMenu", screen.pauseMenu);
+            Set(back, "help", screen.help.transform.parent.GetComponent<Popup>());
+            Set(back, "preview", screen.preview);
+            Set(back, "premium", screen.premium);
+            Set(back, "fbLogin", screen.facebookLogin);
+            Set(back, "shareRoot", screen.facebookShare);
+            Set(back, "sharePopup", screen.facebookShare.GetComponentInChildren<FBSharePopup>(true));
+
+            // The remaining references are fresh children; each popup shows its children only while open.
+            var popups = scene.Root<PopupManagerGame>();
+            var built = new Component[] { anchors, board, screen, back, popups };
+            foreach (var part in built.SelectMany(root => root.GetComponentsInChildren<MonoBehaviour>(true)).ToList())
+                scene.Wire(part, 0);
+            // The first-run help (HelpManager's dialog 0) is the help popup.
+            screen.help.transform.parent.gameObject.AddComponent<HelpDialog>();
+            foreach (var popup in built.SelectMany(root => root.GetComponentsInChildren<Popup>(true)))
+                if (popup.GetComponent<Animation>() != null)
+                    popup.gameObject.AddComponent<PopupShown>();
+            scene.Activate();
+            // The board's own touch box (pinch and pan) is its game area.
+            var area = new Rect(anchors.gb_gameArea_UL.position.x, anchors.gb_gameArea_LR.position.y,
+                anchors.gb_gameArea_LR.position.x - anchors.gb_gameArea_UL.position.x, anchors.gb_gameArea_UL.position.y - anchors.gb_gameArea_LR.position.y);
+            board.GetComponent<GSTouchPerformer>().boxCenter = area.center;
+            board.GetComponent<GSTouchPerformer>().boxSize = area.size;
+            Debug.Log("DBG area " + area + " list " + anchors.list_UL.position + " " + anchors.list_LR.position + " off " + GbParams.rootElementInitialOffset + " gb " + GbParams.GameBoard + " btn " + anchors.buttonGroupUL.position + anchors.buttonGroupLR.position);
+            EngineHost.RegisterClip("openPopup", 0.3f);
+            EngineHost.RegisterClip("closePopup", 0.3f);
+            EngineHost.RegisterClip("rotationOff", 1f);
+            EngineHost.RegisterClip("achievementShow", 2f, Scenes.Event(2f, "OnShown"));
+        }
+
+        /// <summary>A popup object (Popup with its open and close clips) holding its content T as its first child.</summary>
+        public static T Popup<T>(Component parent, string name) where T : Component
+        {
+            var popup = Child<Popup>(parent, name);
+            popup.gameObject.AddComponent<Animation>();
+            return Child<T>(popup, "content");
+        }
+
+        public static T Button<T>(Component parent, string name) where T : GSButton
+        {
+            var button = Child<T>(parent, name);
+            button.gameObject.AddComponent<tk2dSprite>();
+            button.GetComponent<GSTouchPerformer>().boxSize = new Vector2(65f, 65f);
+            return button;
+        }
+
+        public static tk2dCameraAnchor Anchor(Component camera, string name, tk2dBaseSprite.Anchor point)
+        {
+            var anchor = Child<tk2dCameraAnchor>(camera, name);
+            anchor.AnchorPoint = point;
+            return anchor;
+        }
+
+        public static T Child<T>(Component parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        /// <summary>Each null Transform or GameObject field of the component becomes a fresh child: points of its layout.</summary>
+        public static void Points(Component component)
+        {
+            foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                if (field.GetValue(component) == null && (field.FieldType == typeof(Transform) || field.FieldType == typeof(GameObject)))
+                {
+                    var child = new GameObject(field.Name);
+                    child.transform.SetParent(component.transform, false);
+                    field.SetValue(component, field.FieldType == typeof(Transform) ? (object)child.transform : child);
+                }
+        }
+
+        public static FieldInfo Field(object target, string name)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (field != null) return field;
+            }
+            throw new System.ArgumentException("no field " + name);
+        }
+
+        public static void Set(Component target, string name, object value, Component parent = null)
+        {
+            if (parent != null) ((Transform)value).SetParent(parent.transform, false);
+            Field(target, name).SetValue(target, value);
+        }
+
+        public static T Get<T>(Component target, string name)
+        {
+            return (T)Field(target, name).GetValue(target);
+        }
+    }
+
+    /// <summary>
+    /// What a popup's open and close clips do to its children: they show while the popup is open.
+    /// </summary>
+    public class PopupShown : MonoBehaviour
+    {
+        bool shown = true;
+
+        void Awake() { Mirror(); }
+        void LateUpdate() { Mirror(); }
+
+        void Mirror()
+        {
+            bool open = GetComponent<Popup>().IsOpened;
+            if (open == shown) return;
+            shown = open;
+            foreach (Transform child in transform.Cast<Transform>().ToList())
+                child.gameObject.SetActive(open);
+        }
+    }
+}
