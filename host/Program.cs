@@ -186,8 +186,19 @@ namespace Host
             GameObject root = EngineHost.RootObjects.FirstOrDefault(go => go.name == names[0] && go.activeInHierarchy);
             Transform current = root == null ? null : root.transform;
             for (int i = 1; current != null && i < names.Length; i++)
-                current = current.Find(names[i]);
+                current = Child(current, names[i]);
             return current == null ? null : current.gameObject;
+        }
+
+        /// <summary>A child by name; "name[N]" is the N-th (from 0) of that name, as pooled clones share one.</summary>
+        static Transform Child(Transform t, string name)
+        {
+            int at = name.EndsWith("]") ? name.LastIndexOf('[') : -1;
+            if (at < 0) return t.Find(name);
+            int n = int.Parse(name.Substring(at + 1, name.Length - at - 2), CultureInfo.InvariantCulture);
+            for (int i = 0; i < t.childCount; i++)
+                if (t.GetChild(i).name == name.Substring(0, at) && n-- == 0) return t.GetChild(i);
+            return null;
         }
 
         public static IEnumerable<GameObject> AllObjects()

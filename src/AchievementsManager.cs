@@ -599,11 +599,29 @@ public class AchievementsManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Always returns an empty list; FreePacksDownloaded is not read or updated here.
+    /// Call once per free pack download; the 5th, 10th and 15th unlock the download achievements,
+    /// with the same retry rule as CheckStoreBuyPackAchievements.
     /// </summary>
     public List<AchievementItem.AchievementInfo> CheckStoreFreePackAchievements()
     {
         List<AchievementItem.AchievementInfo> result = new List<AchievementItem.AchievementInfo>();
+        int dlCount = ++FreePacksDownloaded;
+        if (dlCount > 15)
+        {
+            return result;
+        }
+        if (dlCount >= 5 && Submit(AchivementRealPuzzler))
+        {
+            result.Add(achievementDict[AchivementRealPuzzler]);
+        }
+        if (dlCount >= 10 && Submit(AchivementInsatiablePuzzler))
+        {
+            result.Add(achievementDict[AchivementInsatiablePuzzler]);
+        }
+        if (dlCount >= 15 && Submit(AchivementRecordBreakerPuzzler))
+        {
+            result.Add(achievementDict[AchivementRecordBreakerPuzzler]);
+        }
         return result;
     }
 

@@ -55,13 +55,12 @@ public class CategoriesToggleController : MonoBehaviour {
 
 	/// <summary>
 	/// Records the content position for each tab by stepping the normalized position from 0 to 1.
-	/// With one tab, 0/0 gives NaN.
 	/// </summary>
 	private void GetScrollParams() {
 		_positions = new List<Vector3>();
 		float n = (float)categoryTabs.Count;
 		for (int i = 0; i < categoryTabs.Count; i++) {
-			scrollRect.horizontalNormalizedPosition = (float)i / (n-1);         
+			scrollRect.horizontalNormalizedPosition = n > 1 ? i / (n-1) : 0f;
 			_positions.Add(scrollRect.content.localPosition);
 		}
 		scrollRect.horizontalNormalizedPosition = 0.0f;

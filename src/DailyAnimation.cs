@@ -70,10 +70,13 @@ public class DailyAnimation : MonoBehaviour ,IBeginDragHandler, IEndDragHandler 
     public void OnAboutOpenClick()
     {
         AudioUtils.PlayButtonSound();
+        isOpened = m_Content.anchoredPosition.x > (MinX + MaxX) / 2f;
         offset = !isOpened? MaxX - m_Content.anchoredPosition.x : m_Content.anchoredPosition.x - MinX;
         offsetDirection.x = isOpened ? -1 : 1;
         Debug.Log("off " + offset);
         offsetVelocity = Mathf.Max(Mathf.Max(delta.magnitude / Time.deltaTime, 2 / Time.deltaTime), 330);
+        StopAllCoroutines();
+        StartCoroutine(DoMove(Mathf.Max(offset / offsetVelocity, 0.1f)));
     }
 
     public void OnAboutToggleClick(bool value)

@@ -38,7 +38,8 @@ public class DailyDownloader : MonoBehaviour, LORRONEXThreadedSprite.IHandler {
             StartCoroutine(FakeDelay(path, 5));
         }
 
-        PictureId = UPJPlugin.upjSyspackIdByIdentity(path);
+        // Looked up by the url's last segment, as SharedData.FindDailyPicIdByUrl does.
+        PictureId = SharedData.FindDailyPicIdByUrl(path);
         string key = UPJPlugin.upjPictureKey(PictureId);
         // A non-empty picture key loads the sprite from a local file. Otherwise the path is
         // treated as a URL.

@@ -83,7 +83,7 @@ public class FBAlbumItem : MonoBehaviour, IScrollItem, GSInstantiatePoolItem.IHa
 				}
 				else
 				{
-					Debug.Log("error loading cover: " + result.Error);
+					Debug.Log("error loading cover: " + (result == null ? "no result" : result.Error));
 				}
 		});
 	}

@@ -133,6 +133,8 @@ public class FBManager
     public void ShareImage(string path2img, string description, System.Action <bool> callback)
     {
 	    Advt.Intance.SharePicture("Jigsaw Collection", path2img);
+	    // The share sheet gives no result back: handing the picture to it counts as shared.
+	    if (callback != null) callback(true);
 	}
 
     private void PostImageCallback(IResult result)
@@ -218,13 +220,13 @@ public class FBManager
 	{
 		// Builds {"me": <response>, "friends":[]} and percent-escapes the whole string before
 		// sending it.
-		string fbInfo = "{\"me\": {";
+		string fbInfo = "{\"me\": ";
 		
 		FB.API("/me?fields=gender,timezone,locale,email,birthday,first_name,last_name,is_verified,link,updated_time,name", HttpMethod.GET, result =>
 		{
 			if (result != null && !result.Cancelled)
 			{
-				fbInfo += result.RawResult + "}, \"friends\":[]}";
+				fbInfo += result.RawResult + ", \"friends\":[]}";
 				Debug.Log("fbInfo: " + fbInfo);
 				
 				fbInfo = Uri.EscapeDataString(fbInfo);

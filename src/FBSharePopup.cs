@@ -71,7 +71,7 @@ public class FBSharePopup : MonoBehaviour {
 		// Remembered so that dismissing the result closes the whole share popup only after a
 		// success. A failure leaves it open for another try.
 		sharedPic = succes;
-		resultPopup.SetText(succes ? successText : failText, LocalizationKeys.ConfirmPopupDefaultOk);
+		resultPopup.SetText(succes ? successText : failText, SharedData.GetLocalizedString(LocalizationKeys.ConfirmPopupDefaultOk));
 		resultPopup.Open();
 
 		Debug.Log("fb share result: " + succes);

@@ -150,7 +150,6 @@ public class GSTouchManager : MonoBehaviour
 	}
 
 	void Update() {
-		if (Input.touches.Length > 0) Debug.Log("DBG upd " + Input.touches.Length + " " + _touchEnabled);
 		if (_touchEnabled) {
 			_processTouches();
 		}
@@ -230,7 +229,6 @@ public class GSTouchManager : MonoBehaviour
 			}
 
             Transform activeRoot = _getActiveRoot();
-            if (castedTouches.Count > 0) Debug.Log("DBG touches " + castedTouches.Count + " root " + activeRoot + " cams " + Camera.allCameras.Length + " " + castedTouches[0].phase + " " + castedTouches[0].positionTouch);
 
             foreach (var touch in castedTouches) {
                 if (touch.phase == TouchPhase.Began) {
@@ -275,7 +273,6 @@ public class GSTouchManager : MonoBehaviour
                         }
                     }
 
-                    Debug.Log("DBG casted " + string.Join(",", castedPerformers.ConvertAll(c => c.name + ":" + c.isActive + ":" + (c.handler != null))));
                     // Sorted by z ascending, so joins nearer the lower z get touchBegan first and
                     // can refuse later ones through touchDuplicate.
                     joins.Sort(delegate(GSTouchPerformer.Join a, GSTouchPerformer.Join b) {

@@ -156,6 +156,6 @@ public class LanguageController : MonoBehaviour
     public void SetLocalizedTexts()
     {
         title.text = SharedData.GetLocalizedString(LocalizationKeys.SettingsLanguageTitle);
-        confirmPopup.SetText(SharedData.GetLocalizedString(string.Empty), SharedData.GetLocalizedString(LocalizationKeys.SettingsLanguageConfirmChange), SharedData.GetLocalizedString(LocalizationKeys.ConfirmPopupYes), SharedData.GetLocalizedString(LocalizationKeys.ConfirmPopupNo));
+        confirmPopup.SetText(string.Empty, SharedData.GetLocalizedString(LocalizationKeys.SettingsLanguageConfirmChange), SharedData.GetLocalizedString(LocalizationKeys.ConfirmPopupYes), SharedData.GetLocalizedString(LocalizationKeys.ConfirmPopupNo));
     }
 }

@@ -47,17 +47,13 @@ public class PackPreviewItem : MonoBehaviour, IScrollItem, GSInstantiatePoolItem
         GetComponent<GSInstantiatePoolItem>().handler = this;
     }
 
-    /// <summary>
-    /// progressInfo is only assigned when progress is non-null, so a reused tile can keep the
-    /// previous picture's value.
-    /// </summary>
     public void InitItem(PictureInfo packInfo, int id, ProgressItem.ProgressInfo progress) {
         packId = id;
+        progressInfo = progress;
         pictureType = packInfo.pictureType;
         pictureId = packInfo.pictureId;
         gameObject.name = (packInfo.pictureId).ToString();
         if (progress != null) {
-            progressInfo = progress;
             labelCompletedSome.SetActive(false);
             labelProgress.SetActive(true);
             // Clamped to 1..99 so a started puzzle never shows 0% or 100%. For example, 0.004

@@ -117,11 +117,12 @@ public class PopupManagerMain : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Requires an active popup; with none open, activePopup is null and its name is read before
-	/// anything else.
+	/// Closes the active popup; with none open it does nothing.
 	/// </summary>
 	public void Close() 
 	{
+		if (activePopup == null)
+			return;
 		Debug.Log ("Close" + activePopup.name);
 		Advt.Intance.LogAnalyticEvent (EventNames.Button_Clicked, 
 			EventParameterNames.Source, EventManager.currentView,

@@ -704,15 +704,15 @@ public class SelectPackMenu : MonoBehaviour
         {
             case NewsItem.NewsType.Pack:
 
-                // Pack and Category news are passed to the store scene as a message carrying the
-                // int id.
+                // Pack news is passed to the store scene with the int id, Category news with the
+                // string value the store reads.
                 Messenger.AddSceneMessage(SceneMessageType.Pack, item.GetIntValue());
                 sceneLoader.LoadScene(SceneLoader.storeScene);
 
                 break;
             case NewsItem.NewsType.Category:
                 
-                Messenger.AddSceneMessage(SceneMessageType.Category, item.GetIntValue());
+                Messenger.AddSceneMessage(SceneMessageType.Category, item.GetStringValue());
                 sceneLoader.LoadScene(SceneLoader.storeScene);
 
                 break;
@@ -789,13 +789,13 @@ public class SelectPackMenu : MonoBehaviour
 
     public void OnConfirmDeleteProgress()
     {
-        // Taken from the active gameboard config, not from the item being deleted; if no identity
-        // is found the picture path is logged.
-        string pictureIdenty = GameData.PictureIdenty(GameboardSettings.Config.ActivePictureId);
+        // Taken from the save being deleted; if no identity is found its picture path is logged.
+        ProgressItem.ProgressInfo save = popupManager.progressItemToDelete;
+        string pictureIdenty = save == null ? null : GameData.PictureIdenty(save.pictureId);
 
         Advt.Intance.LogAnalyticEvent(EventNames.Button_Clicked, EventParameterNames.Source, EventManager.currentView, EventParameterNames.ButtonName, ButtonNames.DeleteProgressConfirm);
 
-        string picturePath = string.IsNullOrEmpty(pictureIdenty) ? GameboardSettings.Config.PicturePath : pictureIdenty;
+        string picturePath = string.IsNullOrEmpty(pictureIdenty) && save != null ? save.keyname : pictureIdenty;
 
         if (popupManager.progressItemToDelete != null)
         {

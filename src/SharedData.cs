@@ -463,6 +463,7 @@ public class SharedData : MonoBehaviour {
                 continue;
             } else {
                 UPJPlugin.upjNewsAddViewed(newsInfos[i].id, true);
+                newsInfos[i].MarkAsReaded();
             }
         }
     }

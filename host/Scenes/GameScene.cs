@@ -70,6 +70,7 @@ namespace Host
             var list = Child<SideListScroll>(board, "SideList");
             list.anchorTL = anchors.list_UL;
             list.anchorBR = anchors.list_LR;
+            list.moveSpeed = 3000f;
             var listBox = list.gameObject.AddComponent<GSTouchBoxScaler>();
             listBox.UL = anchors.list_UL;
             listBox.LR = anchors.list_LR;
@@ -93,7 +94,12 @@ namespace Host
             touches.defaultButtonHandler = board;
 
             scene.Root<OfferManager>();
-            scene.Root<AchievementAnimController>();
+            // The unlock toast: one achievement row, shown while its clip plays.
+            var toast = scene.Root<AchievementAnimController>();
+            var row = Child<AchievementItem>(toast, "item");
+            Set(toast, "item", row);
+            Set(row, "stateSprites", new[] { Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero), Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero) });
+            row.gameObject.SetActive(false);
             var screen = scene.Root<GameScreen>();
             screen.gameObject.AddComponent<RectTransform>();
             var picture = Child<PicturePreviewGameboard>(screen, "PicturePreview");
@@ -127,9 +133,19 @@ namespace Host
 
             // The remaining references are fresh children; each popup shows its children only while open.
             var popups = scene.Root<PopupManagerGame>();
-            var built = new Component[] { anchors, board, screen, back, popups };
+            var built = new Component[] { anchors, board, toast, screen, back, popups };
             foreach (var part in built.SelectMany(root => root.GetComponentsInChildren<MonoBehaviour>(true)).ToList())
                 scene.Wire(part, 0);
+            // The screen is a uGUI layout: its objects are rect transforms, its popups fill it.
+            foreach (var part in screen.GetComponentsInChildren<Transform>(true).Where(t => !(t is RectTransform)).ToList())
+                part.gameObject.AddComponent<RectTransform>();
+            foreach (var part in screen.GetComponentsInChildren<Popup>(true).SelectMany(p => new[] { p.transform, p.transform.GetChild(0) }))
+            {
+                var rect = (RectTransform)part;
+                rect.anchorMin = Vector2.zero;
+                rect.anchorMax = Vector2.one;
+                rect.sizeDelta = Vector2.zero;
+            }
             // The first-run help (HelpManager's dialog 0) is the help popup.
             screen.help.transform.parent.gameObject.AddComponent<HelpDialog>();
             foreach (var popup in built.SelectMany(root => root.GetComponentsInChildren<Popup>(true)))

@@ -32,29 +32,30 @@ namespace Host
             var daily = scene.Root<DailyPopup>();
             scene.Wire(scene.Add<DailyAnimation>(daily.gameObject), 1);
 
-            menu.startGamePopup = Popup<StartGamePopup>(scene, menu, "startGamePopup").GetComponentInParent<Popup>();
+            menu.startGamePopup = Popup<StartGamePopup>(scene, menu, "startGamePopup").transform.parent.GetComponent<Popup>();
             Set(back, "startGamePopup", menu.startGamePopup);
-            Set(popups, "premium", Popup<PremiumPopup>(scene, popups, "premium").GetComponentInParent<Popup>());
+            Set(popups, "premium", Popup<PremiumPopup>(scene, popups, "premium").transform.parent.GetComponent<Popup>());
             var language = Popup<LanguageController>(scene, settings, "language");
-            Set(settings, "language", language.GetComponentInParent<Popup>());
-            var pool = (GSInstantiatePool)Get(language, "pool");
-            var row = scene.Add<LanguageItem>(Child(pool, "LanguageItem"));
-            Set(pool, "_items", new[] { row.gameObject.AddComponent<GSInstantiatePoolItem>() });
+            Set(settings, "language", language.transform.parent.GetComponent<Popup>());
+            var achievements = Popup<AchievementController>(scene, settings, "achievements");
+            Set(settings, "achievements", achievements.transform.parent.GetComponent<Popup>());
+            foreach (Component part in new Component[] { popups, settings, menu, back, daily })
+                scene.Wire(part, 0);
+            ((UnityEngine.UI.Toggle)Get(settings, "soundToggle")).onValueChanged.AddListener(settings.OnSoundcValueChanged);
+            ((UnityEngine.UI.Toggle)Get(settings, "musicToggle")).onValueChanged.AddListener(settings.OnMusicValueChanged);
+            Prefab<LanguageItem>(scene, (GSInstantiatePool)Get(language, "pool"), "LanguageItem");
+            Prefab<LoadIndicator>(scene, (GSInstantiatePool)Get(daily, "loadingIndcatorPool"), "LoadIndicator");
 
             // The achievements list: a row per achievement, its state drawn locked or unlocked.
-            var achievements = Popup<AchievementController>(scene, settings, "achievements");
-            Set(settings, "achievements", achievements.GetComponentInParent<Popup>());
             var rows = (List<AchievementItem>)Get(achievements, "achievementItems");
             for (int i = 0; i < 28; i++)
             {
                 var item = scene.Add<AchievementItem>(Child(achievements, "achievement" + i));
                 Set(item, "stateSprites", new[] { Sprite("locked"), Sprite("unlocked") });
+                scene.Wire(item, 2);
                 rows.Add(item);
             }
-
-            // Wired before the popups get their mirrors, so that every popup, wired ones included, has one.
-            foreach (Component part in new Component[] { popups, settings, menu, back, daily, row }.Concat(rows))
-                scene.Wire(part, 1);
+            // Every popup shows its children only while open.
             foreach (Popup popup in new Component[] { popups, settings, menu, daily }.SelectMany(r => r.GetComponentsInChildren<Popup>(true)))
                 if (popup.GetComponent<PopupShown>() == null)
                     popup.gameObject.AddComponent<PopupShown>();
@@ -82,6 +83,14 @@ namespace Host
             var go = new GameObject(name);
             go.transform.SetParent(parent.transform, false);
             return go;
+        }
+
+        /// <summary>The pool's one prefab, a T with its pool item.</summary>
+        static void Prefab<T>(SceneSetup scene, GSInstantiatePool pool, string name) where T : Component
+        {
+            var prefab = scene.Add<T>(Child(pool, name));
+            scene.Wire(prefab, 2);
+            Set(pool, "_items", new[] { prefab.GetComponent<GSInstantiatePoolItem>() ?? prefab.gameObject.AddComponent<GSInstantiatePoolItem>() });
         }
 
         static Sprite Sprite(string name)

@@ -1,5 +1,6 @@
 // The Select scene, set up in code: my packs and the featured strip, a pack's pictures and the start-game
 // popup, in progress, own photos with scale and crop, Facebook albums, news and downloads.
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -26,14 +27,13 @@ namespace Host
             // The start-game popup and the Facebook login popup hold their content as first child.
             menu.startGamePopup = scene.Add<Popup>(Child<RectTransform>(menu, "startGamePopup").gameObject);
             Set(back, "startGamePopup", menu.startGamePopup);
-            menu.startGamePopup.gameObject.AddComponent<PopupContent>();
             var start = Child<StartGamePopup>(menu.startGamePopup, "StartGamePopup");
-            start.gameObject.SetActive(false);
             Set(popups, "faceboPopup", scene.Add<Popup>(Child<RectTransform>(popups, "facebookPopup").gameObject));
             Child<FBLoginPopup>(popups.FacebookPopup, "FBLoginPopup");
             foreach (Component root in new Component[] { menu, popups, preview, crop, side, back, menu.startGamePopup, start, popups.FacebookPopup, popups.FacebookPopup.GetComponentInChildren<FBLoginPopup>(true) })
                 scene.Wire(root, 0);
-            Object.DestroyImmediate(popups.ownItemToDelete.gameObject);   // set by a delete click, not by the scene
+            foreach (var popup in new Component[] { menu, popups }.SelectMany(root => root.GetComponentsInChildren<Popup>(true)))
+                popup.gameObject.AddComponent<PopupShown>();
 
             // What the scene file sets: rects, scroll views, pool prefabs, toggles and the crop frame.
             var grid = Get<CategoryGridController>(menu.categories, "categoryGridController");
@@ -105,6 +105,7 @@ namespace Host
             EngineHost.RegisterClip("closePopup", 0.3f);
             scene.Activate();
             crop.gameObject.SetActive(false);
+            Object.DestroyImmediate(popups.ownItemToDelete.gameObject);   // set by a delete click, not by the scene
         }
 
         /// <summary>A child object with a component, under a parent.</summary>
@@ -175,18 +176,6 @@ namespace Host
                 if (field != null) return field;
             }
             throw new System.MissingFieldException(type.Name, name);
-        }
-    }
-
-    /// <summary>What a popup's open and close animations do to its content: shown while the popup is open.</summary>
-    public class PopupContent : MonoBehaviour
-    {
-        void Update()
-        {
-            GameObject content = transform.GetChild(0).gameObject;
-            bool open = GetComponent<Popup>().IsOpened;
-            if (content.activeSelf != open)
-                content.SetActive(open);
         }
     }
 }

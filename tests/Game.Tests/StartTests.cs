@@ -144,9 +144,10 @@ namespace Game.Tests
             string image = Path.Combine(host.DataPath, "photo.png");
             File.WriteAllBytes(image, new byte[] { 1 });
             host.Environment["STUB_PICKER_IMAGE"] = image;
-            string output = host.Run("wait 1", "call WELLATROMediaUtils.LoadPictureFromLibrary");
+            string output = host.Run("wait 1", "call WELLATROMediaUtils.LoadPictureFromLibrary", "call WELLATROMediaUtils.GetFilePath");
             Assert.Contains("ChoosePictureFromLibrary -> " + image, output);
             Assert.DoesNotContain("UnitySendMessage", output);
+            Assert.Contains("=> " + image, output);
         }
     }
 }
