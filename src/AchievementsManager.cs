@@ -564,8 +564,8 @@ public class AchievementsManager : MonoBehaviour {
             case GameboardSettings.GameSize._16x18:
             case GameboardSettings.GameSize._18x20:
             case GameboardSettings.GameSize._20x22:
-                // The condition checks that gameboard.peek is true.
-                if (gameboard.peek && Submit(AchivementSuperMemory))
+                // Only when the preview was never opened (no peeking).
+                if (!gameboard.peek && Submit(AchivementSuperMemory))
                 {
                     result.Add(achievementDict[AchivementSuperMemory]);
                 }

@@ -13,7 +13,6 @@ public class GSButton : MonoBehaviour, GSTouchPerformer.IHandler {
 	[SerializeField] public bool	pressedSpriteActive = true;
 	[SerializeField] public int		pressedSpriteId;
 	[NonSerialized]  public int		spriteIdUnpressed;
-	internal         int			spriteIdNonPressed;
 	[NonSerialized]  public Color	spriteColorUnpressed = Color.white;
 	[SerializeField] public bool	pressedColorActive;
 	[SerializeField] public bool	multiTouch;
@@ -90,7 +89,6 @@ public class GSButton : MonoBehaviour, GSTouchPerformer.IHandler {
 		_initialized = true;
 		sprite				= GetComponent<tk2dBaseSprite>();
 		if(sprite != null) {
-			spriteIdNonPressed		= sprite.spriteId;
 			// The unpressed look is captured from the sprite's first state; change
 			// spriteIdUnpressed or spriteColorUnpressed to alter it later.
 			spriteIdUnpressed	= sprite.spriteId;

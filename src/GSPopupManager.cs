@@ -339,10 +339,9 @@ public class GSPopupManager
 			piHide.activeAction = null;
 			gobjHide.SetActive(false);
 
-			GSPauseObject.resume(gobjHide.transform);
-
 			if (gobjResume != null)
 			{
+				GSPauseObject.resume(gobjHide.transform);
 				GSPauseObject.resume(gobjResume.transform);
 				_activeHandler = piResume.handler;
 			}

@@ -16,7 +16,7 @@ public class GSSwitchButton : GSButton {
     public override void refreshPressed() {
         _initialize();
         sprite.spriteId = disabledSpriteActive && !_isEnabled ? disabledSpriteId :
-                          pressedSpriteActive && (_pressed || isPressedState) ? pressedSpriteId : spriteIdNonPressed;
+                          pressedSpriteActive && (_pressed || isPressedState) ? pressedSpriteId : spriteIdUnpressed;
 
         sprite.color = disabledColorActive && !_isEnabled ? disabledColor : 
                        pressedColorActive && _pressed ? pressedColor : Color.white;

@@ -597,7 +597,7 @@ public class Gameboard :
         _pincher.touchEnded(touch);
         if (GSTouchManager.shared.touchesCount <= 1) {
             if (_actionAccent.completed || !_actionAccent.inited) {
-                _actionAccent.reinit(gameObject);
+                gameObject.RunAction(_actionAccent);
             }
         }
     }
@@ -1049,6 +1049,8 @@ public class Gameboard :
     /// </summary>
     private void WinHandle()
     {
+        if (!IsPlayMode)
+            return;
         IsPlayMode = false;
         tk2dTouchBlock.SetActive(true);
         PauseTimer();
@@ -1180,7 +1182,7 @@ public class Gameboard :
         // last touched piece.
         if (outside == _draggingGroup.Count || someInside) {
             position = lastTouchedElement.positioned;
-            if (offset.x >= 0 && position.x < border.x) {
+            if (offset.x >= 0 && position.x < -size.x / 2) {
                 offset.x = Mathf.Max(offset.x, -size.x / 2 - position.x);
             } else if (offset.x <= 0 && position.x > size.x / 2) {
                 offset.x = Mathf.Min(offset.x, size.x / 2 - position.x);
@@ -1335,7 +1337,7 @@ public class Gameboard :
             Vector2 sz = element.rotatedSize;
             element.accentRenderer.transform.position = new Vector3(
                 Mathf.Clamp(element.transform.position.x, left_bottom.position.x + sz.x * 0.5f, right_top.position.x - sz.x * 0.5f),
-                Mathf.Clamp(element.transform.position.y, right_top.position.y + sz.y * 0.5f, left_bottom.position.y - sz.y * 0.5f),
+                Mathf.Clamp(element.transform.position.y, left_bottom.position.y + sz.y * 0.5f, right_top.position.y - sz.y * 0.5f),
                 element.transform.position.z - 0.1f
             );
         }
@@ -1490,11 +1492,9 @@ public class Gameboard :
                 }
                 element.accentRenderer.material = accentMaterial;
 
-                // Because of the else-if, the y size is only tested when x did not raise the
-                // maximum.
                 if (element.size.x > elementMaxSide)
                     elementMaxSide = element.size.x;
-                else if (element.size.y > elementMaxSide)
+                if (element.size.y > elementMaxSide)
                     elementMaxSide = element.size.y;
 
                 peaceContainer.SetActive(true);

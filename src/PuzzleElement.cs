@@ -300,7 +300,7 @@ public class PuzzleElement : MonoBehaviour, GSTouchPerformer.IHandler
 		}
 
 		tk2dSpriteDefinition sprite = collectionData.GetSpriteDefinition(string.Format(spriteNameFormat, natlas));
-		Vector2 size = new Vector2(sprite.untrimmedBoundsData[1].x - sprite.untrimmedBoundsData[0].x, sprite.untrimmedBoundsData[1].y - sprite.untrimmedBoundsData[0].y);
+		Vector2 size = sprite.untrimmedBoundsData[1];
 		Vector2 collectionSize = new Vector2(size.x * 0.5f, size.y * 0.5f);
 
 		Vector3[] vertices = new Vector3[sprite.positions.Length];

@@ -20,6 +20,8 @@ public class ResultPopupNextImage : ResultPopupImage {
     private PicturePreviewGameboard nextPicturePreview;
     private bool nextImageLoaded;
     private bool nextImageDelayedShow;
+    // The next game's config, set only when the tile is played.
+    private Action nextConfig;
 
     private Vector2 previewFullSize;
 
@@ -46,7 +48,7 @@ public class ResultPopupNextImage : ResultPopupImage {
 
         Collapse();
 
-        // Besides returning the path, this writes the next game's config. An empty result means
+        // Besides returning the path, this prepares the next game's config. An empty result means
         // the pack has no other unsolved picture.
         string nextPicturePath = GetNextPicturePath();
         if (!string.IsNullOrEmpty(nextPicturePath)) {
@@ -108,12 +110,13 @@ public class ResultPopupNextImage : ResultPopupImage {
                         // A save with the same shape, rotation and size is resumed instead of
                         // starting fresh.
                         if (t.shape == GameboardSettings.Config.ActiveGameShape && t.rotation == GameboardSettings.Config.ActiveRotation && t.size == GameboardSettings.Config.ActiveGameSize) {
-                            GameboardSettings.SetProgressConfig(gameData.GetPackIdBySaveId(t.save_id), t);
+                            nextConfig = () => GameboardSettings.SetProgressConfig(gameData.GetPackIdBySaveId(t.save_id), t);
                             return gameData.PicturePathById(t.pictureId);
                         }
                     }
                     var path = gameData.PicturePathById(packInfos[currentNextIndex].pictureId);
-                    GameboardSettings.Config.NextPicture(packInfos[currentNextIndex].pictureId, path);
+                    var pictureId = packInfos[currentNextIndex].pictureId;
+                    nextConfig = () => GameboardSettings.Config.NextPicture(pictureId, path);
                     return path;
                 }
             }
@@ -156,7 +159,7 @@ public class ResultPopupNextImage : ResultPopupImage {
                     break;
             }
             image.texture = imageTextures[SuggestioinType.Next.GetHashCode()];
-            GameboardSettings.Config.NextPackPickture(targetPack.pack_id, targetPicture.pictureId, gameData.PicturePathById(targetPicture.pictureId));
+            nextConfig = () => GameboardSettings.Config.NextPackPickture(targetPack.pack_id, targetPicture.pictureId, gameData.PicturePathById(targetPicture.pictureId));
             btnFooter.onClick.RemoveAllListeners();
             btnFooter.onClick.AddListener(PlayNextImage);
             btnPicture.onClick.RemoveAllListeners();
@@ -190,6 +193,7 @@ public class ResultPopupNextImage : ResultPopupImage {
     /// The scene load is requested before OnClick, so the popup's analytics run after it.
     /// </summary>
     public void PlayNextImage() {
+        nextConfig();
         sceneLoader.LoadScene(SceneLoader.gameScene);
         if (OnClick != null) {
             OnClick();

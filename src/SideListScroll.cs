@@ -145,7 +145,6 @@ public class SideListScroll : MonoBehaviour, GSTouchPerformer.IHandler
         _inertionCount = 1;
         for (int i = 0; i < casted.Count; i++)
         {
-            Debug.Log("DBG casted " + casted[i].name + " " + (casted[i].GetComponent<PuzzleElement>() != null ? casted[i].GetComponent<PuzzleElement>().inList + " " + casted[i].GetComponent<PuzzleElement>().IsOffsetActionRunning + " " + casted[i].transform.position : ""));
             if (casted[i].name.Contains(GbParams.PuzzleNamePrefix))
             {
                 PuzzleElement puzzle = casted[i].GetComponent<PuzzleElement>();

@@ -16,9 +16,14 @@ namespace Host
 
     public static class GameScene
     {
+        /// <summary>Inactive: the pools' prefabs sleep here, as prefab assets do.</summary>
+        static GameObject prefabs;
+
         public static void Build()
         {
             var scene = new SceneSetup();
+            prefabs = new GameObject("prefabs");
+            prefabs.SetActive(false);
             scene.Root<UnityEngine.EventSystems.EventSystem>();
             // The tk2d camera shows the screen's pixels, centred on the origin; UL and LR are its corner anchors.
             var camera = scene.Root<tk2dCamera>("Camera");
@@ -45,8 +50,9 @@ namespace Host
             Set(board, "_rootElements", new GameObject("Elements").transform, board);
             Set(board, "trTopLeft", anchors.gb_gameArea_UL);
             Set(board, "trBottomRight", anchors.gb_gameArea_LR);
-            Set(board, "_trBoardScreen_BannerTop_BottomRight", anchors.gb_gameArea_LR);
-            Set(board, "_trBoardScreen_BannerBottom_TopLeft", anchors.gb_gameArea_UL);
+            // The hints stay between the board area's lower left and upper right corners.
+            Set(board, "_trBoardScreen_BannerBottom_TopLeft", anchors.gbLMaskUL);
+            Set(board, "_trBoardScreen_BannerTop_BottomRight", anchors.gbUMaskLR);
             var preview = Child<JalteVio.LORRONEXThreadedSprite>(board, "Picture");
             Set(board, "_spritePreview", preview);
             var blink = Child<USpriteBlink>(board, "WinBlink");
@@ -61,10 +67,8 @@ namespace Host
             Set(board, "timerButton", timer.gameObject.AddComponent<GSButton>());
             // The piece prefab of the pool: a mesh with a touch box and an accent renderer.
             var pool = Child<GSInstantiatePool>(board, "PiecePool");
-            var piece = Child<PuzzleElement>(pool, "Puzzle");
-            piece.gameObject.AddComponent<GSInstantiatePoolItem>();
+            var piece = Prefab<PuzzleElement>(pool, "Puzzle", false);
             piece.accentRenderer = Child<MeshRenderer>(piece, "Accent");
-            Set(pool, "_items", new[] { piece.GetComponent<GSInstantiatePoolItem>() });
             Set(board, "_poolElements", pool);
             // The side list: its touch box spans the list's anchors, below the pieces it holds.
             var list = Child<SideListScroll>(board, "SideList");
@@ -98,7 +102,7 @@ namespace Host
             var toast = scene.Root<AchievementAnimController>();
             var row = Child<AchievementItem>(toast, "item");
             Set(toast, "item", row);
-            Set(row, "stateSprites", new[] { Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero), Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero) });
+            Set(row, "stateSprites", Sprites(2));
             row.gameObject.SetActive(false);
             var screen = scene.Root<GameScreen>();
             screen.gameObject.AddComponent<RectTransform>();
@@ -108,13 +112,21 @@ namespace Host
             screen.gameboard = board;
             screen.buttonGroup = group.gameObject;
             var indicators = Child<GSInstantiatePool>(screen, "LoadIndicators");
-            Set(indicators, "_items", new[] { Child<LoadIndicator>(indicators, "LoadIndicator").GetComponent<GSInstantiatePoolItem>() });
+            Prefab<LoadIndicator>(indicators, "LoadIndicator");
             Set(screen, "loadingIndcatorPool", indicators);
             var result = Popup<ResultPopup>(screen, "ResultPopup");
             Set(result, "winBlink", blink);
             Set(result, "previewImage", preview);
+            var next = Child<ResultPopupNextImage>(result, "nextImage");
+            Set(result, "nextImage", next);
+            Set(next, "nextPicturePreview", Child<PicturePreviewGameboard>(result, "NextPicturePreview"));
             screen.resultPopup = result.transform.parent.GetComponent<Popup>();
             screen.recommendations = Child<ResultPopupRecommendations>(result, "Recommendations");
+            // A recommendation: a caption over a store pack cell.
+            var recommended = Prefab<RecommendedItem>(screen.recommendations.itemPool = Child<GSInstantiatePool>(screen.recommendations, "itemPool"), "RecommendedItem");
+            var pack = Prefab<StorePackItem>(recommended.packPool = Child<GSInstantiatePool>(recommended, "packPool"), "StorePackItem");
+            Set(pack, "cartSprites", Sprites(2));
+            Set(pack, "labels", Sprites(5));
             Set(result, "recommendations", screen.recommendations);
             screen.pauseMenu = Popup<PauseMenu>(screen, "PauseMenu").transform.parent.GetComponent<Popup>();
             screen.preview = Popup<UnityEngine.UI.RawImage>(screen, "Preview").transform.parent.GetComponent<Popup>();
@@ -133,9 +145,13 @@ namespace Host
 
             // The remaining references are fresh children; each popup shows its children only while open.
             var popups = scene.Root<PopupManagerGame>();
-            var built = new Component[] { anchors, board, toast, screen, back, popups };
+            var built = new Component[] { anchors, board, toast, screen, back, popups, prefabs.transform };
             foreach (var part in built.SelectMany(root => root.GetComponentsInChildren<MonoBehaviour>(true)).ToList())
                 scene.Wire(part, 0);
+            // The result popup's tiles: the next-picture placeholders (Next, Random, Store) and the zoom icons.
+            Set(next, "imageTextures", new Texture[] { new Texture2D(2, 2) { name = "next" }, new Texture2D(2, 2) { name = "random" }, new Texture2D(2, 2) { name = "store" } });
+            foreach (var tile in new ResultPopupImage[] { Get<ResultPopupPreviewImage>(result, "completeImage"), next })
+                Child<UnityEngine.UI.Image>(tile.btnPicture, "imgMagnifier");
             // The screen is a uGUI layout: its objects are rect transforms, its popups fill it.
             foreach (var part in screen.GetComponentsInChildren<Transform>(true).Where(t => !(t is RectTransform)).ToList())
                 part.gameObject.AddComponent<RectTransform>();
@@ -157,7 +173,6 @@ namespace Host
                 anchors.gb_gameArea_LR.position.x - anchors.gb_gameArea_UL.position.x, anchors.gb_gameArea_UL.position.y - anchors.gb_gameArea_LR.position.y);
             board.GetComponent<GSTouchPerformer>().boxCenter = area.center;
             board.GetComponent<GSTouchPerformer>().boxSize = area.size;
-            Debug.Log("DBG area " + area + " list " + anchors.list_UL.position + " " + anchors.list_LR.position + " off " + GbParams.rootElementInitialOffset + " gb " + GbParams.GameBoard + " btn " + anchors.buttonGroupUL.position + anchors.buttonGroupLR.position);
             EngineHost.RegisterClip("openPopup", 0.3f);
             EngineHost.RegisterClip("closePopup", 0.3f);
             EngineHost.RegisterClip("rotationOff", 1f);
@@ -165,14 +180,28 @@ namespace Host
         }
 
         /// <summary>A popup object (Popup with its open and close clips) holding its content T as its first child.</summary>
-        public static T Popup<T>(Component parent, string name) where T : Component
+        static T Popup<T>(Component parent, string name) where T : Component
         {
             var popup = Child<Popup>(parent, name);
             popup.gameObject.AddComponent<Animation>();
             return Child<T>(popup, "content");
         }
 
-        public static T Button<T>(Component parent, string name) where T : GSButton
+        /// <summary>The pool's prefab: a rect with a pool item and the component.</summary>
+        static T Prefab<T>(GSInstantiatePool pool, string name, bool rect = true) where T : Component
+        {
+            var item = Child<GSInstantiatePoolItem>(prefabs.transform, name);
+            if (rect) item.gameObject.AddComponent<RectTransform>();
+            Set(pool, "_items", new[] { item });
+            return item.gameObject.AddComponent<T>();
+        }
+
+        static Sprite[] Sprites(int count)
+        {
+            return Enumerable.Range(0, count).Select(i => Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero)).ToArray();
+        }
+
+        static T Button<T>(Component parent, string name) where T : GSButton
         {
             var button = Child<T>(parent, name);
             button.gameObject.AddComponent<tk2dSprite>();
@@ -180,22 +209,27 @@ namespace Host
             return button;
         }
 
-        public static tk2dCameraAnchor Anchor(Component camera, string name, tk2dBaseSprite.Anchor point)
+        static tk2dCameraAnchor Anchor(Component camera, string name, tk2dBaseSprite.Anchor point)
         {
             var anchor = Child<tk2dCameraAnchor>(camera, name);
             anchor.AnchorPoint = point;
             return anchor;
         }
 
-        public static T Child<T>(Component parent, string name) where T : Component
+        static T Child<T>(Component parent, string name) where T : Component
+        {
+            return Child<T>(parent.transform, name);
+        }
+
+        static T Child<T>(Transform parent, string name) where T : Component
         {
             var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
+            go.transform.SetParent(parent, false);
             return go.GetComponent<T>() ?? go.AddComponent<T>();
         }
 
         /// <summary>Each null Transform or GameObject field of the component becomes a fresh child: points of its layout.</summary>
-        public static void Points(Component component)
+        static void Points(Component component)
         {
             foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
                 if (field.GetValue(component) == null && (field.FieldType == typeof(Transform) || field.FieldType == typeof(GameObject)))
@@ -206,7 +240,7 @@ namespace Host
                 }
         }
 
-        public static FieldInfo Field(object target, string name)
+        static FieldInfo Field(object target, string name)
         {
             for (var t = target.GetType(); t != null; t = t.BaseType)
             {
@@ -216,13 +250,13 @@ namespace Host
             throw new System.ArgumentException("no field " + name);
         }
 
-        public static void Set(Component target, string name, object value, Component parent = null)
+        static void Set(Component target, string name, object value, Component parent = null)
         {
             if (parent != null) ((Transform)value).SetParent(parent.transform, false);
             Field(target, name).SetValue(target, value);
         }
 
-        public static T Get<T>(Component target, string name)
+        static T Get<T>(Component target, string name)
         {
             return (T)Field(target, name).GetValue(target);
         }

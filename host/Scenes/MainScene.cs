@@ -43,6 +43,8 @@ namespace Host
                 scene.Wire(part, 0);
             ((UnityEngine.UI.Toggle)Get(settings, "soundToggle")).onValueChanged.AddListener(settings.OnSoundcValueChanged);
             ((UnityEngine.UI.Toggle)Get(settings, "musicToggle")).onValueChanged.AddListener(settings.OnMusicValueChanged);
+            foreach (var toggle in menu.startGamePopup.GetComponentsInChildren<ToggleExtended>(true))
+                toggle.gameObject.AddComponent<UnityEngine.UI.Toggle>();
             Prefab<LanguageItem>(scene, (GSInstantiatePool)Get(language, "pool"), "LanguageItem");
             Prefab<LoadIndicator>(scene, (GSInstantiatePool)Get(daily, "loadingIndcatorPool"), "LoadIndicator");
 
@@ -85,10 +87,12 @@ namespace Host
             return go;
         }
 
-        /// <summary>The pool's one prefab, a T with its pool item.</summary>
+        /// <summary>The pool's one prefab, a UI object with its T and pool item.</summary>
         static void Prefab<T>(SceneSetup scene, GSInstantiatePool pool, string name) where T : Component
         {
-            var prefab = scene.Add<T>(Child(pool, name));
+            GameObject go = Child(pool, name);
+            go.AddComponent<RectTransform>();
+            var prefab = scene.Add<T>(go);
             scene.Wire(prefab, 2);
             Set(pool, "_items", new[] { prefab.GetComponent<GSInstantiatePoolItem>() ?? prefab.gameObject.AddComponent<GSInstantiatePoolItem>() });
         }

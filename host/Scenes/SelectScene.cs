@@ -32,6 +32,7 @@ namespace Host
             Child<FBLoginPopup>(popups.FacebookPopup, "FBLoginPopup");
             foreach (Component root in new Component[] { menu, popups, preview, crop, side, back, menu.startGamePopup, start, popups.FacebookPopup, popups.FacebookPopup.GetComponentInChildren<FBLoginPopup>(true) })
                 scene.Wire(root, 0);
+            scene.Wire(Child<TermsPopup>(Get<Popup>(popups, "terms"), "TermsPopup"), 1);
             foreach (var popup in new Component[] { menu, popups }.SelectMany(root => root.GetComponentsInChildren<Popup>(true)))
                 popup.gameObject.AddComponent<PopupShown>();
 
@@ -40,7 +41,9 @@ namespace Host
             Rect(menu.categories, menu.progress, menu.own, crop, grid.dailyItem);
             Pool<LoadIndicator>(menu.loadingIndcatorPool, "LoadIndicator");
             Scroll<ScrollGridDynamicLoader>(grid);
-            Pool<PackItem>(grid.packPool, "PackItem").gameObject.AddComponent<Button>();
+            var pack = Pool<PackItem>(grid.packPool, "PackItem");
+            pack.gameObject.AddComponent<Button>();
+            Get<DownloadProgress>(pack, "downloadProgress").gameObject.SetActive(false);
             var featured = Get<FeaturedGridController>(Get<FeaturedCategories>(menu.categories, "featuredSection"), "featuredGridController");
             Scroll<ScrollHorizontalDynamicLoader>(featured);
             Sprites(Pool<FeaturedItem>(Get<GSInstantiatePool>(featured, "featuringPool"), "FeaturedItem"), "labels", 6, "saleBackgrounds", 2);

@@ -80,6 +80,9 @@ namespace Host
             b.Add<TermsPopup>(b.Add<Popup>(popups, "terms"), null).gameObject.AddComponent<Animation>();
             foreach (Component part in b.parts)
                 scene.Wire(part, 1);
+            scene.Wire(popups, 0);
+            foreach (Popup popup in popups.GetComponentsInChildren<Popup>(true))
+                popup.gameObject.AddComponent<PopupShown>();
             EngineHost.RegisterClip("preview_open", 0.3f, Event(0.3f, "OnOpened"));
             EngineHost.RegisterClip("preview_close", 0.3f, Event(0.3f, "OnClosed"));
             EngineHost.RegisterClip("offerOpen", 0.3f, Event(0.3f, "OnOpened"));
@@ -106,7 +109,7 @@ namespace Host
                 return Array.ConvertAll(names, n => Sprite.Create(new Texture2D(4, 4) { name = n }, new Rect(0, 0, 4, 4), Vector2.zero));
             }
 
-                public static void Set(object target, string field, object value)
+            public static void Set(object target, string field, object value)
             {
                 for (Type t = target.GetType(); t != null; t = t.BaseType)
                 {

@@ -84,7 +84,8 @@ namespace UnityEngine
         public bool LoadImage(byte[] data)
         {
             pixels = null;
-            if (!ImageSize(data, out int w, out int h)) { width = height = 8; return false; }
+            loaded = data;
+            if (!ImageSize(data, out int w, out int h)) { width = height = 8; loaded = null; return false; }
             width = w; height = h;
             return true;
         }
@@ -114,8 +115,9 @@ namespace UnityEngine
             }
             return false;
         }
-        // No encoder: the bytes are an empty image marker.
-        public byte[] EncodeToJPG() => new byte[0];
+        // No encoder: a loaded image gives back the file it was loaded from, anything else no bytes.
+        byte[] loaded;
+        public byte[] EncodeToJPG() => pixels == null && loaded != null ? loaded : new byte[0];
     }
 
     public class RenderTexture : Texture

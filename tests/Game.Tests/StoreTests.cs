@@ -22,7 +22,7 @@ namespace Game.Tests
         /// <summary>The last show's object (the first line starting with name) and everything below it.</summary>
         static string Part(string output, string name)
         {
-            string[] lines = output.Substring(output.LastIndexOf("scene Store", StringComparison.Ordinal)).Split('\n');
+            string[] lines = output.Substring(Math.Max(0, output.LastIndexOf("scene ", StringComparison.Ordinal))).Split('\n');
             int at = Array.FindIndex(lines, l => l.TrimStart().StartsWith(name, StringComparison.Ordinal));
             if (at < 0) return "";
             int indent = lines[at].Length - lines[at].TrimStart().Length;
@@ -81,7 +81,7 @@ namespace Game.Tests
             File.Delete(Path.Combine(ServerCopy(host), "MainPageStore.json"));
             string output = host.Run(ToStore.Concat(new[] { "show" }).ToArray());
             Assert.Contains("failOpenStore [Popup open", output);
-            Assert.Contains("content [Text \"Connection failed", Part(output, "failOpenStore ["));
+            Assert.Contains("content [Text \"Could not connect.", Part(output, "failOpenStore ["));
             Assert.DoesNotContain("Mountains_1", Part(output, "StoreMainPage ["));
         }
 
@@ -130,7 +130,8 @@ namespace Game.Tests
             // The reloaded main page leaves the owned pack out of the featured strip.
             Assert.DoesNotContain("1 [GSInstantiatePoolItem, FeaturedItem]", Part(store, "featuredGridController ["));
             Assert.Contains("2 [GSInstantiatePoolItem, FeaturedItem]", Part(store, "featuredGridController ["));
-            Assert.Contains("scene Select", output);
+            Assert.Contains("packName [Text \"Mountains\"]", Part(output, "categoryGridController ["));
+            Assert.Contains("packName [Text \"Mountains\"]", Part(output, "PackPreview ["));
         }
 
         [Fact]
