@@ -249,7 +249,8 @@ namespace Host
                 case tk2dTextMesh mesh: return Quote(mesh.text);
                 case tk2dBaseSprite sprite: return sprite.Collection == null ? null : "sprite " + sprite.spriteId;
                 case Popup popup: return popup.IsOpened ? "open" : null;
-                case PuzzleElement piece: return (piece.isBordered ? "framed" : piece.inList ? "in list" : "on board") + (piece.inGroupedCount > 1 ? ", group of " + piece.inGroupedCount : "");
+                case PuzzleElement piece: return (piece.isBordered ? "framed" : piece.inList ? "in list" : "on board") + (piece.inGroupedCount > 1 ? ", group of " + piece.inGroupedCount : "")
+                        + (piece.rotation != PuzzleElement.Rotation.Up ? ", turned " + piece.rotation : "");
             }
             return null;
         }

@@ -792,7 +792,6 @@ public class GameScreen : MonoBehaviour
                 EventParameterNames.Featured, "None",
 
                 EventParameterNames.Price, packItem.packInfo.app_store_price.ToString());
-            this.achievementAnimController.SetContent(AchievementsManager.Instance.CheckStoreFreePackAchievements(), null);
 
             this.storeData.DownloadPack(packItem.packId);
         }

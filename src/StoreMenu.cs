@@ -387,7 +387,7 @@ public class StoreMenu : MonoBehaviour {
 				EventParameterNames.Featured, "None",
 				EventParameterNames.Price, packItem.packInfo.app_store_price.ToString());
 
-			// The achievement check runs both before and after the Completed event.
+			// The achievement check counts this download, so it runs once, before the Completed event.
 			achievementAnim.SetContent (AchievementsManager.Instance.CheckStoreFreePackAchievements (), null);
 			
 			Advt.Intance.LogAnalyticEvent(EventNames.Purchase_Pack_Completed,
@@ -400,8 +400,6 @@ public class StoreMenu : MonoBehaviour {
 				EventParameterNames.Discount, packItem.packInfo.saleleft > 0 ? "Yes" : "No",
 				EventParameterNames.Featured, "None",
 				EventParameterNames.Price, packItem.packInfo.app_store_price.ToString());
-
-			achievementAnim.SetContent (AchievementsManager.Instance.CheckStoreFreePackAchievements (), null);
 
 			EventManager.TrackDownloadsCount ();
 			storeData.DownloadPack (packItem.packId);

@@ -47,7 +47,7 @@ namespace Host
 
             var board = scene.Root<Gameboard>();
             board.gameObject.AddComponent<GSTouchPerformer>();
-            Set(board, "_rootElements", new GameObject("Elements").transform, board);
+            Set(board, "_rootElements", Child<Transform>(board, "Elements"));
             Set(board, "trTopLeft", anchors.gb_gameArea_UL);
             Set(board, "trBottomRight", anchors.gb_gameArea_LR);
             // The hints stay between the board area's lower left and upper right corners.
@@ -59,12 +59,15 @@ namespace Host
             blink.gameObject.AddComponent<UnityEngine.UI.Image>();
             blink.gameObject.SetActive(false);
             Set(board, "winBlink", blink);
-            Set(board, "tk2dTouchBlock", Child<Transform>(board, "TouchBlock").gameObject);
-            Get<GameObject>(board, "tk2dTouchBlock").SetActive(false);
+            Set(board, "tk2dTouchBlock", Child<Transform>(board, "TouchBlock").gameObject).SetActive(false);
             var timer = Child<CompleteTimer>(board, "Timer");
             timer.anchor = anchors.timerAnchor;
             Set(board, "timer", timer);
             Set(board, "timerButton", timer.gameObject.AddComponent<GSButton>());
+            // The timer's four digits are sprites of its digit collection: digit d is sprite 10 + d.
+            var digits = Child<tk2dSpriteCollectionData>(prefabs.transform, "digits");
+            foreach (var name in new[] { "hourOne", "hourTwo", "minOne", "minTwo" })
+                Set(timer, name, Child<tk2dSprite>(timer, name)).Collection = digits;
             // The piece prefab of the pool: a mesh with a touch box and an accent renderer.
             var pool = Child<GSInstantiatePool>(board, "PiecePool");
             var piece = Prefab<PuzzleElement>(pool, "Puzzle", false);
@@ -104,16 +107,14 @@ namespace Host
             Set(toast, "item", row);
             Set(row, "stateSprites", Sprites(2));
             row.gameObject.SetActive(false);
+            // The picture's loader wakes before the screen that starts the load.
+            var picture = scene.Root<PicturePreviewGameboard>("PicturePreview");
             var screen = scene.Root<GameScreen>();
             screen.gameObject.AddComponent<RectTransform>();
-            var picture = Child<PicturePreviewGameboard>(screen, "PicturePreview");
             Set(picture, "sprite", preview);
             screen.picturePreview = picture;
             screen.gameboard = board;
             screen.buttonGroup = group.gameObject;
-            var indicators = Child<GSInstantiatePool>(screen, "LoadIndicators");
-            Prefab<LoadIndicator>(indicators, "LoadIndicator");
-            Set(screen, "loadingIndcatorPool", indicators);
             var result = Popup<ResultPopup>(screen, "ResultPopup");
             Set(result, "winBlink", blink);
             Set(result, "previewImage", preview);
@@ -145,9 +146,15 @@ namespace Host
 
             // The remaining references are fresh children; each popup shows its children only while open.
             var popups = scene.Root<PopupManagerGame>();
+            // The spinners' pool goes last, as the pictures' loaders still use it while the scene is unloaded.
+            var indicators = scene.Root<GSInstantiatePool>("LoadIndicators");
+            Prefab<LoadIndicator>(indicators, "LoadIndicator", true, indicators.transform);
+            Set(screen, "loadingIndcatorPool", indicators);
             var built = new Component[] { anchors, board, toast, screen, back, popups, prefabs.transform };
             foreach (var part in built.SelectMany(root => root.GetComponentsInChildren<MonoBehaviour>(true)).ToList())
                 scene.Wire(part, 0);
+            // The Facebook share shows the picture.
+            Set(screen.facebookShare.GetComponentInChildren<FBSharePopup>(true), "source", preview.GetComponentInChildren<UnityEngine.UI.RawImage>(true));
             // The result popup's tiles: the next-picture placeholders (Next, Random, Store) and the zoom icons.
             Set(next, "imageTextures", new Texture[] { new Texture2D(2, 2) { name = "next" }, new Texture2D(2, 2) { name = "random" }, new Texture2D(2, 2) { name = "store" } });
             foreach (var tile in new ResultPopupImage[] { Get<ResultPopupPreviewImage>(result, "completeImage"), next })
@@ -167,16 +174,16 @@ namespace Host
             foreach (var popup in built.SelectMany(root => root.GetComponentsInChildren<Popup>(true)))
                 if (popup.GetComponent<Animation>() != null)
                     popup.gameObject.AddComponent<PopupShown>();
+            EngineHost.RegisterClip("openPopup", 0.3f);
+            EngineHost.RegisterClip("closePopup", 0.3f);
+            EngineHost.RegisterClip("rotationOff", 1f);
+            EngineHost.RegisterClip("achievementShow", 2f, Scenes.Event(2f, "OnShown"));
             scene.Activate();
             // The board's own touch box (pinch and pan) is its game area.
             var area = new Rect(anchors.gb_gameArea_UL.position.x, anchors.gb_gameArea_LR.position.y,
                 anchors.gb_gameArea_LR.position.x - anchors.gb_gameArea_UL.position.x, anchors.gb_gameArea_UL.position.y - anchors.gb_gameArea_LR.position.y);
             board.GetComponent<GSTouchPerformer>().boxCenter = area.center;
             board.GetComponent<GSTouchPerformer>().boxSize = area.size;
-            EngineHost.RegisterClip("openPopup", 0.3f);
-            EngineHost.RegisterClip("closePopup", 0.3f);
-            EngineHost.RegisterClip("rotationOff", 1f);
-            EngineHost.RegisterClip("achievementShow", 2f, Scenes.Event(2f, "OnShown"));
         }
 
         /// <summary>A popup object (Popup with its open and close clips) holding its content T as its first child.</summary>
@@ -188,9 +195,9 @@ namespace Host
         }
 
         /// <summary>The pool's prefab: a rect with a pool item and the component.</summary>
-        static T Prefab<T>(GSInstantiatePool pool, string name, bool rect = true) where T : Component
+        static T Prefab<T>(GSInstantiatePool pool, string name, bool rect = true, Transform under = null) where T : Component
         {
-            var item = Child<GSInstantiatePoolItem>(prefabs.transform, name);
+            var item = Child<GSInstantiatePoolItem>(under ?? prefabs.transform, name);
             if (rect) item.gameObject.AddComponent<RectTransform>();
             Set(pool, "_items", new[] { item });
             return item.gameObject.AddComponent<T>();
@@ -250,10 +257,10 @@ namespace Host
             throw new System.ArgumentException("no field " + name);
         }
 
-        static void Set(Component target, string name, object value, Component parent = null)
+        static T Set<T>(Component target, string name, T value)
         {
-            if (parent != null) ((Transform)value).SetParent(parent.transform, false);
             Field(target, name).SetValue(target, value);
+            return value;
         }
 
         static T Get<T>(Component target, string name)

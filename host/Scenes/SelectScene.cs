@@ -44,6 +44,7 @@ namespace Host
             var pack = Pool<PackItem>(grid.packPool, "PackItem");
             pack.gameObject.AddComponent<Button>();
             Get<DownloadProgress>(pack, "downloadProgress").gameObject.SetActive(false);
+            Get<GameObject>(pack, "redownloadButton").SetActive(false);
             var featured = Get<FeaturedGridController>(Get<FeaturedCategories>(menu.categories, "featuredSection"), "featuredGridController");
             Scroll<ScrollHorizontalDynamicLoader>(featured);
             Sprites(Pool<FeaturedItem>(Get<GSInstantiatePool>(featured, "featuringPool"), "FeaturedItem"), "labels", 6, "saleBackgrounds", 2);
@@ -64,7 +65,7 @@ namespace Host
             Sprites(Pool<FBAlbumItem>(albums.albumPool, "FBAlbumItem"), "sprites", 2).gameObject.AddComponent<Toggle>();
             var photos = Get<FBPreviewController>(facebook, "previewController");
             Scroll<ScrollGridDynamicLoader>(photos);
-            ((RectTransform)photos.transform).sizeDelta = new Vector2(300, 700);
+            ((RectTransform)photos.transform).sizeDelta = new Vector2(300, 700);   // two photos a row: pages of 14
             Pool<FBPreviewItem>(photos.previewPool, "FBPreviewItem");
 
             var news = Get<NewsPopupController>(side.newsPopup, "newsPopupController");

@@ -25,6 +25,9 @@ namespace UnityEngine
         static readonly List<KeyCode> queuedKeys = new List<KeyCode>();
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         static bool mouseDown, mouseHeld, mouseUp;
+        // Per finger: where its touch began, and its last tap (a touch ended near where it began).
+        static readonly Dictionary<int, Vector2> began = new Dictionary<int, Vector2>();
+        static readonly Dictionary<int, (double time, Vector2 pos, int count)> lastTap = new Dictionary<int, (double, Vector2, int)>();
         static Vector3 mousePos;
 
         public static bool multiTouchEnabled { get; set; } = true;
@@ -34,7 +37,7 @@ namespace UnityEngine
         internal static void QueueKey(KeyCode key) => queuedKeys.Add(key);
         internal static void ResetAll()
         {
-            queue.Clear(); held.Clear(); current = new Touch[0]; queuedKeys.Clear(); keysDown.Clear();
+            queue.Clear(); held.Clear(); current = new Touch[0]; queuedKeys.Clear(); keysDown.Clear(); began.Clear(); lastTap.Clear();
             mouseDown = mouseHeld = mouseUp = false; mousePos = Vector3.zero;
         }
 
@@ -59,7 +62,15 @@ namespace UnityEngine
                 if (taken.Contains(q.finger)) continue;
                 taken.Add(q.finger);
                 queue.RemoveAt(i--);
-                next[q.finger] = new Touch { fingerId = q.finger, position = q.pos, tapCount = 1, phase = q.phase };
+                // A touch beginning within 0.3 s and 20 pixels of the finger's last tap counts one tap more.
+                int taps = next.TryGetValue(q.finger, out var was) ? was.tapCount : 1;
+                if (q.phase == TouchPhase.Began)
+                {
+                    began[q.finger] = q.pos;
+                    taps = lastTap.TryGetValue(q.finger, out var tap) && Engine.time - tap.time <= 0.3 && (q.pos - tap.pos).magnitude <= 20f ? tap.count + 1 : 1;
+                }
+                next[q.finger] = new Touch { fingerId = q.finger, position = q.pos, tapCount = taps, phase = q.phase };
+                if (q.phase == TouchPhase.Ended && began.TryGetValue(q.finger, out var from) && (q.pos - from).magnitude <= 20f) lastTap[q.finger] = (Engine.time, q.pos, taps);
             }
             current = next.Values.OrderBy(t => t.fingerId).ToArray();
             held.Clear();
