@@ -16,16 +16,11 @@ namespace Game.Tests
         {
             Directory.CreateDirectory(dataPath);
             EngineHost.PersistentDataPath = dataPath;
-            Environment.SetEnvironmentVariable("JALTEVIO_DATA", dataPath);
+            setenv("JALTEVIO_DATA", dataPath, 1); // the native library reads the C environment
             EngineHost.Reset();
         }
 
-        /// <summary>Runs frames until the condition holds or the frames run out.</summary>
-        public static bool FramesUntil(Func<bool> condition, int frames = 300)
-        {
-            for (int i = 0; i < frames && !condition(); i++)
-                EngineHost.Frame(Host.Program.FrameTime);
-            return condition();
-        }
+        [System.Runtime.InteropServices.DllImport("libc")]
+        static extern int setenv(string name, string value, int overwrite);
     }
 }

@@ -77,24 +77,27 @@ namespace Game.Tests
         [Fact]
         public void MyPacksListTheDownloadedPacksWithTheFeaturedStripAndDailyCell()
         {
-            string output = Run(new HostRun(), "show", "call SelectData.DownloadPack 2", "wait 1", "show",
-                "call SelectPackMenu.OnFeaturedClick 1", "wait 2", "show");
+            var host = new HostRun();
+            string output = Run(host, "show", "call SelectData.DownloadPack 2", "wait 1", "show");
             string grid = Part(Show(output, 1), "categoryGridController [");
             Assert.Contains("dailyItem [DailyItem]", grid);
             Assert.Contains("0 [GSInstantiatePoolItem, PackItem, Button]", grid);
             Assert.Contains("packName [Text \"Welcome\"]", grid);
             Assert.DoesNotContain("Pets", grid);
             string featured = Part(Show(output, 1), "featuredGridController [");
-            Assert.Contains("1 [GSInstantiatePoolItem, FeaturedItem]", featured);
+            Assert.Contains("2 [GSInstantiatePoolItem, FeaturedItem]", featured);
             Assert.Contains("lblPackName [Text \"Seaside\"]", featured);
-            Assert.DoesNotContain("0 [GSInstantiatePoolItem, FeaturedItem]", featured);
             // The native side reports the changed pack list: the grid is built again with the new pack marked new.
             string pets = Part(Part(Show(output, 2), "categoryGridController ["), "2 [");
             Assert.Contains("packName [Text \"Pets\"]", pets);
             Assert.Contains("labelNew", pets);
-            // A featured pack opens in the Store, on its preview.
-            Assert.StartsWith("scene Store", Show(output, 3));
-            Assert.Contains("packName [Text \"Mountains\"]", Part(Show(output, 3), "PackPreviewStore ["));
+            // Next visit: an owned pack is no longer featured; a featured pack opens in the Store, on its preview.
+            output = host.Run(BackToSelect.Concat(new[] { "show", "call SelectPackMenu.OnFeaturedClick 1", "wait 2", "show" }).ToArray());
+            featured = Part(Show(output, 1), "featuredGridController [");
+            Assert.Contains("1 [GSInstantiatePoolItem, FeaturedItem]", featured);
+            Assert.DoesNotContain("2 [GSInstantiatePoolItem, FeaturedItem]", featured);
+            Assert.StartsWith("scene Store", Show(output, 2));
+            Assert.Contains("packName [Text \"Mountains\"]", Part(Show(output, 2), "PackPreviewStore ["));
         }
 
         [Fact]
