@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -11,7 +10,7 @@ namespace Game.Tests
     /// in progress, own photos, Facebook photos, news, downloads, arrival messages and the back key.</summary>
     public class SelectTests
     {
-        /// <summary>First start, consent, Main's Play; the first visit opens the new terms, which the last two commands accept.</summary>
+        /// <summary>First start, consent, Main's Play; the first visit opens the new terms, which AcceptTerms accepts.</summary>
         static readonly string[] ToSelect = { "wait 3", "call GDPRInitialPopup.OnAcceptClick", "wait 4", "call MainMenu.OnPlayClick", "wait 3" };
         /// <summary>Main's Play; every third one first asks for a rating, which is declined.</summary>
         static readonly string[] Play = { "call MainMenu.OnPlayClick", "call PopupManagerMain.CloseRate", "wait 3" };
