@@ -97,9 +97,11 @@ public class SideListScroll : MonoBehaviour, GSTouchPerformer.IHandler
 		_mover.localPosition = GbParams.SideListMoverLocalDepth;
 
 		_action.addModifier(EvbeLio.Modifiers.expout);
+		_action.delegateActionUpdated = actionUpdated;
 
 		GameObject obj2 = new GameObject("buffer");
 		obj2.transform.parent = this.transform;
+		_buffer = obj2.transform;
 	}
 
 	void Start()

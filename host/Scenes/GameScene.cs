@@ -3,6 +3,7 @@
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using static Host.SceneSetup;
 
 namespace Host
 {
@@ -10,19 +11,9 @@ namespace Host
     {
         static void Game()
         {
-            GameScene.Build();
-        }
-    }
-
-    public static class GameScene
-    {
-        /// <summary>Inactive: the pools' prefabs sleep here, as prefab assets do.</summary>
-        static GameObject prefabs;
-
-        public static void Build()
-        {
             var scene = new SceneSetup();
-            prefabs = new GameObject("prefabs");
+            // Inactive: the pools' prefabs sleep here, as prefab assets do.
+            var prefabs = new GameObject("prefabs");
             prefabs.SetActive(false);
             scene.Root<UnityEngine.EventSystems.EventSystem>();
             // The tk2d camera shows the screen's pixels, centred on the origin; UL and LR are its corner anchors.
@@ -70,7 +61,7 @@ namespace Host
                 Set(timer, name, Child<tk2dSprite>(timer, name)).Collection = digits;
             // The piece prefab of the pool: a mesh with a touch box and an accent renderer.
             var pool = Child<GSInstantiatePool>(board, "PiecePool");
-            var piece = Prefab<PuzzleElement>(pool, "Puzzle", false);
+            var piece = Prefab<PuzzleElement>(pool, "Puzzle", prefabs.transform, false);
             piece.accentRenderer = Child<MeshRenderer>(piece, "Accent");
             Set(board, "_poolElements", pool);
             // The side list: its touch box spans the list's anchors, below the pieces it holds.
@@ -105,7 +96,7 @@ namespace Host
             var toast = scene.Root<AchievementAnimController>();
             var row = Child<AchievementItem>(toast, "item");
             Set(toast, "item", row);
-            Set(row, "stateSprites", Sprites(2));
+            Set(row, "stateSprites", Sprites("locked", "unlocked"));
             row.gameObject.SetActive(false);
             // The picture's loader wakes before the screen that starts the load.
             var picture = scene.Root<PicturePreviewGameboard>("PicturePreview");
@@ -115,29 +106,29 @@ namespace Host
             screen.picturePreview = picture;
             screen.gameboard = board;
             screen.buttonGroup = group.gameObject;
-            var result = Popup<ResultPopup>(screen, "ResultPopup");
+            var result = scene.Popup<ResultPopup>(screen, "ResultPopup");
             Set(result, "winBlink", blink);
             Set(result, "previewImage", preview);
             var next = Child<ResultPopupNextImage>(result, "nextImage");
             Set(result, "nextImage", next);
             Set(next, "nextPicturePreview", Child<PicturePreviewGameboard>(result, "NextPicturePreview"));
-            screen.resultPopup = result.transform.parent.GetComponent<Popup>();
+            screen.resultPopup = PopupOf(result);
             screen.recommendations = Child<ResultPopupRecommendations>(result, "Recommendations");
             // A recommendation: a caption over a store pack cell.
-            var recommended = Prefab<RecommendedItem>(screen.recommendations.itemPool = Child<GSInstantiatePool>(screen.recommendations, "itemPool"), "RecommendedItem");
-            var pack = Prefab<StorePackItem>(recommended.packPool = Child<GSInstantiatePool>(recommended, "packPool"), "StorePackItem");
-            Set(pack, "cartSprites", Sprites(2));
-            Set(pack, "labels", Sprites(5));
+            var recommended = Prefab<RecommendedItem>(screen.recommendations.itemPool = Child<GSInstantiatePool>(screen.recommendations, "itemPool"), "RecommendedItem", prefabs.transform);
+            var pack = Prefab<StorePackItem>(recommended.packPool = Child<GSInstantiatePool>(recommended, "packPool"), "StorePackItem", prefabs.transform);
+            Set(pack, "cartSprites", Sprites("cart", "cartAlt"));
+            Set(pack, "labels", Sprites("green", "orange", "yellow", "blue", "violet"));
             Set(result, "recommendations", screen.recommendations);
-            screen.pauseMenu = Popup<PauseMenu>(screen, "PauseMenu").transform.parent.GetComponent<Popup>();
-            screen.preview = Popup<UnityEngine.UI.RawImage>(screen, "Preview").transform.parent.GetComponent<Popup>();
-            screen.help = Popup<GbHelpController>(screen, "Help");
-            screen.premium = Popup<PremiumPopup>(screen, "Premium").transform.parent.GetComponent<Popup>();
-            screen.facebookLogin = Popup<FBLoginPopup>(screen, "FacebookLogin").transform.parent.GetComponent<Popup>();
-            screen.facebookShare = Popup<FBSharePopup>(screen, "FacebookShare").transform.parent.GetComponent<Popup>();
+            screen.pauseMenu = PopupOf(scene.Popup<PauseMenu>(screen, "PauseMenu"));
+            screen.preview = PopupOf(scene.Popup<UnityEngine.UI.RawImage>(screen, "Preview"));
+            screen.help = scene.Popup<GbHelpController>(screen, "Help");
+            screen.premium = PopupOf(scene.Popup<PremiumPopup>(screen, "Premium"));
+            screen.facebookLogin = PopupOf(scene.Popup<FBLoginPopup>(screen, "FacebookLogin"));
+            screen.facebookShare = PopupOf(scene.Popup<FBSharePopup>(screen, "FacebookShare"));
             var back = scene.Root<GameBackButtonHandle>();
             Set(back, "pauseMenu", screen.pauseMenu);
-            Set(back, "help", screen.help.transform.parent.GetComponent<Popup>());
+            Set(back, "help", PopupOf(screen.help));
             Set(back, "preview", screen.preview);
             Set(back, "premium", screen.premium);
             Set(back, "fbLogin", screen.facebookLogin);
@@ -148,7 +139,7 @@ namespace Host
             var popups = scene.Root<PopupManagerGame>();
             // The spinners' pool goes last, as the pictures' loaders still use it while the scene is unloaded.
             var indicators = scene.Root<GSInstantiatePool>("LoadIndicators");
-            Prefab<LoadIndicator>(indicators, "LoadIndicator", true, indicators.transform);
+            Prefab<LoadIndicator>(indicators, "LoadIndicator");
             Set(screen, "loadingIndcatorPool", indicators);
             var built = new Component[] { anchors, board, toast, screen, back, popups, prefabs.transform };
             foreach (var part in built.SelectMany(root => root.GetComponentsInChildren<MonoBehaviour>(true)).ToList())
@@ -174,38 +165,12 @@ namespace Host
             foreach (var popup in built.SelectMany(root => root.GetComponentsInChildren<Popup>(true)))
                 if (popup.GetComponent<Animation>() != null)
                     popup.gameObject.AddComponent<PopupShown>();
-            EngineHost.RegisterClip("openPopup", 0.3f);
-            EngineHost.RegisterClip("closePopup", 0.3f);
-            EngineHost.RegisterClip("rotationOff", 1f);
-            EngineHost.RegisterClip("achievementShow", 2f, Scenes.Event(2f, "OnShown"));
             scene.Activate();
             // The board's own touch box (pinch and pan) is its game area.
             var area = new Rect(anchors.gb_gameArea_UL.position.x, anchors.gb_gameArea_LR.position.y,
                 anchors.gb_gameArea_LR.position.x - anchors.gb_gameArea_UL.position.x, anchors.gb_gameArea_UL.position.y - anchors.gb_gameArea_LR.position.y);
             board.GetComponent<GSTouchPerformer>().boxCenter = area.center;
             board.GetComponent<GSTouchPerformer>().boxSize = area.size;
-        }
-
-        /// <summary>A popup object (Popup with its open and close clips) holding its content T as its first child.</summary>
-        static T Popup<T>(Component parent, string name) where T : Component
-        {
-            var popup = Child<Popup>(parent, name);
-            popup.gameObject.AddComponent<Animation>();
-            return Child<T>(popup, "content");
-        }
-
-        /// <summary>The pool's prefab: a rect with a pool item and the component.</summary>
-        static T Prefab<T>(GSInstantiatePool pool, string name, bool rect = true, Transform under = null) where T : Component
-        {
-            var item = Child<GSInstantiatePoolItem>(under ?? prefabs.transform, name);
-            if (rect) item.gameObject.AddComponent<RectTransform>();
-            Set(pool, "_items", new[] { item });
-            return item.gameObject.AddComponent<T>();
-        }
-
-        static Sprite[] Sprites(int count)
-        {
-            return Enumerable.Range(0, count).Select(i => Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero)).ToArray();
         }
 
         static T Button<T>(Component parent, string name) where T : GSButton
@@ -223,18 +188,6 @@ namespace Host
             return anchor;
         }
 
-        static T Child<T>(Component parent, string name) where T : Component
-        {
-            return Child<T>(parent.transform, name);
-        }
-
-        static T Child<T>(Transform parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
-
         /// <summary>Each null Transform or GameObject field of the component becomes a fresh child: points of its layout.</summary>
         static void Points(Component component)
         {
@@ -246,46 +199,6 @@ namespace Host
                     field.SetValue(component, field.FieldType == typeof(Transform) ? (object)child.transform : child);
                 }
         }
-
-        static FieldInfo Field(object target, string name)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null) return field;
-            }
-            throw new System.ArgumentException("no field " + name);
-        }
-
-        static T Set<T>(Component target, string name, T value)
-        {
-            Field(target, name).SetValue(target, value);
-            return value;
-        }
-
-        static T Get<T>(Component target, string name)
-        {
-            return (T)Field(target, name).GetValue(target);
-        }
-    }
-
-    /// <summary>
-    /// What a popup's open and close clips do to its children: they show while the popup is open.
-    /// </summary>
-    public class PopupShown : MonoBehaviour
-    {
-        bool shown = true;
-
-        void Awake() { Mirror(); }
-        void LateUpdate() { Mirror(); }
-
-        void Mirror()
-        {
-            bool open = GetComponent<Popup>().IsOpened;
-            if (open == shown) return;
-            shown = open;
-            foreach (Transform child in transform.Cast<Transform>().ToList())
-                child.gameObject.SetActive(open);
-        }
     }
 }
+

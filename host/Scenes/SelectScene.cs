@@ -5,6 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static Host.SceneSetup;
 
 namespace Host
 {
@@ -25,12 +26,12 @@ namespace Host
             var back = scene.Root<SelectBackButtonHandle>();
 
             // The start-game popup and the Facebook login popup hold their content as first child.
-            menu.startGamePopup = scene.Add<Popup>(Child<RectTransform>(menu, "startGamePopup").gameObject);
-            Set(back, "startGamePopup", menu.startGamePopup);
-            var start = Child<StartGamePopup>(menu.startGamePopup, "StartGamePopup");
-            Set(popups, "faceboPopup", scene.Add<Popup>(Child<RectTransform>(popups, "facebookPopup").gameObject));
-            Child<FBLoginPopup>(popups.FacebookPopup, "FBLoginPopup");
-            foreach (Component root in new Component[] { menu, popups, preview, crop, side, back, menu.startGamePopup, start, popups.FacebookPopup, popups.FacebookPopup.GetComponentInChildren<FBLoginPopup>(true) })
+            var start = scene.Popup<StartGamePopup>(menu, "startGamePopup", "StartGamePopup");
+            var login = scene.Popup<FBLoginPopup>(popups, "facebookPopup", "FBLoginPopup");
+            Set(back, "startGamePopup", menu.startGamePopup = PopupOf(start));
+            Set(popups, "faceboPopup", PopupOf(login));
+            Rect(menu.startGamePopup, popups.FacebookPopup);
+            foreach (Component root in new Component[] { menu, popups, preview, crop, side, back, menu.startGamePopup, start, popups.FacebookPopup, login })
                 scene.Wire(root, 0);
             scene.Wire(Child<TermsPopup>(Get<Popup>(popups, "terms"), "TermsPopup"), 1);
             foreach (var popup in new Component[] { menu, popups }.SelectMany(root => root.GetComponentsInChildren<Popup>(true)))
@@ -47,8 +48,8 @@ namespace Host
             Get<GameObject>(pack, "redownloadButton").SetActive(false);
             var featured = Get<FeaturedGridController>(Get<FeaturedCategories>(menu.categories, "featuredSection"), "featuredGridController");
             Scroll<ScrollHorizontalDynamicLoader>(featured);
-            Sprites(Pool<FeaturedItem>(Get<GSInstantiatePool>(featured, "featuringPool"), "FeaturedItem"), "labels", 6, "saleBackgrounds", 2);
-            Sprites(Pool<FeaturedItem>(Get<GSInstantiatePool>(featured, "saleFeaturingPool"), "SaleFeaturedItem"), "labels", 6, "saleBackgrounds", 2);
+            SpriteFields(Pool<FeaturedItem>(Get<GSInstantiatePool>(featured, "featuringPool"), "FeaturedItem"), "labels", 6, "saleBackgrounds", 2);
+            SpriteFields(Pool<FeaturedItem>(Get<GSInstantiatePool>(featured, "saleFeaturingPool"), "SaleFeaturedItem"), "labels", 6, "saleBackgrounds", 2);
             foreach (var pictures in new[] { Get<PackPreviewController>(preview, "packPreviewController"), Get<PackPreviewController>(menu.own, "packPreviewController") })
             {
                 Scroll<ScrollGridDynamicLoader>(pictures, Get<RectTransform>(pictures, "contentContainer"));
@@ -56,13 +57,13 @@ namespace Host
             }
             var progressGrid = Get<ProgressGridController>(menu.progress, "progressGridController");
             Scroll<ScrollGridDynamicLoader>(progressGrid, Get<RectTransform>(progressGrid, "container"));
-            var progressItem = Sprites(Pool<ProgressItem>(Get<GSInstantiatePool>(progressGrid, "progressPool"), "ProgressItem"), "shapeTypeSprites", 3);
+            var progressItem = SpriteFields(Pool<ProgressItem>(Get<GSInstantiatePool>(progressGrid, "progressPool"), "ProgressItem"), "shapeTypeSprites", 3);
             Get<Image>(progressItem, "shapeType").gameObject.AddComponent<Animation>();
 
             var facebook = Get<FacebookSelect>(menu.own, "facebookSelect");
             var albums = Get<FBAlbumController>(facebook, "albumController");
             Scroll<ScrollGridDynamicLoader>(albums);
-            Sprites(Pool<FBAlbumItem>(albums.albumPool, "FBAlbumItem"), "sprites", 2).gameObject.AddComponent<Toggle>();
+            SpriteFields(Pool<FBAlbumItem>(albums.albumPool, "FBAlbumItem"), "sprites", 2).gameObject.AddComponent<Toggle>();
             var photos = Get<FBPreviewController>(facebook, "previewController");
             Scroll<ScrollGridDynamicLoader>(photos);
             ((RectTransform)photos.transform).sizeDelta = new Vector2(300, 700);   // two photos a row: pages of 14
@@ -70,11 +71,11 @@ namespace Host
 
             var news = Get<NewsPopupController>(side.newsPopup, "newsPopupController");
             Scroll<ScrollGridDynamicLoader>(news);
-            Sprites(Pool<NewsItem>(Get<GSInstantiatePool>(news, "newsPool"), "NewsItem"), "bgSprites", 2).gameObject.AddComponent<Image>();
+            SpriteFields(Pool<NewsItem>(Get<GSInstantiatePool>(news, "newsPool"), "NewsItem"), "bgSprites", 2).gameObject.AddComponent<Image>();
             Get<Component>(side.newsPopup, "newsPopupButton").gameObject.AddComponent<Button>();
             var downloads = Get<Assets.Scripts.UI.DownloadPopupController>(side.downloadPopup, "downloadPopupController");
             Scroll<ScrollGridDynamicLoader>(downloads);
-            Sprites(Pool<DownloadItem>(Get<GSInstantiatePool>(downloads, "downloadskPool"), "DownloadItem"), "bgSprites", 2).gameObject.AddComponent<Image>();
+            SpriteFields(Pool<DownloadItem>(Get<GSInstantiatePool>(downloads, "downloadskPool"), "DownloadItem"), "bgSprites", 2).gameObject.AddComponent<Image>();
             Get<Component>(side.downloadPopup, "downloadButton").gameObject.AddComponent<Button>();
 
             foreach (var toggle in start.GetComponentsInChildren<ToggleExtended>(true))
@@ -97,27 +98,9 @@ namespace Host
             crop.picTL.localPosition = new Vector3(-300, 200, 0);
             crop.picBR.localPosition = new Vector3(300, -200, 0);
 
-            EngineHost.RegisterClip("preview_open", 0.3f, Event(0.3f, "OnOpened"));
-            EngineHost.RegisterClip("preview_close", 0.3f, Event(0.3f, "OnClosed"));
-            EngineHost.RegisterClip("slidePopupOpen", 0.3f, Event(0.3f, "OnOpened"));
-            EngineHost.RegisterClip("slidePopupClose", 0.3f, Event(0.3f, "OnClosed"));
-            EngineHost.RegisterClip("fbOpenAlbums", 0.3f);
-            EngineHost.RegisterClip("fbCloseAlbums", 0.3f, Event(0.3f, "OnClosed"));
-            EngineHost.RegisterClip("sfo", 0.3f);
-            EngineHost.RegisterClip("sfc", 0.3f);
-            EngineHost.RegisterClip("openPopup", 0.3f);
-            EngineHost.RegisterClip("closePopup", 0.3f);
             scene.Activate();
             crop.gameObject.SetActive(false);
             Object.DestroyImmediate(popups.ownItemToDelete.gameObject);   // set by a delete click, not by the scene
-        }
-
-        /// <summary>A child object with a component, under a parent.</summary>
-        static T Child<T>(Component parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go.AddComponent<T>();
         }
 
         /// <summary>UI rects for panels that move by their anchored position.</summary>
@@ -138,48 +121,25 @@ namespace Host
             view.gameObject.AddComponent<TLoader>();
         }
 
-        /// <summary>A pool's prefab: an item object under the pool, taken as the pool's first item.</summary>
+        /// <summary>A pool's prefab under the pool, wired on its own (sharing no roots).</summary>
         static T Pool<T>(GSInstantiatePool pool, string name) where T : Component
         {
-            var item = Child<RectTransform>(pool, name).gameObject.AddComponent<GSInstantiatePoolItem>();
-            Set(pool, "_items", new[] { item });
-            T component = item.gameObject.AddComponent<T>();
+            T component = Prefab<T>(pool, name);
             new SceneSetup().Wire(component, 1);
             return component;
         }
 
         /// <summary>Placeholder sprites for a prefab's sprite lists: field name, count pairs.</summary>
-        static T Sprites<T>(T item, params object[] lists) where T : Component
+        static T SpriteFields<T>(T item, params object[] lists) where T : Component
         {
             for (int i = 0; i < lists.Length; i += 2)
             {
-                var sprites = new Sprite[(int)lists[i + 1]];
-                for (int n = 0; n < sprites.Length; n++)
-                    sprites[n] = Sprite.Create(new Texture2D(8, 8) { name = lists[i] + "_" + n }, new UnityEngine.Rect(0, 0, 8, 8), Vector2.zero);
-                FieldInfo field = Field(item.GetType(), (string)lists[i]);
-                field.SetValue(item, field.FieldType.IsArray ? (object)sprites : new System.Collections.Generic.List<Sprite>(sprites));
+                string name = (string)lists[i];
+                Sprite[] sprites = Sprites(Enumerable.Range(0, (int)lists[i + 1]).Select(n => name + "_" + n).ToArray());
+                FieldInfo field = Field(item, name);
+                field.SetValue(item, field.FieldType.IsArray ? (object)sprites : sprites.ToList());
             }
             return item;
-        }
-
-        static T Get<T>(object target, string field)
-        {
-            return (T)Field(target.GetType(), field).GetValue(target);
-        }
-
-        static void Set(object target, string field, object value)
-        {
-            Field(target.GetType(), field).SetValue(target, value);
-        }
-
-        static FieldInfo Field(System.Type type, string name)
-        {
-            for (System.Type t = type; t != null; t = t.BaseType)
-            {
-                FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null) return field;
-            }
-            throw new System.MissingFieldException(type.Name, name);
         }
     }
 }

@@ -20,7 +20,6 @@ namespace Host
             scene.Add<WELLATRODeepLink>(processor.gameObject);
             scene.Add<WELLATROPushNotifications>(processor.gameObject);
             scene.Root<StartScreen>();
-            EngineHost.RegisterClip("startLoad", 2f, Event(2f, "OnStartScreenLoaded"));
             scene.Activate();
             // The choice popup dims its accept-selected button's own image while nothing is chosen.
             var acceptSelected = GameObject.Find("GDPRManager/ConsentChoicePopup/BtnAcceptSelected").GetComponent<UnityEngine.UI.Button>();

@@ -2,9 +2,9 @@
 // gifts), offers and popups; the scroll views and the pools with their prefabs named explicitly.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.SceneSetup;
 
 namespace Host
 {
@@ -40,21 +40,21 @@ namespace Host
             tab.gameObject.AddComponent<LayoutElement>();
             var toggle = b.Add<Toggle>(tab, "toggle");
             toggle.targetGraphic = toggle.gameObject.AddComponent<Image>();
-            tab.toggleSprites = StoreParts.Sprites("tab");
+            tab.toggleSprites = Sprites("tab");
             b.Pool(b.Scroll<CategoriesToggleController>(menu, "categoriesToggle", null), "pool", tab.gameObject);
             var featuredStore = b.Add<FeaturedStore>(content, "featuredStore");
-            StoreParts.Set(menu, "featured", featuredStore);
+            Set(menu, "featured", featuredStore);
             var featured = b.Scroll<FeaturedGridController>(featuredStore, "featuredGridController", typeof(ScrollHorizontalDynamicLoader));
             featured.GetComponent<ScrollRect>().content.gameObject.AddComponent<HorizontalLayoutGroup>();
             foreach (string pool in new[] { "saleFeaturingPool", "featuringPool" })
             {
                 var item = b.Prefab<FeaturedItem>(pool == "featuringPool" ? "featuredItem" : "saleFeaturedItem");
-                StoreParts.Set(item, "saleBackgrounds", StoreParts.Sprites("sale", "saleTitled"));
-                StoreParts.Set(item, "labels", StoreParts.Sprites("green", "orange", "yellow", "blue", "violet", "featured"));
+                Set(item, "saleBackgrounds", Sprites("sale", "saleTitled"));
+                Set(item, "labels", Sprites("green", "orange", "yellow", "blue", "violet", "featured"));
                 b.Pool(featured, pool, item.gameObject);
             }
             var previews = b.Scroll<PackPreviewStoreController>(preview, "packPreviewController", typeof(ScrollVerticalDynamicLoader));
-            StoreParts.Set(previews, "contentContainer", previews.GetComponent<ScrollRect>().content);
+            Set(previews, "contentContainer", previews.GetComponent<ScrollRect>().content);
             previews.GetComponent<ScrollRect>().content.gameObject.AddComponent<GridLayoutGroup>();
             b.Pool(previews, "previewPool", b.Prefab<StorePackPreviewItem>("preview").gameObject);
             b.Pool(b.Scroll<GiftGridController>(gifts, "giftGridController", typeof(ScrollVerticalDynamicLoader)), "newsPool", b.NewsPrefab("gift"));
@@ -64,17 +64,17 @@ namespace Host
             downloadList.GetComponent<ScrollRect>().content.gameObject.AddComponent<GridLayoutGroup>();
             var downloadItem = b.Prefab<DownloadItem>("downloadItem");
             downloadItem.gameObject.AddComponent<Image>();
-            downloadItem.bgSprites = StoreParts.Sprites("even", "odd");
+            downloadItem.bgSprites = Sprites("even", "odd");
             b.Pool(downloadList, "downloadskPool", downloadItem.gameObject);
             b.Add<DownloadPopupButton>(downloads, "downloadButton").gameObject.AddComponent<Button>();
             // The offer popup: its page counter sits in a badge of its own, its cards in a pool.
             var layout = b.Add<OfferLayoutController>(b.Add<OfferPopup>(offers, "offerPopup"), "offerLayoutController");
             layout.gameObject.AddComponent<RectTransform>();
             layout.gameObject.AddComponent<Animation>();
-            StoreParts.Set(layout, "count", b.Child<Text>(b.Child<RectTransform>(layout.transform, "counter").transform, "count"));
+            Set(layout, "count", b.Child<Text>(b.Child<RectTransform>(layout.transform, "counter").transform, "count"));
             var offer = b.Prefab<OfferItem>("offerItem");
-            StoreParts.Set(offer, "packNames", b.Texts(offer, "packName"));
-            StoreParts.Set(offer, "packPrices", b.Texts(offer, "packPrice"));
+            Set(offer, "packNames", b.Texts(offer, "packName"));
+            Set(offer, "packPrices", b.Texts(offer, "packPrice"));
             b.Pool(layout, "pool", offer.gameObject);
             b.Add<OfferButton>(offers, "offerButton").gameObject.SetActive(false);
             b.Add<TermsPopup>(b.Add<Popup>(popups, "terms"), null).gameObject.AddComponent<Animation>();
@@ -83,17 +83,6 @@ namespace Host
             scene.Wire(popups, 0);
             foreach (Popup popup in popups.GetComponentsInChildren<Popup>(true))
                 popup.gameObject.AddComponent<PopupShown>();
-            EngineHost.RegisterClip("preview_open", 0.3f, Event(0.3f, "OnOpened"));
-            EngineHost.RegisterClip("preview_close", 0.3f, Event(0.3f, "OnClosed"));
-            EngineHost.RegisterClip("offerOpen", 0.3f, Event(0.3f, "OnOpened"));
-            EngineHost.RegisterClip("offerClose", 0.3f, Event(0.3f, "OnClosing"));
-            EngineHost.RegisterClip("slidePopupOpen", 0.3f, Event(0.3f, "OnOpened"));
-            EngineHost.RegisterClip("slidePopupClose", 0.3f, Event(0.3f, "OnClosed"));
-            EngineHost.RegisterClip("openPopup", 0.3f);
-            EngineHost.RegisterClip("closePopup", 0.3f);
-            EngineHost.RegisterClip("featuringOpen", 0.3f);
-            EngineHost.RegisterClip("featuringClose", 0.3f);
-            EngineHost.RegisterClip("offerHint", 1f);
             scene.Activate();
         }
 
@@ -104,21 +93,6 @@ namespace Host
             /// <summary>Inactive, so that no part wakes before it is wired, and the prefabs never.</summary>
             public readonly GameObject holder = new GameObject("prefabs");
 
-            public static Sprite[] Sprites(params string[] names)
-            {
-                return Array.ConvertAll(names, n => Sprite.Create(new Texture2D(4, 4) { name = n }, new Rect(0, 0, 4, 4), Vector2.zero));
-            }
-
-            public static void Set(object target, string field, object value)
-            {
-                for (Type t = target.GetType(); t != null; t = t.BaseType)
-                {
-                    FieldInfo info = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                    if (info != null) { info.SetValue(target, value); return; }
-                }
-                throw new MissingFieldException(target.GetType().Name, field);
-            }
-
             public StoreParts()
             {
                 holder.SetActive(false);
@@ -127,9 +101,7 @@ namespace Host
             /// <summary>A child object with the component.</summary>
             public T Child<T>(Transform parent, string name) where T : Component
             {
-                var go = new GameObject(name);
-                go.transform.SetParent(parent ?? holder.transform, false);
-                T made = go.GetComponent<T>() ?? go.AddComponent<T>();
+                T made = SceneSetup.Child<T>(parent ?? holder.transform, name);
                 parts.Add(made);
                 return made;
             }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
@@ -14,18 +15,16 @@ namespace Game.Tests
     /// </summary>
     public class GameTests
     {
-        static readonly string[] ToPicture = { "wait 3", "call GDPRInitialPopup.OnAcceptClick", "wait 4", "call MainMenu.OnPlayClick", "wait 3",
-            "call TermsPopup.OnConfirmClick", "call PopupManagerSelect.CloseTerms", "call SelectPackMenu.OnPackClick 0", "wait 1",
-            "call SelectPackMenu.OnPackPreviewClick 2", "wait 1", "call StartGamePopup.OnSizeClick _3x4" };
+        static readonly string[] ToPicture = InSelect.Concat(new[] { "call SelectPackMenu.OnPackClick 0", "wait 1",
+            "call SelectPackMenu.OnPackPreviewClick 2", "wait 1", "call StartGamePopup.OnSizeClick _3x4" }).ToArray();
         static readonly string[] NewGame = ToPicture.Concat(new[] { "call SelectPackMenu.OnPlayClick", "wait 6", "call GameScreen.OnHelpCloseClick", "wait 1" }).ToArray();
         /// <summary>A later start: Main's Play (declining the rating it asks for every third time), the save in progress.</summary>
-        static readonly string[] ResumeGame = { "wait 3", "call MainMenu.OnPlayClick", "call PopupManagerMain.CloseRate", "wait 3",
-            "call SelectPackMenu.OnProgressClick true", "wait 1", "call SelectPackMenu.OnPregressPlayClick 1", "wait 6" };
+        static readonly string[] ResumeGame = BackToSelect.Concat(new[] {
+            "call SelectPackMenu.OnProgressClick true", "wait 1", "call SelectPackMenu.OnPregressPlayClick 1", "wait 6" }).ToArray();
 
         static string[] Run(HostRun host, params IEnumerable<string>[] parts)
         {
-            string output = host.Run(parts.SelectMany(p => p).ToArray());
-            return Regex.Split(output, "(?m)^(?=scene )");
+            return Shows(host.Run(parts.SelectMany(p => p).ToArray()));
         }
 
         /// <summary>The pieces in the side list, top first ("1x2": row 1, column 2).</summary>
@@ -158,7 +157,7 @@ namespace Game.Tests
             List<string> order = NewSavedGame(host);
             string[] scenes = Run(host, ResumeGame, Place(order.Take(3)), new[] { "call WELLATRODeepLink.onDeeplinkOpened jigsaw://open?p=2", "wait 3", "show" });
             Assert.StartsWith("scene Store", scenes.Last());
-            Assert.Contains("\"active\": true", File.ReadAllText(Path.Combine(host.DataPath, "library.json")));
+            Assert.Contains("\"active\": true", host.Data("library.json"));
         }
     
         [Fact]
@@ -167,7 +166,7 @@ namespace Game.Tests
             var host = new HostRun();
             List<string> order = NewSavedGame(host, "_10x12");
             Run(host, ResumeGame, Solve(order, 10, 12), new[] { "wait 20" });
-            Assert.Contains("AchivementSuperMemory", File.ReadAllText(Path.Combine(host.DataPath, "profile.json")));
+            Assert.Contains("AchivementSuperMemory", host.Data("profile.json"));
         }
     }
 }

@@ -2,34 +2,17 @@ using System;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
     /// <summary>The Main scene's jobs through the host: menu and settings, language, daily puzzle, achievements, premium.</summary>
     public class MainTests
     {
-        /// <summary>A first start, its consent accepted, up to the main menu with its scene messages checked.</summary>
-        static readonly string[] ToMain = { "wait 3", "call GDPRInitialPopup.OnAcceptClick", "wait 5" };
-
-        static string Run(HostRun host, params string[] commands)
-        {
-            return host.Run(ToMain.Concat(commands).ToArray());
-        }
-
-        /// <summary>The last show's object (the first line starting with name) and everything below it.</summary>
-        static string Part(string output, string name)
-        {
-            string[] lines = output.Substring(output.LastIndexOf("\nscene ", StringComparison.Ordinal)).Split('\n');
-            int at = Array.FindIndex(lines, l => l.TrimStart().StartsWith(name, StringComparison.Ordinal));
-            if (at < 0) return "";
-            int indent = lines[at].Length - lines[at].TrimStart().Length;
-            return string.Join("\n", new[] { lines[at] }.Concat(lines.Skip(at + 1).TakeWhile(l => l.Length - l.TrimStart().Length > indent)));
-        }
-
         [Fact]
         public void MenuShowsItsLabelsAndPlayOpensSelect()
         {
-            string output = Run(new HostRun(), "show", "call MainMenu.OnPlayClick", "wait 3", "show");
+            string output = new HostRun().Run(ToMain, "show", "call MainMenu.OnPlayClick", "wait 3", "show");
             string menu = output.Substring(0, output.LastIndexOf("\nscene ", StringComparison.Ordinal));
             Assert.Contains("lblButtonPlay [Text \"Play\"]", menu);
             Assert.Contains("    premiumButton\n    restoreButton\n", menu);
@@ -41,7 +24,7 @@ namespace Game.Tests
         public void SoundToggleIsKeptAfterARestart()
         {
             var host = new HostRun();
-            Run(host, "call MainMenu.OnSettingsClick", "call UnityEngine.UI.Toggle@SettingsPopupManager/soundToggle.set_isOn true");
+            host.Run(ToMain, "call MainMenu.OnSettingsClick", "call UnityEngine.UI.Toggle@SettingsPopupManager/soundToggle.set_isOn true");
             string output = host.Run("wait 5", "call MainMenu.OnSettingsClick", "show");
             Assert.Contains("soundToggle [Toggle on]", output);
             Assert.Contains("musicToggle [Toggle off]", output);
@@ -52,7 +35,7 @@ namespace Game.Tests
         public void SettingsAndAboutLinksGoThroughThePlugIns()
         {
             var host = new HostRun();
-            string output = Run(host, "call MainMenu.OnSettingsClick", "call MainMenu.OnSettingsRateClick", "call MainMenu.OnSettingsShareClick",
+            string output = host.Run(ToMain, "call MainMenu.OnSettingsClick", "call MainMenu.OnSettingsRateClick", "call MainMenu.OnSettingsShareClick",
                 "call MainMenu.OnSettingsEmailClick", "call MainMenu.OnAboutClick", "call MainMenu.OnAboutFacebookClick",
                 "call MainMenu.OnAboutSupportClick", "call MainMenu.OnAboutTermsClick", "wait 1", "show");
             Assert.Contains("Application.OpenURL: market://details?id=", output);
@@ -69,7 +52,7 @@ namespace Game.Tests
         [Fact]
         public void BackKeyClosesPanelsInTurnThenQuits()
         {
-            string output = Run(new HostRun(), "call MainMenu.OnSettingsClick", "call MainMenu.OnAboutClick", "key escape", "wait 1",
+            string output = new HostRun().Run(ToMain, "call MainMenu.OnSettingsClick", "call MainMenu.OnAboutClick", "key escape", "wait 1",
                 "call PopupManagerMain.Close", "show", "key escape", "show", "key escape");
             Assert.Contains("Closeabout", output);
             Assert.DoesNotContain("about [Popup open", output);
@@ -81,7 +64,7 @@ namespace Game.Tests
         public void UnfinishedDownloadReopensTheDownloadsPopup()
         {
             // Pack 99 has no files on the server: its download fails and stays unfinished.
-            string output = Run(new HostRun(), "call MainData.DownloadPack 99", "wait 1", "call SceneLoader.LoadScene Main", "wait 3", "show");
+            string output = new HostRun().Run(ToMain, "call MainData.DownloadPack 99", "wait 1", "call SceneLoader.LoadScene Main", "wait 3", "show");
             Assert.Contains("downloads [Popup open", output);
             Assert.Contains("txtDownloadsBrowse [Text \"Show\"]", output);
         }
@@ -90,14 +73,14 @@ namespace Game.Tests
         public void LanguageChangeReloadsMainWithTheNewStrings()
         {
             var host = new HostRun();
-            string output = Run(host, "call MainMenu.OnSettingsClick", "call SettingsPopupManager.OnLanguageClick", "wait 1", "show",
+            string output = host.Run(ToMain, "call MainMenu.OnSettingsClick", "call SettingsPopupManager.OnLanguageClick", "wait 1", "show",
                 "call LanguageController.OnClick SettingsPopupManager/language/rootPopup/contentContainer/LanguageItem(Clone)[2]",
                 "wait 1", "call LanguageController.OnSelectLanguageConfirmed", "call MainMenu.OnLanguageChanged", "wait 3", "show");
             string list = Part(output.Substring(0, output.LastIndexOf("\nscene ", StringComparison.Ordinal)), "contentContainer");
             Assert.Contains("languageTitle [Text \"Device language\"]\n            toggle [Toggle on]", list);
             Assert.Contains("languageTitle [Text \"Deutsch\"]\n            toggle [Toggle off]", list);
             Assert.Contains("lblButtonPlay [Text \"Spielen\"]", Part(output, "MainMenu"));
-            Assert.Contains("\"locale\": \"de\"", File.ReadAllText(Path.Combine(host.DataPath, "profile.json")));
+            Assert.Contains("\"locale\": \"de\"", host.Data("profile.json"));
             // The confirm popup's title is empty text, not the string of an empty key.
             Assert.DoesNotContain("Text_NotLoaded", output);
         }
@@ -106,7 +89,7 @@ namespace Game.Tests
         public void DailyPuzzleStartsTheGameWithTheDailyPicture()
         {
             var host = new HostRun();
-            string output = Run(host, "show", "call MainMenu.OnDailyPackClick DailyPopup/dailyPuzzle", "wait 1", "show",
+            string output = host.Run(ToMain, "show", "call MainMenu.OnDailyPackClick DailyPopup/dailyPuzzle", "wait 1", "show",
                 "call MainMenu.OnPlayDailyClick", "wait 3", "show");
             Assert.Contains("_sprite [RawImage image 64x48]", Part(output.Substring(0, output.IndexOf("trying to load daily pic", StringComparison.Ordinal)), "DailyPopup"));
             Assert.Contains("trying to load daily pic. path: daily/daily_1.png", output);
@@ -119,7 +102,7 @@ namespace Game.Tests
         [Fact]
         public void DailyPanelButtonMovesThePanel()
         {
-            string output = Run(new HostRun(), "call DailyAnimation.OnAboutOpenClick", "wait 1", "call DailyAnimation.OnAboutOpenClick");
+            string output = new HostRun().Run(ToMain, "call DailyAnimation.OnAboutOpenClick", "wait 1", "call DailyAnimation.OnAboutOpenClick");
             Assert.Matches("\noff 33[0-9.]+\n", output);
             Assert.Contains("\noff 330\n", output);
         }
@@ -127,7 +110,7 @@ namespace Game.Tests
         [Fact]
         public void CompletedPuzzleShowsItsUnlockToastsOneAfterAnother()
         {
-            string output = Run(new HostRun(), "call MainMenu.OnDailyPackClick DailyPopup/dailyPuzzle", "wait 1", "call MainMenu.OnPlayDailyClick",
+            string output = new HostRun().Run(ToMain, "call MainMenu.OnDailyPackClick DailyPopup/dailyPuzzle", "wait 1", "call MainMenu.OnPlayDailyClick",
                 "wait 4", "call GameScreen.OnPuzzleCompleted", "frames 2", "show", "wait 2", "show", "wait 2.5", "show");
             string[] shows = output.Split(new[] { "\nscene Game" }, StringSplitOptions.None);
             Assert.Contains("title [Text \"12 pieces\"]", Part("\nscene " + shows[1], "AchievementAnimController"));
@@ -142,18 +125,18 @@ namespace Game.Tests
         {
             var host = new HostRun();
             var checks = Enumerable.Repeat("call AchievementsManager.CheckStoreFreePackAchievements", 5);
-            string output = Run(host, checks.Concat(new[] { "call MainMenu.OnSettingsClick", "call SettingsPopupManager.OnAchievementsClick", "wait 1", "show" }).ToArray());
+            string output = host.Run(ToMain, checks.Concat(new[] { "call MainMenu.OnSettingsClick", "call SettingsPopupManager.OnAchievementsClick", "wait 1", "show" }).ToArray());
             string list = Part(output, "achievements [Popup open");
             Assert.Contains("stateImage [Image image unlocked]\n          title [Text \"Real puzzler\"]", list);
             Assert.Contains("stateImage [Image image locked]\n          title [Text \"Insatiable puzzler\"]", list);
             Assert.Equal(1, list.Split('\n').Count(l => l.Contains("image unlocked")));
-            Assert.Contains("\"freePacksDlCount\": 5", File.ReadAllText(Path.Combine(host.DataPath, "settings.json")));
+            Assert.Contains("\"freePacksDlCount\": 5", host.Data("settings.json"));
         }
 
         [Fact]
         public void PremiumHasNoPriceAndBuyAndRestoreLeaveItUnpaid()
         {
-            string output = Run(new HostRun(), "call MainMenu.OnPremiumPopupClick", "wait 1", "show", "call MainMenu.OnPremiumBuyClick", "wait 1",
+            string output = new HostRun().Run(ToMain, "call MainMenu.OnPremiumPopupClick", "wait 1", "show", "call MainMenu.OnPremiumBuyClick", "wait 1",
                 "call MainMenu.OnSettingsRestoreClick", "wait 1", "call GeneralSettings.get_IsPremium");
             string popup = Part(output, "premium [Popup open");
             Assert.Contains("lblTitle [Text \"Premium upgrade\"]", popup);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
@@ -10,63 +11,6 @@ namespace Game.Tests
     /// in progress, own photos, Facebook photos, news, downloads, arrival messages and the back key.</summary>
     public class SelectTests
     {
-        /// <summary>First start, consent, Main's Play; the first visit opens the new terms, which AcceptTerms accepts.</summary>
-        static readonly string[] ToSelect = { "wait 3", "call GDPRInitialPopup.OnAcceptClick", "wait 4", "call MainMenu.OnPlayClick", "wait 3" };
-        /// <summary>Main's Play; every third one first asks for a rating, which is declined.</summary>
-        static readonly string[] Play = { "call MainMenu.OnPlayClick", "call PopupManagerMain.CloseRate", "wait 3" };
-        static readonly string[] AcceptTerms = { "call TermsPopup.OnConfirmClick", "call PopupManagerSelect.CloseTerms" };
-        /// <summary>A later start, to Select again (consent and terms already given).</summary>
-        static readonly string[] BackToSelect = { "wait 3", Play[0], Play[1], Play[2] };
-
-        static string Run(HostRun host, params string[] commands)
-        {
-            return host.Run(ToSelect.Concat(AcceptTerms).Concat(commands).ToArray());
-        }
-
-        /// <summary>The n-th show (from 1) of an output.</summary>
-        static string Show(string output, int n)
-        {
-            string[] shows = ("\n" + output).Split("\nscene ");
-            return n < shows.Length ? "scene " + shows[n] : "";
-        }
-
-        /// <summary>An object of a show (the first line starting with name) and everything below it.</summary>
-        static string Part(string show, string name)
-        {
-            string[] lines = show.Split('\n');
-            int at = Array.FindIndex(lines, l => l.TrimStart().StartsWith(name, StringComparison.Ordinal));
-            if (at < 0) return "";
-            int indent = lines[at].Length - lines[at].TrimStart().Length;
-            return string.Join("\n", new[] { lines[at] }.Concat(lines.Skip(at + 1).TakeWhile(l => l.Length - l.TrimStart().Length > indent)));
-        }
-
-        static string Library(HostRun host)
-        {
-            return File.ReadAllText(Path.Combine(host.DataPath, "library.json"));
-        }
-
-        /// <summary>A copy of the game server's stand-in, to be changed by a test and named by JALTEVIO_SERVER.</summary>
-        static string ServerCopy(HostRun host)
-        {
-            string from = Path.Combine(Repository(), "stubs", "JalteVio.android", "server"), to = host.DataPath + "-server";
-            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                string target = Path.Combine(to, Path.GetRelativePath(from, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
-            host.Environment["JALTEVIO_SERVER"] = to;
-            return to;
-        }
-
-        static string Repository()
-        {
-            string dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "stubs", "JalteVio.android", "server")))
-                dir = Path.GetDirectoryName(dir);
-            return dir;
-        }
-
         /// <summary>A picture file of the server's packs (128x96).</summary>
         static string Picture()
         {
@@ -77,7 +21,7 @@ namespace Game.Tests
         public void MyPacksListTheDownloadedPacksWithTheFeaturedStripAndDailyCell()
         {
             var host = new HostRun();
-            string output = Run(host, "show", "call SelectData.DownloadPack 2", "wait 1", "show");
+            string output = host.Run(InSelect, "show", "call SelectData.DownloadPack 2", "wait 1", "show");
             string grid = Part(Show(output, 1), "categoryGridController [");
             Assert.Contains("dailyItem [DailyItem]", grid);
             Assert.Contains("0 [GSInstantiatePoolItem, PackItem, Button]", grid);
@@ -91,7 +35,7 @@ namespace Game.Tests
             Assert.Contains("packName [Text \"Pets\"]", pets);
             Assert.Contains("labelNew", pets);
             // Next visit: an owned pack is no longer featured; a featured pack opens in the Store, on its preview.
-            output = host.Run(BackToSelect.Concat(new[] { "show", "call SelectPackMenu.OnFeaturedClick 1", "wait 2", "show" }).ToArray());
+            output = host.Run(BackToSelect, new[] { "show", "call SelectPackMenu.OnFeaturedClick 1", "wait 2", "show" });
             featured = Part(Show(output, 1), "featuredGridController [");
             Assert.Contains("1 [GSInstantiatePoolItem, FeaturedItem]", featured);
             Assert.DoesNotContain("2 [GSInstantiatePoolItem, FeaturedItem]", featured);
@@ -103,13 +47,13 @@ namespace Game.Tests
         public void AFailedPackDownloadsAgainFromItsTile()
         {
             var host = new HostRun();
-            string pack = Path.Combine(ServerCopy(host), "packs", "2");
+            string pack = Path.Combine(host.ServerCopy(), "packs", "2");
             Directory.Move(pack, pack + "-later");
-            string output = Run(host, "call SelectData.DownloadPack 2", "wait 1", "show");
+            string output = host.Run(InSelect, "call SelectData.DownloadPack 2", "wait 1", "show");
             Assert.Contains("redownloadButton", Part(Show(output, 1), "2 [GSInstantiatePoolItem, PackItem"));
             // The server has the pack again.
             Directory.Move(pack + "-later", pack);
-            output = host.Run(BackToSelect.Concat(new[] { "call SelectPackMenu.OnFailedPackClick 2", "wait 1", "show" }).ToArray());
+            output = host.Run(BackToSelect, new[] { "call SelectPackMenu.OnFailedPackClick 2", "wait 1", "show" });
             string tile = Part(Show(output, 1), "2 [GSInstantiatePoolItem, PackItem");
             Assert.Contains("packName [Text \"Pets\"]", tile);
             Assert.DoesNotContain("redownloadButton", tile);
@@ -120,7 +64,7 @@ namespace Game.Tests
         public void APicturePlaysInTheGameSceneWithTheChosenShapeSizeAndRotation()
         {
             var host = new HostRun();
-            string output = Run(host, "call SelectPackMenu.OnPackClick 0", "wait 1", "call SelectPackMenu.OnPackPreviewClick 2", "wait 1", "show",
+            string output = host.Run(InSelect, "call SelectPackMenu.OnPackClick 0", "wait 1", "call SelectPackMenu.OnPackPreviewClick 2", "wait 1", "show",
                 "call StartGamePopup.OnWaveToggleClick", "call StartGamePopup.OnSizeClick _6x7", "call StartGamePopup.OnRotationChange true",
                 "call SelectPackMenu.OnPlayClick", "wait 2", "show");
             string pictures = Part(Show(output, 1), "PackPreview [");
@@ -138,7 +82,7 @@ namespace Game.Tests
         public void DeletingAPackReportsItAndTheGridLosesIt()
         {
             var host = new HostRun();
-            string output = Run(host, "call SelectData.DownloadPack 2", "wait 1", "call SelectPackMenu.OnPackClick 2", "wait 1",
+            string output = host.Run(InSelect, "call SelectData.DownloadPack 2", "wait 1", "call SelectPackMenu.OnPackClick 2", "wait 1",
                 "call SelectPackMenu.OnPackDeleteClick packItem", "wait 1", "show", "call SelectPackMenu.OnConfirmDeletePack", "wait 1", "show");
             Assert.Contains("content [Text \"Delete this pack?\"]", Part(Show(output, 1), "deletePack [ConfirmPopup open"));
             Assert.Contains("action=remove_pack&pack_id=2", host.Reports());
@@ -153,20 +97,20 @@ namespace Game.Tests
         {
             var host = new HostRun();
             // The app is left in the game: its save stays.
-            Run(host, "call SelectPackMenu.OnPackClick 0", "wait 1", "call SelectPackMenu.OnPackPreviewClick 2", "wait 1",
+            host.Run(InSelect, "call SelectPackMenu.OnPackClick 0", "wait 1", "call SelectPackMenu.OnPackPreviewClick 2", "wait 1",
                 "call SelectPackMenu.OnPlayClick", "wait 3");
-            string output = host.Run(BackToSelect.Concat(new[] { "call SelectPackMenu.OnProgressClick true", "wait 1", "show",
-                "call SelectPackMenu.OnPregressPlayClick 1", "wait 3", "show" }).ToArray());
+            string output = host.Run(BackToSelect, new[] { "call SelectPackMenu.OnProgressClick true", "wait 1", "show",
+                "call SelectPackMenu.OnPregressPlayClick 1", "wait 3", "show" });
             string save = Part(Show(output, 1), "1 [GSInstantiatePoolItem, ProgressItem]");
             Assert.Contains("progressText [Text \"1 %\"]", save);
             Assert.Contains("sizeText [Text \"12\"]", save);
             Assert.Contains("Screen_Game_Opened {Source: InProgress, Game_Mode: Pack, Size: 12, Slice: Classic, Rotation: No, Image_ID: 0-lake", output);
             Assert.StartsWith("scene Game", Show(output, 2));
 
-            output = host.Run(BackToSelect.Concat(new[] { "call SelectPackMenu.OnProgressClick true", "wait 1",
-                "call SelectPackMenu.OnProgressDeleteClick 1", "call SelectPackMenu.OnConfirmDeleteProgress", "wait 1", "show" }).ToArray());
+            output = host.Run(BackToSelect, new[] { "call SelectPackMenu.OnProgressClick true", "wait 1",
+                "call SelectPackMenu.OnProgressDeleteClick 1", "call SelectPackMenu.OnConfirmDeleteProgress", "wait 1", "show" });
             Assert.DoesNotContain("ProgressItem]", Part(Show(output, 1), "progressGridController ["));
-            Assert.Contains("\"saves\": []", Library(host));
+            Assert.Contains("\"saves\": []", host.Data("library.json"));
             // The deleted save's own picture is logged, not the last game's (the default picture 1 in this run).
             Assert.Contains("InProgress_Puzzle_Deleted {Game_Mode: Pack, Size: 12, Slice: Classic, Rotation: No, Image_ID: 0-lake", output);
         }
@@ -176,7 +120,7 @@ namespace Game.Tests
         {
             var host = new HostRun();
             host.Environment["STUB_PICKER_IMAGE"] = Picture();
-            string output = Run(host, "call SelectPackMenu.OnOwnPuzzlesClick true", "wait 1",
+            string output = host.Run(InSelect, "call SelectPackMenu.OnOwnPuzzlesClick true", "wait 1",
                 "call SelectPackMenu.OnGalleryChooserClick", "wait 1", "show", "call ScaleAndCrop.Rotate true", "call ScaleAndCrop.Done", "wait 1", "show",
                 "call SelectPackMenu.OnCameraRollClick", "wait 1", "call ScaleAndCrop.Cancel", "wait 1", "show");
             Assert.Contains("sourceImage [RawImage image 128x96]", Part(Show(output, 1), "ScaleAndCrop ["));
@@ -186,12 +130,12 @@ namespace Game.Tests
             Assert.Equal("", Part(Show(output, 2), "ScaleAndCrop ["));
             // Cancelled: no temporary picture is left, the own pack keeps its one picture.
             Assert.Equal(own, Part(Show(output, 3), "packPreviewController ["));
-            Assert.DoesNotContain("\"pack\": -5", Library(host));
+            Assert.DoesNotContain("\"pack\": -5", host.Data("library.json"));
             string id = own.Split('\n')[2].Trim().Split(' ')[0];
-            output = host.Run(BackToSelect.Concat(new[] { "call SelectPackMenu.OnOwnPuzzlesClick true", "wait 1",
-                "call SelectPackMenu.OnOwnDeleteClick " + id, "call SelectPackMenu.OnConfirmDeleteOwn", "wait 1", "show" }).ToArray());
+            output = host.Run(BackToSelect, new[] { "call SelectPackMenu.OnOwnPuzzlesClick true", "wait 1",
+                "call SelectPackMenu.OnOwnDeleteClick " + id, "call SelectPackMenu.OnConfirmDeleteOwn", "wait 1", "show" });
             Assert.DoesNotContain("PackPreviewItem", Part(Show(output, 1), "own ["));
-            Assert.DoesNotContain("\"pack\": -7", Library(host));
+            Assert.DoesNotContain("\"pack\": -7", host.Data("library.json"));
         }
 
         [Fact]
@@ -200,7 +144,7 @@ namespace Game.Tests
             var host = new HostRun();
             host.Environment["STUB_PICKER_IMAGE"] = Picture();
             var photo = new[] { "call SelectPackMenu.OnGalleryChooserClick", "wait 1", "call ScaleAndCrop.Done", "wait 1" };
-            string output = Run(host, new[] { "call SelectPackMenu.OnOwnPuzzlesClick true" }
+            string output = host.Run(InSelect, new[] { "call SelectPackMenu.OnOwnPuzzlesClick true" }
                 .Concat(Enumerable.Repeat(photo, 6).SelectMany(p => p)).Concat(new[] { "show" }).ToArray());
             Assert.Equal(5, Part(Show(output, 1), "own [").Split('\n').Count(l => l.Contains("PackPreviewItem]")));
             Assert.Contains("premiumAlbum [ConfirmPopup open", Show(output, 1));
@@ -215,7 +159,7 @@ namespace Game.Tests
             for (int i = 1; i <= 16; i++)
                 File.Copy(Picture(), Path.Combine(album, "p" + i.ToString("00") + ".png"));
             host.Environment["FB_PHOTOS_DIR"] = Path.GetDirectoryName(album);
-            string output = Run(host, "call SelectPackMenu.OnOwnPuzzlesClick true", "wait 1", "call SelectPackMenu.OnFacebookPhotosClick", "wait 1",
+            string output = host.Run(InSelect, "call SelectPackMenu.OnOwnPuzzlesClick true", "wait 1", "call SelectPackMenu.OnFacebookPhotosClick", "wait 1",
                 "call FBLoginPopup.OnFacebookLoginClick", "wait 1", "show", "call FacebookSelect.OnNextPageClick", "wait 1", "show",
                 "call OwnSelectPack.OnFacebookPreviewClick Holidays%2Fp16.png", "wait 1", "call ScaleAndCrop.Done", "wait 1", "show");
             Assert.Contains("Holidays [GSInstantiatePoolItem, FBAlbumItem, Toggle on]", Show(output, 1));
@@ -224,7 +168,7 @@ namespace Game.Tests
             Assert.Contains("pagingText [Text \"15 - 16\"]", page);
             Assert.Contains("Holidays%2Fp16.png [GSInstantiatePoolItem, FBPreviewItem]", page);
             Assert.Contains("_sprite [RawImage image 128x85]", Part(Show(output, 3), "packPreviewController ["));
-            Assert.Contains("\"type\": 4", Library(host));
+            Assert.Contains("\"type\": 4", host.Data("library.json"));
             // The user's profile is reported after login, as JSON.
             string report = host.Reports().Split('\n').First(l => l.StartsWith("action=fbinfo&info="));
             var info = JsonDocument.Parse(Uri.UnescapeDataString(report.Substring("action=fbinfo&info=".Length))).RootElement;
@@ -236,7 +180,7 @@ namespace Game.Tests
         {
             var host = new HostRun();
             host.Environment["FB_STUB_LOGIN"] = "fail";
-            string output = Run(host, "call SelectPackMenu.OnOwnPuzzlesClick true", "wait 1", "call SelectPackMenu.OnFacebookPhotosClick", "wait 1",
+            string output = host.Run(InSelect, "call SelectPackMenu.OnOwnPuzzlesClick true", "wait 1", "call SelectPackMenu.OnFacebookPhotosClick", "wait 1",
                 "call FBLoginPopup.OnFacebookLoginClick", "wait 1", "show");
             Assert.Contains("content [Text \"Could not connect. Please check your connection and try again.\"]", Part(Show(output, 1), "connectErrorPopup [Popup open"));
             Assert.Contains("facebookPopup [Popup, ", Show(output, 1));
@@ -247,7 +191,7 @@ namespace Game.Tests
         public void OpenedNewsAreMarkedReadAndAPackNewsOpensTheStore()
         {
             var host = new HostRun();
-            string output = Run(host, "show", "call SelectPackMenu.OnNewsPopupClick true", "wait 1", "show",
+            string output = host.Run(InSelect, "show", "call SelectPackMenu.OnNewsPopupClick true", "wait 1", "show",
                 "call SelectPackMenu.OnNewsItemClick 1", "wait 2", "show");
             Assert.Contains("notificationCount [NotificationCountIndicator]\n          text [Text \"2\"]", Part(Show(output, 1), "newsPopupButton ["));
             string news = Part(Show(output, 2), "newsPopup [");
@@ -255,7 +199,7 @@ namespace Game.Tests
             Assert.Contains("title [Text \"Welcome!\"]", news);
             // Opening marks them read: the badge goes, and they stay read.
             Assert.DoesNotContain("notificationCount", news);
-            Assert.Contains("\"news_readed\": [\n  1,\n  2\n ]", File.ReadAllText(Path.Combine(host.DataPath, "profile.json")));
+            Assert.Contains("\"news_readed\": [\n  1,\n  2\n ]", host.Data("profile.json"));
             Assert.StartsWith("scene Store", Show(output, 3));
             Assert.Contains("packName [Text \"Pets\"]", Part(Show(output, 3), "PackPreviewStore ["));
         }
@@ -264,9 +208,9 @@ namespace Game.Tests
         public void ACategoryNewsOpensThatCategoryInTheStore()
         {
             var host = new HostRun();
-            string news = Path.Combine(ServerCopy(host), "news.json");
+            string news = Path.Combine(host.ServerCopy(), "news.json");
             File.WriteAllText(news, File.ReadAllText(news).Replace("\"type\": \"pack\",\n   \"value\": \"2\"", "\"type\": \"category\",\n   \"value\": \"2\""));
-            string output = Run(host, "call SelectPackMenu.OnNewsPopupClick true", "wait 1", "call SelectPackMenu.OnNewsItemClick 1", "wait 3", "show");
+            string output = host.Run(InSelect, "call SelectPackMenu.OnNewsPopupClick true", "wait 1", "call SelectPackMenu.OnNewsItemClick 1", "wait 3", "show");
             Assert.Contains("Store_Category_Selected {Category_ID: 2", output);
         }
 
@@ -275,10 +219,10 @@ namespace Game.Tests
         {
             var host = new HostRun();
             // A long pack, so that its download lasts long enough to be seen.
-            string pack = Path.Combine(ServerCopy(host), "packs", "1", "pack.json");
+            string pack = Path.Combine(host.ServerCopy(), "packs", "1", "pack.json");
             var pictures = string.Join(",", Enumerable.Repeat("{\"image\": \"peak.png\", \"preview\": \"peak_s.png\"}", 300));
             File.WriteAllText(pack, "{\"id\": 1, \"name\": \"Mountains\", \"icon\": \"icon.png\", \"pictures\": [" + pictures + "]}");
-            string output = Run(host, "call SelectData.DownloadPack 1", "wait 3", "call SelectPackMenu.OnDlPopupClick true", "wait 1",
+            string output = host.Run(InSelect, "call SelectData.DownloadPack 1", "wait 3", "call SelectPackMenu.OnDlPopupClick true", "wait 1",
                 "call SelectPackMenu.OnDlPackPause DownloadItem(Clone)", "wait 1", "show", "wait 1", "show",
                 "call SelectPackMenu.OnDlPackResume DownloadItem(Clone)", "wait 1", "show",
                 "call SelectPackMenu.OnDlPackCancel DownloadItem(Clone)", "call SelectPackMenu.OnConfirmCancelDownload", "wait 2", "show");
@@ -297,7 +241,7 @@ namespace Game.Tests
         public void ArrivalMessagesOpenTheirTabOrPopupAndTheBackKeyClosesTheTopmost()
         {
             var host = new HostRun();
-            string output = host.Run(ToSelect.Concat(new[] { "show", "key escape", "show" }).Concat(AcceptTerms).Concat(new[] {
+            string output = host.Run(ToSelect.Concat(new[] { "show", "key escape", "show" }).Concat(AcceptSelectTerms).Concat(new[] {
                 "call Messenger.AddSceneMessage InProgressTab", "key escape", "wait 2", Play[0], Play[1], Play[2], "show",
                 "call Messenger.AddSceneMessage FailedLoadGameboardPicture", "key escape", "wait 2", Play[0], Play[1], Play[2], "show",
                 "key escape", "call Messenger.AddSceneMessage Pack 0", "key escape", "wait 2", Play[0], Play[1], Play[2], "show",
@@ -317,10 +261,10 @@ namespace Game.Tests
         {
             var host = new HostRun();
             // A Wave 6x7 save of the Welcome pack's second picture; the server's default is Classic 3x4.
-            Run(host, "call SelectPackMenu.OnPackClick 0", "wait 1", "call SelectPackMenu.OnPackPreviewClick 2", "wait 1",
+            host.Run(InSelect, "call SelectPackMenu.OnPackClick 0", "wait 1", "call SelectPackMenu.OnPackPreviewClick 2", "wait 1",
                 "call StartGamePopup.OnWaveToggleClick", "call StartGamePopup.OnSizeClick _6x7", "call SelectPackMenu.OnPlayClick", "wait 3");
-            string output = host.Run(BackToSelect.Concat(new[] { "call SelectPackMenu.OnPackClick 0", "wait 1", "key escape", "wait 1",
-                "call SelectData.DownloadPack 2", "wait 1", "call SelectPackMenu.OnPackClick 2", "wait 1", "call SelectPackMenu.OnPackPreviewClick 6", "wait 1", "show" }).ToArray());
+            string output = host.Run(BackToSelect, new[] { "call SelectPackMenu.OnPackClick 0", "wait 1", "key escape", "wait 1",
+                "call SelectData.DownloadPack 2", "wait 1", "call SelectPackMenu.OnPackClick 2", "wait 1", "call SelectPackMenu.OnPackPreviewClick 6", "wait 1", "show" });
             string popup = Part(Show(output, 1), "startGamePopup [");
             Assert.Contains("classicShape [ToggleExtended, Toggle on]", popup);
             Assert.Contains("waveShape [ToggleExtended, Toggle off]", popup);

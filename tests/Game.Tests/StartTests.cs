@@ -3,29 +3,23 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
     /// <summary>The Start scene's jobs through the host: start-up, consent, server config, links, ads, picker.</summary>
     public class StartTests
     {
-        const string Accept = "call GDPRInitialPopup.OnAcceptClick";
-
         static string Settings(HostRun host)
         {
-            return File.ReadAllText(Path.Combine(host.DataPath, "settings.json")) + File.ReadAllText(Path.Combine(host.DataPath, "PlayerPrefs.json"));
-        }
-
-        static string LastShow(string output)
-        {
-            return output.Substring(output.LastIndexOf("scene ", StringComparison.Ordinal));
+            return host.Data("settings.json") + host.Data("PlayerPrefs.json");
         }
 
         [Fact]
         public void FirstStartAsksForConsentAndAcceptStoresItAndOpensTheMainMenu()
         {
             var host = new HostRun();
-            string output = host.Run("wait 5", "show", Accept, "wait 4", "show");
+            string output = host.Run("wait 5", "show", AcceptConsent, "wait 4", "show");
             string asking = output.Substring(0, output.IndexOf("scene Main", StringComparison.Ordinal));
             Assert.Contains("scene Start", asking);
             Assert.Contains("InitialPopup [GDPRInitialPopup open", asking);
@@ -43,7 +37,7 @@ namespace Game.Tests
         public void SecondStartGoesStraightToTheMainMenu()
         {
             var host = new HostRun();
-            host.Run("wait 3", Accept, "wait 4");
+            host.Run(ToMain);
             string output = host.Run("wait 5", "show");
             Assert.StartsWith("scene Main", LastShow(output));
             Assert.DoesNotContain("Your privacy", output);
@@ -69,7 +63,7 @@ namespace Game.Tests
         public void RevokeReachesAdsAndServerAtOnceAndTheNextStartAsksAgain()
         {
             var host = new HostRun();
-            string output = host.Run("wait 3", Accept, "wait 4", "call SettingsPopupManager.OnConfirmReviseConsentsClick");
+            string output = host.Run(ToMain, "call SettingsPopupManager.OnConfirmReviseConsentsClick");
             Assert.Contains("saveConsentParams(False, 1, , , )", output);
             Assert.EndsWith("allowed_purpose_ad_selection_and_delivery=false&allowed_purpose_measurement=false\n", host.Reports());
             output = host.Run("wait 5", "show");
@@ -81,7 +75,7 @@ namespace Game.Tests
         {
             var host = new HostRun();
             host.Environment["STUB_DEEPLINK"] = "jigsaw://open?n=1";
-            string output = host.Run("wait 3", Accept, "wait 6", "show", "call TermsPopup.OnConfirmClick");
+            string output = host.Run("wait 3", AcceptConsent, "wait 6", "show", "call TermsPopup.OnConfirmClick");
             Assert.Contains("terms [Popup open, TermsPopup", LastShow(output));
             Assert.Contains("body [Text \"We have updated our terms of use.\"]", LastShow(output));
             Assert.Contains("\"s_terms_id\": 1", Settings(host));
@@ -93,17 +87,10 @@ namespace Game.Tests
         [Fact]
         public void ServerBannerPositionLeftIsApplied()
         {
-            string server = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(server, "stubs/JalteVio.android/server")))
-                server = Path.GetDirectoryName(server);
             var host = new HostRun();
-            string copy = Path.Combine(host.DataPath, "server");
-            Directory.CreateDirectory(copy);
-            foreach (string file in Directory.GetFiles(Path.Combine(server, "stubs/JalteVio.android/server"), "*.json"))
-                File.Copy(file, Path.Combine(copy, Path.GetFileName(file)));
+            string copy = host.ServerCopy();
             File.WriteAllText(Path.Combine(copy, "news.json"), File.ReadAllText(Path.Combine(copy, "news.json")).Replace("\"banner_pos_phone\": \"right\"", "\"banner_pos_phone\": \"left\""));
-            host.Environment["JALTEVIO_SERVER"] = copy;
-            string output = host.Run("wait 3", Accept, "wait 2");
+            string output = host.Run("wait 3", AcceptConsent, "wait 2");
             Assert.Contains("position update Left", output);
             Assert.Contains("\"s_banner_pos\": 0", Settings(host));
         }
@@ -114,7 +101,7 @@ namespace Game.Tests
             var host = new HostRun();
             host.Environment["STUB_PUSH_MESSAGE"] = "c=3&link_id=P9";
             host.Environment["STUB_DEEPLINK"] = "jigsaw://open?p=2&link_id=L7&click_id=C7";
-            string output = host.Run("wait 3", Accept, "wait 6", "show");
+            string output = host.Run("wait 3", AcceptConsent, "wait 6", "show");
             Assert.Contains("adding instant msg t: Category v: 3", output);
             Assert.Contains("adding instant msg t: Pack v: 2", output);
             string reports = host.Reports();
@@ -130,7 +117,7 @@ namespace Game.Tests
         public void AdsStartOnceWithTheConsentAndTheSessionIsReported()
         {
             var host = new HostRun();
-            string output = host.Run("wait 3", Accept, "wait 1");
+            string output = host.Run("wait 3", AcceptConsent, "wait 1");
             Assert.Single(Regex.Matches(output, "initializeUnity\\("));
             Assert.Contains("startAds(True, True, True, True, True)", output);
             Assert.Contains("setShowParams(3, game)", output);

@@ -4,36 +4,17 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
     /// <summary>The Store scene's jobs through the host: main page, category, preview, free and paid packs, restore, downloads, gifts, offers, terms and back key.</summary>
     public class StoreTests
     {
-        /// <summary>Start, consent, Main, then the Store; the first visit opens the new terms, which the last two commands accept.</summary>
-        static readonly string[] ToStore = { "wait 4", "call GDPRInitialPopup.OnAcceptClick", "wait 4", "call SceneLoader.LoadScene Store", "wait 3" };
+        /// <summary>Start, consent, Main, then the Store; the first visit opens the new terms, which AcceptTerms accepts.</summary>
+        static readonly string[] ToStore = ToMain.Concat(new[] { "call SceneLoader.LoadScene Store", "wait 3" }).ToArray();
         static readonly string[] AcceptTerms = { "call TermsPopup.OnConfirmClick", "call PopupManagerStore.CloseTerms" };
-
-        static string Run(HostRun host, params string[] commands)
-        {
-            return host.Run(ToStore.Concat(AcceptTerms).Concat(commands).ToArray());
-        }
-
-        /// <summary>The last show's object (the first line starting with name) and everything below it.</summary>
-        static string Part(string output, string name)
-        {
-            string[] lines = output.Substring(Math.Max(0, output.LastIndexOf("scene ", StringComparison.Ordinal))).Split('\n');
-            int at = Array.FindIndex(lines, l => l.TrimStart().StartsWith(name, StringComparison.Ordinal));
-            if (at < 0) return "";
-            int indent = lines[at].Length - lines[at].TrimStart().Length;
-            var part = lines.Skip(at + 1).TakeWhile(l => l.Length - l.TrimStart().Length > indent);
-            return string.Join("\n", new[] { lines[at] }.Concat(part));
-        }
-
-        static string Settings(HostRun host)
-        {
-            return File.ReadAllText(Path.Combine(host.DataPath, "settings.json"));
-        }
+        static readonly string[] InStore = ToStore.Concat(AcceptTerms).ToArray();
 
         static bool Downloaded(HostRun host, int pack)
         {
@@ -41,27 +22,10 @@ namespace Game.Tests
             return Directory.Exists(dir) && Directory.GetFiles(dir, "*_s.png").Length > 0;
         }
 
-        /// <summary>A copy of the game server's stand-in, to be changed by a test and named by JALTEVIO_SERVER.</summary>
-        static string ServerCopy(HostRun host)
-        {
-            string dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "stubs", "JalteVio.android", "server")))
-                dir = Path.GetDirectoryName(dir);
-            string from = Path.Combine(dir, "stubs", "JalteVio.android", "server"), to = Path.Combine(host.DataPath, "..", Path.GetFileName(host.DataPath) + "-server");
-            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                string target = Path.Combine(to, Path.GetRelativePath(from, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
-            host.Environment["JALTEVIO_SERVER"] = to;
-            return to;
-        }
-
         [Fact]
         public void MainPageShowsTheServersRowsFeaturedStripAndTabsAndAsksForPrices()
         {
-            string output = Run(new HostRun(), "show");
+            string output = new HostRun().Run(InStore, "show");
             string page = Part(output, "StoreMainPage [");
             Assert.Contains("Naturex1 [", page);
             Assert.Contains("Animalsx2 [", page);
@@ -78,8 +42,8 @@ namespace Game.Tests
         public void MainPageThatFailsToLoadOpensTheErrorPopup()
         {
             var host = new HostRun();
-            File.Delete(Path.Combine(ServerCopy(host), "MainPageStore.json"));
-            string output = host.Run(ToStore.Concat(new[] { "show" }).ToArray());
+            File.Delete(Path.Combine(host.ServerCopy(), "MainPageStore.json"));
+            string output = host.Run(ToStore, "show");
             Assert.Contains("failOpenStore [Popup open", output);
             Assert.Contains("content [Text \"Could not connect.", Part(output, "failOpenStore ["));
             Assert.DoesNotContain("Mountains_1", Part(output, "StoreMainPage ["));
@@ -88,7 +52,7 @@ namespace Game.Tests
         [Fact]
         public void CategoryOpensFromItsTabAndFromAMessageByName()
         {
-            string output = Run(new HostRun(), "call StoreMenu.OnCategoryTabMainPageClick Nature_1", "wait 2", "show",
+            string output = new HostRun().Run(InStore, "call StoreMenu.OnCategoryTabMainPageClick Nature_1", "wait 2", "show",
                 "call Messenger.AddInstantMessage Category Animals", "wait 2", "show");
             string nature = Part(output.Substring(0, output.LastIndexOf("scene Store", StringComparison.Ordinal)), "CategoriesStore [");
             string animals = Part(output, "CategoriesStore [");
@@ -104,7 +68,7 @@ namespace Game.Tests
         public void PackPreviewShowsThePicturesAndFollowsThePacksState()
         {
             var host = new HostRun();
-            string output = Run(host, "call StoreMenu.OnPackClick Pets_2", "wait 2", "show",
+            string output = host.Run(InStore, "call StoreMenu.OnPackClick Pets_2", "wait 2", "show",
                 "call StoreMenu.OnPackBuyClick PackPreviewStore/packItem", "wait 2", "show");
             string before = Part(output.Substring(0, output.LastIndexOf("scene Store", StringComparison.Ordinal)), "PackPreviewStore [");
             Assert.Equal(4, Regex.Matches(before, "StorePackPreviewItem").Count);
@@ -120,13 +84,13 @@ namespace Game.Tests
         public void FreePackDownloadsAndPlayGoesToSelectWithThePack()
         {
             var host = new HostRun();
-            string output = Run(host, "call StoreMenu.OnPackBuyClick Mountains_1", "wait 2", "show",
+            string output = host.Run(InStore, "call StoreMenu.OnPackBuyClick Mountains_1", "wait 2", "show",
                 "call StoreMenu.OnCategoryTabClick Nature_1", "wait 1", "call StoreMenu.OnMainCategoryClick", "wait 2", "show",
                 "call StoreMenu.OnPackPlayClick Mountains_1", "wait 2", "show");
             string store = output.Substring(0, output.LastIndexOf("scene ", StringComparison.Ordinal));
             Assert.Contains("playButton [Button]", Part(store.Substring(0, store.LastIndexOf("scene Store", StringComparison.Ordinal)), "Mountains_1 ["));
             Assert.True(Downloaded(host, 1));
-            Assert.Contains("\"s_downloads_count\": 1", Settings(host));
+            Assert.Contains("\"s_downloads_count\": 1", host.Data("settings.json"));
             // The reloaded main page leaves the owned pack out of the featured strip.
             Assert.DoesNotContain("1 [GSInstantiatePoolItem, FeaturedItem]", Part(store, "featuredGridController ["));
             Assert.Contains("2 [GSInstantiatePoolItem, FeaturedItem]", Part(store, "featuredGridController ["));
@@ -138,7 +102,7 @@ namespace Game.Tests
         public void PaidPackBuyIsRefusedAndNothingIsCounted()
         {
             var host = new HostRun();
-            string output = Run(host, "call StoreMenu.OnPackBuyClick Seaside_3", "wait 2", "show");
+            string output = host.Run(InStore, "call StoreMenu.OnPackBuyClick Seaside_3", "wait 2", "show");
             Assert.Contains("proccessor inapp callback InAppStarted", output);
             Assert.Contains("proccessor inapp callback InAppError", output);
             Assert.Contains("proccessor inapp callback InAppEnded", output);
@@ -147,7 +111,7 @@ namespace Game.Tests
             Assert.Contains("buyButton [Button]", seaside);
             Assert.DoesNotContain("playButton", seaside);
             Assert.False(Downloaded(host, 3));
-            Assert.DoesNotContain("s_downloads_count", Settings(host));
+            Assert.DoesNotContain("s_downloads_count", host.Data("settings.json"));
         }
 
         [DllImport("JalteVio.android")] static extern void upjTestSetInAppPurchased(string inapp, int purchased);
@@ -166,7 +130,7 @@ namespace Game.Tests
             upjTestSetInAppPurchased("inapp_pack_3", 1);
             upjDeinitialize();
             if (data == null) unsetenv("JALTEVIO_DATA"); else setenv("JALTEVIO_DATA", data, 1);
-            string output = Run(host, "call StoreMenu.OnPackRestoreClick", "wait 1", "show", "call StoreMenu.OnConfirmRestoreClick", "wait 1");
+            string output = host.Run(InStore, "call StoreMenu.OnPackRestoreClick", "wait 1", "show", "call StoreMenu.OnConfirmRestoreClick", "wait 1");
             Assert.Contains("restore [Popup open", output);
             Assert.Contains("txtRestoreTitle [Text \"", output);
             Assert.Contains("in app delegate: inapp_pack_3 state: InAppPurchased ,m: restored", output);
@@ -177,7 +141,7 @@ namespace Game.Tests
         public void DownloadPausesResumesAndCancelsFromTheDownloadsPopup()
         {
             var host = new HostRun();
-            string output = Run(host, "call StoreMenu.OnPackBuyClick Pets_2", "frames 1", "call StoreData.PauseDownload 2",
+            string output = host.Run(InStore, "call StoreMenu.OnPackBuyClick Pets_2", "frames 1", "call StoreData.PauseDownload 2",
                 "call StoreSidePopups.DownloadsClick false", "wait 3", "show",
                 "call StoreMenu.OnDlPackResume downloadItem(Clone)", "wait 3", "call StoreMenu.OnPackBuyClick Mountains_1", "frames 1",
                 "call StoreData.PauseDownload 1", "call StoreSidePopups.DownloadsClick false", "wait 3",
@@ -198,8 +162,8 @@ namespace Game.Tests
         public void DownloadThatFailsOpensTheFailedDownloadPopup()
         {
             var host = new HostRun();
-            File.Delete(Path.Combine(ServerCopy(host), "packs", "2", "dog.png"));
-            string output = Run(host, "call StoreMenu.OnPackBuyClick Mountains_1", "frames 1", "call StoreData.PauseDownload 1",
+            File.Delete(Path.Combine(host.ServerCopy(), "packs", "2", "dog.png"));
+            string output = host.Run(InStore, "call StoreMenu.OnPackBuyClick Mountains_1", "frames 1", "call StoreData.PauseDownload 1",
                 "call StoreMenu.OnPackBuyClick Pets_2", "frames 1", "call StoreData.PauseDownload 2",
                 "call StoreSidePopups.DownloadsClick false", "wait 3", "call StoreData.ResumeDownload 2", "wait 3", "show");
             Assert.Contains("failDownload [ConfirmPopup open", output);
@@ -209,7 +173,7 @@ namespace Game.Tests
         [Fact]
         public void GiftCodeListsItsPackWhichOpensAsAFreePack()
         {
-            string output = Run(new HostRun(), "call FacebookStorePopup.LoadGift WELCOME", "wait 2", "show",
+            string output = new HostRun().Run(InStore, "call FacebookStorePopup.LoadGift WELCOME", "wait 2", "show",
                 "call StoreMenu.OnGiftPackClick 3", "wait 2", "show");
             Assert.Contains("description [Text \"A gift for you: the Seaside pack.\"]", Part(output, "FacebookStorePopup ["));
             string pack = Part(output, "packItem [");
@@ -222,7 +186,7 @@ namespace Game.Tests
         [Fact]
         public void OffersWithoutPricesAreDroppedAndTheSaleClockCountsDown()
         {
-            string output = Run(new HostRun(), "show", "call OfferManager.Open summer", "wait 2", "show");
+            string output = new HostRun().Run(InStore, "show", "call OfferManager.Open summer", "wait 2", "show");
             Assert.Contains("Prices for Offers loaded", output);
             Assert.DoesNotContain("at OfferLayoutController", output);
             string first = output.Substring(0, output.LastIndexOf("scene Store", StringComparison.Ordinal));
@@ -239,7 +203,7 @@ namespace Game.Tests
             string output = host.Run(ToStore.Concat(new[] { "key escape", "wait 1" }).Concat(AcceptTerms).Concat(new[] {
                 "call StoreMenu.OnPackClick Pets_2", "wait 2", "key escape", "wait 1", "show", "key escape", "wait 2", "show" }).ToArray());
             Assert.Contains("terms back button", output);
-            Assert.Contains("\"s_terms_id\": 1", Settings(host));
+            Assert.Contains("\"s_terms_id\": 1", host.Data("settings.json"));
             string store = output.Substring(0, output.LastIndexOf("scene ", StringComparison.Ordinal));
             Assert.DoesNotContain("PackPreviewStore [", store.Substring(store.LastIndexOf("scene Store", StringComparison.Ordinal)));
             Assert.Contains("scene Select", output);
@@ -249,11 +213,11 @@ namespace Game.Tests
         public void ServerConfigWithoutASizeLeavesTheSizeToThePlayerAndTheShapeToTheServer()
         {
             var host = new HostRun();
-            string news = Path.Combine(ServerCopy(host), "news.json");
+            string news = Path.Combine(host.ServerCopy(), "news.json");
             File.WriteAllText(news, File.ReadAllText(news).Replace("\"default_size\": 12,", ""));
-            host.Run("wait 4", "call GDPRInitialPopup.OnAcceptClick", "wait 4");
-            Assert.Contains("\"s_gb_size_type\": 0", Settings(host));
-            Assert.Contains("\"s_gb_shape_type\": 1", Settings(host));
+            host.Run(ToMain);
+            Assert.Contains("\"s_gb_size_type\": 0", host.Data("settings.json"));
+            Assert.Contains("\"s_gb_shape_type\": 1", host.Data("settings.json"));
         }
     }
 }
