@@ -60,7 +60,7 @@ public class CategoriesToggleController : MonoBehaviour {
 		_positions = new List<Vector3>();
 		float n = (float)categoryTabs.Count;
 		for (int i = 0; i < categoryTabs.Count; i++) {
-			scrollRect.horizontalNormalizedPosition = n > 1 ? i / (n-1) : 0f;
+			scrollRect.horizontalNormalizedPosition = n > 1 ? (float)i / (n-1) : 0f;
 			_positions.Add(scrollRect.content.localPosition);
 		}
 		scrollRect.horizontalNormalizedPosition = 0.0f;

@@ -501,14 +501,19 @@ public class GDPRManager : MonoBehaviour
         // consent string is built from those stored values.
         UpdateIABKeysForGDPRSubject();
 
+        SendConsent(consent);
+
+        this.ReturnResult();
+    }
+
+    private static void SendConsent(GDPRConsent consent)
+    {
         string consentJsonString = "action=gdpr_consent" +
             "&allowed_purpose_storage_and_access=" + (consent.AllowedPurposeStorageAndAccess ? "true" : "false") +
             "&allowed_purpose_ad_personalisation=" + (consent.AllowedPurposeAdPersonalisation ? "true" : "false") +
             "&allowed_purpose_ad_selection_and_delivery=" + (consent.AllowedPurposeAdSelectionAndDelivery ? "true" : "false") +
             "&allowed_purpose_measurement=" + (consent.AllowedPurposeMeasurement ? "true" : "false");
         UPJPlugin.upjSendGdprConsent(consentJsonString);
-
-        this.ReturnResult();
     }
 
     private void UpdateIABKeysForNotGDPRSubject()
@@ -621,8 +626,7 @@ public class GDPRManager : MonoBehaviour
         SharedData.SettingsSetBool(GDPR_MEASUREMENT_ALLOWED_KEY, false);
         SharedData.SettingsSetBool(GDPR_STORAGE_AND_ACCESS_ALLOWED_KEY, false);
         Advt.Intance.SaveGdprConsentParams(false, "1", string.Empty, string.Empty, string.Empty);
-        UPJPlugin.upjSendGdprConsent("action=gdpr_consent&allowed_purpose_storage_and_access=false&allowed_purpose_ad_personalisation=false" +
-            "&allowed_purpose_ad_selection_and_delivery=false&allowed_purpose_measurement=false");
+        SendConsent(GDPRConsent.AllDisabled());
     }
 
     /// <summary>
