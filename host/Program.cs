@@ -124,6 +124,13 @@ namespace Host
                 output.WriteLine("call: no method " + method + " with " + args.Length + " arguments on " + typeName);
                 return null;
             }
+            // Static: a component's method, a static class's or a property getter. Others, such as the
+            // in-app and premium callbacks that only the native library may answer, are refused.
+            if (info.IsStatic && !typeof(Component).IsAssignableFrom(type) && !(type.IsAbstract && type.IsSealed) && !info.Name.StartsWith("get_"))
+            {
+                output.WriteLine("call: " + typeName + "." + method + " is neither a component's nor a static class's");
+                return null;
+            }
             Component component = info.IsStatic ? null : path == null
                 ? AllObjects().SelectMany(go => go.GetComponents(type)).FirstOrDefault(c => c is Behaviour b ? b.isActiveAndEnabled : c.gameObject.activeInHierarchy)
                 : Find(path)?.GetComponent(type);

@@ -93,6 +93,7 @@ namespace Host
                 toggle.gameObject.AddComponent<ToggleExtended>();
                 sizes.Add(toggle);
             }
+            crop.gameObject.AddComponent<Canvas>();   // the crop panel fills the screen, so touches on it reach its pan
             crop.picTL = Child<RectTransform>(crop, "picTL");
             crop.picBR = Child<RectTransform>(crop, "picBR");
             crop.picTL.localPosition = new Vector3(-300, 200, 0);

@@ -139,6 +139,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADragOverTheCropViewPansThePicture()
+        {
+            var host = new HostRun();
+            host.Environment["STUB_PICKER_IMAGE"] = Picture();
+            var photo = new[] { "call SelectPackMenu.OnGalleryChooserClick", "wait 1" };
+            string output = host.Run(InSelect, new[] { "call SelectPackMenu.OnOwnPuzzlesClick true", "wait 1" }
+                .Concat(photo).Concat(new[] { "call ScaleAndCrop.Done", "wait 1" })
+                .Concat(photo).Concat(new[] { "drag 540 960 540 1060", "wait 1", "call ScaleAndCrop.Done", "wait 1" }).ToArray());
+            string[] crops = output.Split('\n').Where(l => l.StartsWith("crop rect: ")).Select(l => l.Trim()).ToArray();
+            // The 128x96 picture cut to the frame's 3:2 keeps 85 of its 96 rows: centred when untouched,
+            // moved to the end of the spare rows by the finger pushing the picture up.
+            Assert.Equal("crop rect: (x:0.00, y:5.00, width:128.00, height:85.00)", crops[0]);
+            Assert.Equal("crop rect: (x:0.00, y:10.00, width:128.00, height:85.00)", crops[1]);
+        }
+
+        [Fact]
         public void WithoutPremiumTheSixthOwnPhotoAsksForTheUpgrade()
         {
             var host = new HostRun();
