@@ -118,7 +118,14 @@ namespace AndroidPlugins
                     objectName = (string)args[0];
                     return null;
                 case "HasCamera": return true;
-                case "HasUnfinishedRequest": return 0;
+                case "HasUnfinishedRequest":
+                    // A request left open when the app was stopped in the picker, named by the setting
+                    // STUB_PICKER_PENDING: 1 with its file (STUB_PICKER_IMAGE), 2 without; it is handed over once.
+                    int pending;
+                    int.TryParse(Environment.GetEnvironmentVariable("STUB_PICKER_PENDING"), out pending);
+                    Environment.SetEnvironmentVariable("STUB_PICKER_PENDING", null);
+                    if (pending == 1) filePath = PickedImage ?? "";
+                    return pending;
                 case "GetFilePath": return filePath;
                 case "ChoosePictureFromLibrary":
                 case "TakePicture":

@@ -136,5 +136,18 @@ namespace Game.Tests
             Assert.DoesNotContain("UnitySendMessage", output);
             Assert.Contains("=> " + image, output);
         }
+
+        [Fact]
+        public void PendingPhotoRequestOpensTheOwnPhotosInsteadOfTheIntro()
+        {
+            var host = new HostRun();
+            host.Run(ToMain);
+            host.Environment["STUB_PICKER_IMAGE"] = Path.Combine(Repository(), "stubs/JalteVio.android/server/packs/0/lake.png");
+            host.Environment["STUB_PICKER_PENDING"] = "1";
+            string output = host.Run("wait 5", "show");
+            Assert.StartsWith("scene Select", LastShow(output));
+            Assert.Contains("ownTabToggle [Toggle on]", LastShow(output));
+            Assert.Contains("sourceImage [RawImage image 128x96]", Part(LastShow(output), "ScaleAndCrop ["));
+        }
     }
 }
