@@ -31,7 +31,6 @@ namespace Host
         {
             EngineHost.Reset();
             Directory.CreateDirectory(EngineHost.PersistentDataPath);
-            Environment.SetEnvironmentVariable("JALTEVIO_DATA", EngineHost.PersistentDataPath);
             setenv("JALTEVIO_DATA", EngineHost.PersistentDataPath, 1); // the native library reads the C environment
             Scenes.Register();
             EngineHost.Start("Start");
