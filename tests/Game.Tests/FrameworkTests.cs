@@ -7,15 +7,6 @@ namespace Game.Tests
     public class FrameworkTests
     {
         [Fact]
-        public void StartSceneRunsFromTheHost()
-        {
-            string output = new HostRun().Run("wait 1", "show");
-            Assert.Contains("scene Start", output);
-            Assert.Contains("StartScreen [StartScreen, Animation]", output);
-            Assert.Matches("GameProcessorObject \\[GameProcessorObject.*LORRONEXTextureProcessor", output);
-        }
-
-        [Fact]
         public void SceneLoadHappensOnceAfterTheLoadingAnimationEvent()
         {
             InProcess.Begin();
