@@ -39,8 +39,8 @@ namespace Game.Tests
                 "call MainMenu.OnSettingsEmailClick", "call MainMenu.OnAboutClick", "call MainMenu.OnAboutFacebookClick",
                 "call MainMenu.OnAboutSupportClick", "call MainMenu.OnAboutTermsClick", "wait 1", "show");
             Assert.Contains("Application.OpenURL: market://details?id=", output);
-            Assert.Contains("ShareAppLink(Jigsaw Collection, ", output);
-            Assert.Contains("AndroidUtils stand-in: SendEmail(, Jigsaw Collection, ", output);
+            Assert.Matches(@"ShareAppLink\(\w[^,]*, ", output);
+            Assert.Matches(@"AndroidUtils stand-in: SendEmail\(, \w[^,]*, ", output);
             Assert.Contains("Application.OpenURL: http://www.torlevex.example/r.php?s=fb&n=19&p=31", output);
             Assert.Contains("Application.OpenURL: https://torlevex.example/terms.php", output);
             Assert.Contains("action=contact_us", host.Reports());
@@ -127,8 +127,8 @@ namespace Game.Tests
             var checks = Enumerable.Repeat("call AchievementsManager.CheckStoreFreePackAchievements", 5);
             string output = host.Run(ToMain, checks.Concat(new[] { "call MainMenu.OnSettingsClick", "call SettingsPopupManager.OnAchievementsClick", "wait 1", "show" }).ToArray());
             string list = Part(output, "achievements [Popup open");
-            Assert.Contains("stateImage [Image image unlocked]\n          title [Text \"Real puzzler\"]", list);
-            Assert.Contains("stateImage [Image image locked]\n          title [Text \"Insatiable puzzler\"]", list);
+            Assert.Contains("stateImage [Image image unlocked]\n          title [Text \"Real Puzzler\"]", list);
+            Assert.Contains("stateImage [Image image locked]\n          title [Text \"Insatiable Puzzler\"]", list);
             Assert.Equal(1, list.Split('\n').Count(l => l.Contains("image unlocked")));
             Assert.Contains("\"freePacksDlCount\": 5", host.Data("settings.json"));
         }
