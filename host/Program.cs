@@ -31,9 +31,15 @@ namespace Host
         {
             EngineHost.Reset();
             Directory.CreateDirectory(EngineHost.PersistentDataPath);
-            setenv("JALTEVIO_DATA", EngineHost.PersistentDataPath, 1); // the native library reads the C environment
+            SetNativeDataPath(EngineHost.PersistentDataPath);
             Scenes.Register();
             EngineHost.Start("Start");
+        }
+
+        /// <summary>Where the native library keeps its data: JALTEVIO_DATA, read from the C environment.</summary>
+        public static void SetNativeDataPath(string path)
+        {
+            setenv("JALTEVIO_DATA", path, 1);
         }
 
         [System.Runtime.InteropServices.DllImport("libc")]

@@ -16,11 +16,8 @@ namespace Game.Tests
         {
             Directory.CreateDirectory(dataPath);
             EngineHost.PersistentDataPath = dataPath;
-            setenv("JALTEVIO_DATA", dataPath, 1); // the native library reads the C environment
+            Host.Program.SetNativeDataPath(dataPath);
             EngineHost.Reset();
         }
-
-        [System.Runtime.InteropServices.DllImport("libc")]
-        static extern int setenv(string name, string value, int overwrite);
     }
 }
