@@ -91,13 +91,8 @@ namespace Host
             // The board takes the buttons' clicks (GSTouchManager's default button handler in the scene).
             touches.defaultButtonHandler = board;
 
-            scene.Root<OfferManager>();
-            // The unlock toast: one achievement row, shown while its clip plays.
-            var toast = scene.Root<AchievementAnimController>();
-            var row = Child<AchievementItem>(toast, "item");
-            Set(toast, "item", row);
-            Set(row, "stateSprites", Sprites("locked", "unlocked"));
-            row.gameObject.SetActive(false);
+            Offers(scene);
+            var toast = Toast(scene);
             // The picture's loader wakes before the screen that starts the load.
             var picture = scene.Root<PicturePreviewGameboard>("PicturePreview");
             var screen = scene.Root<GameScreen>();

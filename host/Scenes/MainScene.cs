@@ -18,7 +18,7 @@ namespace Host
             scene.Root<Assets.Scripts.UI.LoadingAnimation>();
             var popups = scene.Root<PopupManagerMain>();
             var settings = scene.Root<SettingsPopupManager>();
-            scene.Root<OfferManager>();
+            Offers(scene);
             var menu = scene.Root<MainMenu>();
             var back = scene.Root<MMBackButtonHandler>();
             var daily = scene.Root<DailyPopup>();

@@ -1,5 +1,9 @@
-// The game's five scenes, set up in code (see SceneSetup), and the animation clips they play.
+// The game's five scenes, set up in code (see SceneSetup), the parts several scenes share, and the
+// animation clips they play.
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneSetup;
 
 namespace Host
 {
@@ -29,6 +33,35 @@ namespace Host
             foreach (string clip in new[] { "openPopup", "closePopup", "popupManagerOpen", "popupManagerClose", "showPremiumPrice",
                 "fbOpenAlbums", "sfo", "sfc", "featuringOpen", "featuringClose" })
                 EngineHost.RegisterClip(clip, 0.3f);
+        }
+
+        /// <summary>The unlock toast: one achievement row, shown while its clip plays.</summary>
+        static AchievementAnimController Toast(SceneSetup scene)
+        {
+            var toast = scene.Root<AchievementAnimController>();
+            var row = Set(toast, "item", Child<AchievementItem>(toast, "item"));
+            Set(row, "stateSprites", Sprites("locked", "unlocked"));
+            row.gameObject.SetActive(false);
+            scene.Wire(row, 1);
+            return toast;
+        }
+
+        /// <summary>The offer popup: its page counter sits in a badge of its own, its cards in a pool; the offer button shows only with offers.</summary>
+        static OfferManager Offers(SceneSetup scene)
+        {
+            var offers = scene.Root<OfferManager>();
+            var popup = Set(offers, "offerPopup", Child<OfferPopup>(offers, "offerPopup"));
+            var layout = Set(popup, "offerLayoutController", Child<OfferLayoutController>(popup, "offerLayoutController"));
+            layout.gameObject.AddComponent<RectTransform>();
+            layout.gameObject.AddComponent<Animation>();
+            Set(layout, "count", Child<Text>(Child<RectTransform>(layout, "counter"), "count"));
+            var offer = Prefab<OfferItem>(Set(layout, "pool", Child<GSInstantiatePool>(layout, "pool")), "offerItem");
+            foreach (string texts in new[] { "packName", "packPrice" })
+                Set(offer, texts + "s", Enumerable.Range(0, 4).Select(i => Child<Text>(offer, texts + i)).ToArray());
+            Set(offers, "offerButton", Child<OfferButton>(offers, "offerButton")).gameObject.SetActive(false);
+            foreach (MonoBehaviour part in offers.GetComponentsInChildren<MonoBehaviour>(true))
+                if (part != offers) scene.Wire(part, 1);
+            return offers;
         }
 
         public static AnimationEvent Event(float time, string function)

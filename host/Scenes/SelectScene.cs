@@ -19,7 +19,7 @@ namespace Host
             scene.Root<SceneLoader>();
             scene.Root<Assets.Scripts.UI.LoadingAnimation>();
             var popups = scene.Root<PopupManagerSelect>();
-            scene.Root<OfferManager>();
+            Offers(scene);
             var preview = scene.Root<PackPreview>();
             var crop = scene.Root<ScaleAndCrop>();
             var side = scene.Root<SelectSidePopups>();
@@ -63,7 +63,8 @@ namespace Host
             var facebook = Get<FacebookSelect>(menu.own, "facebookSelect");
             var albums = Get<FBAlbumController>(facebook, "albumController");
             Scroll<ScrollGridDynamicLoader>(albums);
-            SpriteFields(Pool<FBAlbumItem>(albums.albumPool, "FBAlbumItem"), "sprites", 2).gameObject.AddComponent<Toggle>();
+            SpriteFields(Pool<FBAlbumItem>(albums.albumPool, "FBAlbumItem"), "sprites", 2).gameObject.AddComponent<Toggle>().group =
+                albums.gameObject.AddComponent<ToggleGroup>();   // one album on at a time
             var photos = Get<FBPreviewController>(facebook, "previewController");
             Scroll<ScrollGridDynamicLoader>(photos);
             ((RectTransform)photos.transform).sizeDelta = new Vector2(300, 700);   // two photos a row: pages of 14

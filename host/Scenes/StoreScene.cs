@@ -19,7 +19,7 @@ namespace Host
             scene.Root<SceneLoader>();
             scene.Root<Assets.Scripts.UI.LoadingAnimation>();
             var popups = scene.Root<PopupManagerStore>();
-            var offers = scene.Root<OfferManager>();
+            Offers(scene);
             var content = scene.Root<StoreDownloadedContent>();
             content.gameObject.AddComponent<RectTransform>();
             var mainPage = scene.Root<StoreMainPage>();
@@ -31,6 +31,7 @@ namespace Host
             var gifts = scene.Root<FacebookStorePopup>();
             var menu = scene.Root<StoreMenu>();
             scene.Root<StoreBackButtonHandle>();
+            Toast(scene);
 
             // What the scene file holds: scroll views with their content, pools with their prefabs.
             b.Pool(menu, "loadingIndcatorPool", b.Prefab<LoadIndicator>("loadIndicator").gameObject);
@@ -41,7 +42,9 @@ namespace Host
             var toggle = b.Add<Toggle>(tab, "toggle");
             toggle.targetGraphic = toggle.gameObject.AddComponent<Image>();
             tab.toggleSprites = Sprites("tab");
-            b.Pool(b.Scroll<CategoriesToggleController>(menu, "categoriesToggle", null), "pool", tab.gameObject);
+            var strip = b.Scroll<CategoriesToggleController>(menu, "categoriesToggle", null);
+            toggle.group = strip.gameObject.AddComponent<ToggleGroup>();   // one tab on at a time
+            b.Pool(strip, "pool", tab.gameObject);
             var featuredStore = b.Add<FeaturedStore>(content, "featuredStore");
             Set(menu, "featured", featuredStore);
             var featured = b.Scroll<FeaturedGridController>(featuredStore, "featuredGridController", typeof(ScrollHorizontalDynamicLoader));
@@ -67,16 +70,6 @@ namespace Host
             downloadItem.bgSprites = Sprites("even", "odd");
             b.Pool(downloadList, "downloadskPool", downloadItem.gameObject);
             b.Add<DownloadPopupButton>(downloads, "downloadButton").gameObject.AddComponent<Button>();
-            // The offer popup: its page counter sits in a badge of its own, its cards in a pool.
-            var layout = b.Add<OfferLayoutController>(b.Add<OfferPopup>(offers, "offerPopup"), "offerLayoutController");
-            layout.gameObject.AddComponent<RectTransform>();
-            layout.gameObject.AddComponent<Animation>();
-            Set(layout, "count", b.Child<Text>(b.Child<RectTransform>(layout.transform, "counter").transform, "count"));
-            var offer = b.Prefab<OfferItem>("offerItem");
-            Set(offer, "packNames", b.Texts(offer, "packName"));
-            Set(offer, "packPrices", b.Texts(offer, "packPrice"));
-            b.Pool(layout, "pool", offer.gameObject);
-            b.Add<OfferButton>(offers, "offerButton").gameObject.SetActive(false);
             b.Add<TermsPopup>(b.Add<Popup>(popups, "terms"), null).gameObject.AddComponent<Animation>();
             foreach (Component part in b.parts)
                 scene.Wire(part, 1);
@@ -179,14 +172,6 @@ namespace Host
                 item.gameObject.AddComponent<Image>();
                 Set(item, "bgSprites", Sprites("even", "odd"));
                 return item.gameObject;
-            }
-
-            public Text[] Texts(Component owner, string name)
-            {
-                var texts = new Text[4];
-                for (int i = 0; i < texts.Length; i++)
-                    texts[i] = Child<Text>(owner.transform, name + i);
-                return texts;
             }
         }
     }

@@ -174,16 +174,22 @@ namespace Game.Tests
             Directory.CreateDirectory(album);
             for (int i = 1; i <= 16; i++)
                 File.Copy(Picture(), Path.Combine(album, "p" + i.ToString("00") + ".png"));
+            Directory.CreateDirectory(Path.Combine(host.DataPath + "-photos", "Pets"));
+            File.Copy(Picture(), Path.Combine(host.DataPath + "-photos", "Pets", "p01.png"));
             host.Environment["FB_PHOTOS_DIR"] = Path.GetDirectoryName(album);
             string output = host.Run(InSelect, "call SelectPackMenu.OnOwnPuzzlesClick true", "wait 1", "call SelectPackMenu.OnFacebookPhotosClick", "wait 1",
-                "call FBLoginPopup.OnFacebookLoginClick", "wait 1", "show", "call FacebookSelect.OnNextPageClick", "wait 1", "show",
+                "call FBLoginPopup.OnFacebookLoginClick", "wait 1", "show", "call OwnSelectPack.OnFacebookAlbumClick Pets", "wait 1", "show",
+                "call OwnSelectPack.OnFacebookAlbumClick Holidays", "wait 1", "call FacebookSelect.OnNextPageClick", "wait 1", "show",
                 "call OwnSelectPack.OnFacebookPreviewClick Holidays%2Fp16.png", "wait 1", "call ScaleAndCrop.Done", "wait 1", "show");
             Assert.Contains("Holidays [GSInstantiatePoolItem, FBAlbumItem, Toggle on]", Show(output, 1));
             Assert.Contains("pagingText [Text \"1 - 14\"]", Show(output, 1));
-            string page = Part(Show(output, 2), "previewController [");
+            // One album on at a time: the scene's toggle group switches the other off.
+            Assert.Contains("Holidays [GSInstantiatePoolItem, FBAlbumItem, Toggle off]", Show(output, 2));
+            Assert.Contains("Pets [GSInstantiatePoolItem, FBAlbumItem, Toggle on]", Show(output, 2));
+            string page = Part(Show(output, 3), "previewController [");
             Assert.Contains("pagingText [Text \"15 - 16\"]", page);
             Assert.Contains("Holidays%2Fp16.png [GSInstantiatePoolItem, FBPreviewItem]", page);
-            Assert.Contains("_sprite [RawImage image 128x85]", Part(Show(output, 3), "packPreviewController ["));
+            Assert.Contains("_sprite [RawImage image 128x85]", Part(Show(output, 4), "packPreviewController ["));
             Assert.Contains("\"type\": 4", host.Data("library.json"));
             // The user's profile is reported after login, as JSON.
             string report = host.Reports().Split('\n').First(l => l.StartsWith("action=fbinfo&info="));

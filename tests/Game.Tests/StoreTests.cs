@@ -54,8 +54,13 @@ namespace Game.Tests
         {
             string output = new HostRun().Run(InStore, "call StoreMenu.OnCategoryTabMainPageClick Nature_1", "wait 2", "show",
                 "call Messenger.AddInstantMessage Category Animals", "wait 2", "show");
-            string nature = Part(output.Substring(0, output.LastIndexOf("scene Store", StringComparison.Ordinal)), "CategoriesStore [");
+            string before = output.Substring(0, output.LastIndexOf("scene Store", StringComparison.Ordinal));
+            string nature = Part(before, "CategoriesStore [");
             string animals = Part(output, "CategoriesStore [");
+            // One tab on at a time: the scene's toggle group switches the others off.
+            Assert.Contains("toggle [Toggle on", Part(Part(before, "categoriesToggle ["), "Nature_1 ["));
+            Assert.Contains("toggle [Toggle off", Part(Part(output, "categoriesToggle ["), "Nature_1 ["));
+            Assert.Contains("toggle [Toggle on", Part(Part(output, "categoriesToggle ["), "Animals_2 ["));
             Assert.Contains("Mountains_1 [", nature);
             Assert.Contains("Seaside_3 [", nature);
             Assert.Equal(1, Regex.Matches(animals, @"row_ \[").Count);
@@ -84,13 +89,17 @@ namespace Game.Tests
         public void FreePackDownloadsAndPlayGoesToSelectWithThePack()
         {
             var host = new HostRun();
-            string output = host.Run(InStore, "call StoreMenu.OnPackBuyClick Mountains_1", "wait 2", "show",
+            // The fifth free pack: four downloads before it stand in for the earlier ones.
+            var earlier = Enumerable.Repeat("call AchievementsManager.CheckStoreFreePackAchievements", 4);
+            string output = host.Run(InStore.Concat(earlier), "call StoreMenu.OnPackBuyClick Mountains_1", "wait 1", "show",
                 "call StoreMenu.OnCategoryTabClick Nature_1", "wait 1", "call StoreMenu.OnMainCategoryClick", "wait 2", "show",
                 "call StoreMenu.OnPackPlayClick Mountains_1", "wait 2", "show");
             string store = output.Substring(0, output.LastIndexOf("scene ", StringComparison.Ordinal));
             Assert.Contains("playButton [Button]", Part(store.Substring(0, store.LastIndexOf("scene Store", StringComparison.Ordinal)), "Mountains_1 ["));
             Assert.True(Downloaded(host, 1));
             Assert.Contains("\"s_downloads_count\": 1", host.Data("settings.json"));
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("title [Text \"Real Puzzler\"]", Part(store.Substring(0, store.LastIndexOf("scene Store", StringComparison.Ordinal)), "AchievementAnimController ["));
             // The reloaded main page leaves the owned pack out of the featured strip.
             Assert.DoesNotContain("1 [GSInstantiatePoolItem, FeaturedItem]", Part(store, "featuredGridController ["));
             Assert.Contains("2 [GSInstantiatePoolItem, FeaturedItem]", Part(store, "featuredGridController ["));
@@ -186,7 +195,10 @@ namespace Game.Tests
         [Fact]
         public void OffersWithoutPricesAreDroppedAndTheSaleClockCountsDown()
         {
-            string output = new HostRun().Run(InStore, "show", "call OfferManager.Open summer", "wait 2", "show");
+            // Outside the Store too (Main here) the popup shows its texts.
+            string output = new HostRun().Run(ToMain.Concat(new[] { "call OfferManager.Open summer", "wait 1", "show" }).Concat(InStore.Skip(ToMain.Length)),
+                "show", "call OfferManager.Open summer", "wait 2", "show");
+            Assert.Contains("lblHeader [Text \"Special offer\"]", Part(Show(output, 1), "OfferManager ["));
             Assert.Contains("Prices for Offers loaded", output);
             Assert.DoesNotContain("at OfferLayoutController", output);
             string first = output.Substring(0, output.LastIndexOf("scene Store", StringComparison.Ordinal));
