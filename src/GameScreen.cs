@@ -762,8 +762,6 @@ public class GameScreen : MonoBehaviour
         // exactly two words.
         string label = parts.Length == 2 ? parts[1] : "None";
 
-        EventManager.TrackDownloadsCount();
-
         // Free packs log start and completion immediately and download directly. Paid packs go
         // through an in-app purchase with the same parameters.
         if (packItem.IsFreePack)
@@ -793,6 +791,7 @@ public class GameScreen : MonoBehaviour
 
                 EventParameterNames.Price, packItem.packInfo.app_store_price.ToString());
 
+            EventManager.TrackDownloadsCount();
             this.storeData.DownloadPack(packItem.packId);
         }
         else

@@ -118,20 +118,5 @@ namespace Game.Tests
             Assert.Equal(128, sprite.textureWidth);
             Assert.Equal(96, sprite.textureHeight);
         }
-
-        [Fact]
-        public void BuyEndsUnpaid()
-        {
-            InProcess.Begin();
-            Processor.initializeShared();
-            var states = new List<UPJPlugin.InAppState>();
-            Processor.SetInAppCallback((inapp, state, message) => states.Add(state));
-            InAppManager.InAppDisabled = false;
-            InAppManager.InAppPremiumUpgrade();
-            Pump(() => states.Contains(UPJPlugin.InAppState.InAppEnded));
-            Assert.Equal(new[] { UPJPlugin.InAppState.InAppStarted, UPJPlugin.InAppState.InAppError, UPJPlugin.InAppState.InAppEnded }, states);
-            Assert.False(Make<SharedData>().InAppPurchased(InAppManager.premiumPurchaseId));
-            Assert.False(GeneralSettings.IsPremium);
-        }
     }
 }

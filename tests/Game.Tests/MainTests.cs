@@ -110,13 +110,18 @@ namespace Game.Tests
         [Fact]
         public void CompletedPuzzleShowsItsUnlockToastsOneAfterAnother()
         {
-            string output = new HostRun().Run(ToMain, "call MainMenu.OnDailyPackClick DailyPopup/dailyPuzzle", "wait 1", "call MainMenu.OnPlayDailyClick",
-                "wait 4", "call GameScreen.OnPuzzleCompleted", "frames 2", "show", "wait 2", "show", "wait 2.5", "show");
+            var host = new HostRun();
+            string output = host.Run(ToMain, "call MainMenu.OnDailyPackClick DailyPopup/dailyPuzzle", "wait 1", "call MainMenu.OnPlayDailyClick",
+                "wait 4", "call GameScreen.OnPuzzleCompleted", "frames 2", "show", "wait 2", "show", "wait 2.5", "show",
+                "wait 3", "call GameScreen.OnPackBuyClick GameScreen/ResultPopup/content/Recommendations/content/RecommendedItem(Clone)[1]/content/StorePackItem(Clone)", "wait 1");
             string[] shows = output.Split(new[] { "\nscene Game" }, StringSplitOptions.None);
             Assert.Contains("title [Text \"12 pieces\"]", Part("\nscene " + shows[1], "AchievementAnimController"));
             Assert.Contains("title [Text \"Speedy\"]", Part("\nscene " + shows[2], "AchievementAnimController"));
             Assert.Equal("  AchievementAnimController [AchievementAnimController, Animation]", Part("\nscene " + shows[3], "AchievementAnimController"));
             Assert.Contains("ResultPopup [Popup open", shows[3]);
+            // A recommended paid pack bought from the result popup is refused: no download is counted.
+            Assert.Contains("proccessor inapp callback InAppEnded", shows[3]);
+            Assert.DoesNotContain("s_downloads_count", host.Data("settings.json"));
         }
 
         /// <summary>Free pack downloads count toward the download achievements: the fifth unlocks the first one, listed as unlocked.</summary>

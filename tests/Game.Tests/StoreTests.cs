@@ -34,6 +34,9 @@ namespace Game.Tests
             Assert.Contains("Pets_2 [", page);
             string featured = Part(output, "featuredGridController [");
             Assert.Equal(3, Regex.Matches(featured, @"^\s+\d \[GSInstantiatePoolItem, FeaturedItem\]", RegexOptions.Multiline).Count);
+            // A label is its text, then its colour: "New blue".
+            Assert.Contains("imgPackTitle [Image image blue]\n            lblPackName [Text \"Pets\"]\n            lblPackLabel [Text \"New\"]", featured);
+            Assert.Contains("labelText [Text \"Free\"]\n              label [Image image green]", Part(page, "Mountains_1 ["));
             Assert.Contains("Animals_2 [GSInstantiatePoolItem, CategoryTabItem", Part(output, "categoriesToggle ["));
             Assert.Contains("MainPageStore prices loaded", output);
         }
