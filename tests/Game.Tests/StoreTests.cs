@@ -98,11 +98,12 @@ namespace Game.Tests
                 "call StoreMenu.OnCategoryTabClick Nature_1", "wait 1", "call StoreMenu.OnMainCategoryClick", "wait 2", "show",
                 "call StoreMenu.OnPackPlayClick Mountains_1", "wait 2", "show");
             string store = output.Substring(0, output.LastIndexOf("scene ", StringComparison.Ordinal));
-            Assert.Contains("playButton [Button]", Part(store.Substring(0, store.LastIndexOf("scene Store", StringComparison.Ordinal)), "Mountains_1 ["));
+            string bought = store.Substring(0, store.LastIndexOf("scene Store", StringComparison.Ordinal));
+            Assert.Contains("playButton [Button]", Part(bought, "Mountains_1 ["));
             Assert.True(Downloaded(host, 1));
             Assert.Contains("\"s_downloads_count\": 1", host.Data("settings.json"));
             Assert.DoesNotContain("Exception", output);
-            Assert.Contains("title [Text \"Real Puzzler\"]", Part(store.Substring(0, store.LastIndexOf("scene Store", StringComparison.Ordinal)), "AchievementAnimController ["));
+            Assert.Contains("title [Text \"Real Puzzler\"]", Part(bought, "AchievementAnimController ["));
             // The reloaded main page leaves the owned pack out of the featured strip.
             Assert.DoesNotContain("1 [GSInstantiatePoolItem, FeaturedItem]", Part(store, "featuredGridController ["));
             Assert.Contains("2 [GSInstantiatePoolItem, FeaturedItem]", Part(store, "featuredGridController ["));
