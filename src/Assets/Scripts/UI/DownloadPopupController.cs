@@ -72,6 +72,7 @@ namespace Assets.Scripts.UI
         /// </summary>
         public void UpdateDownloadState(List<PackItem.PackInfo> downloadingPackInfos)
         {
+            bool changed = false;
             for (int i = 0; i < downloadingPackInfos.Count; i++)
             {
                 bool contains = false;
@@ -87,12 +88,12 @@ namespace Assets.Scripts.UI
                 //if the downloaditem is newly added
                 if (!contains)
                 {
+                    changed = true;
                     AddDownloadItem(downloadingPackInfos[i]);
                 }
             }
 
             //unuseitems that arent downloading anymore
-            bool changed = false;
             // The loop runs backwards so that RemoveAt(i) cannot skip the next element.
             for (int i = downloadItems.Count - 1; i >= 0; i--)
             {
@@ -123,8 +124,8 @@ namespace Assets.Scripts.UI
                 }
             }
 
-            // Rows added in the first pass do not set changed, so only removals force this redraw
-            // and visibility check.
+            // Both additions and removals set changed, so either forces this redraw and visibility
+            // check.
             if (changed)
             {
                 //ugly as hell, just to redraw the updated scrolview
