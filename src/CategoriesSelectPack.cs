@@ -236,7 +236,7 @@ public class CategoriesSelectPack : MonoBehaviour
     /// </summary>
     public int GetFeaturedPosition(int packId)
     {
-        if (packId > 0)
+        if (packId > 0 && featuredInfo != null)
         {
             for (int i = 0; i < featuredInfo.Length; ++i)
             {
