@@ -68,8 +68,8 @@ public class CategoryTabItem : MonoBehaviour, GSInstantiatePoolItem.IHandler, IP
 
 	public void Hightlight(bool state) 
 	{
-		// Always switches the toggle on, whatever state is passed in.
-		toggle.isOn = true;
+		// Switches the toggle to the state passed in.
+		toggle.isOn = state;
 	}
 
 	/// <summary>
