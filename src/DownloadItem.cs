@@ -34,7 +34,7 @@ public class DownloadItem : MonoBehaviour, IScrollItem, GSInstantiatePoolItem.IH
     [SerializeField]
     private GameObject resumeButton;
     private bool prevPauseState = false;
-    private float prevState = 1;
+    private float prevState = float.NaN;
 
     void Start()
     {
@@ -52,8 +52,14 @@ public class DownloadItem : MonoBehaviour, IScrollItem, GSInstantiatePoolItem.IH
 
         GetComponent<UnityEngine.UI.Image>().sprite = bgSprites[bgIndex];
 
+        isDownloading = false;
+        prevPauseState = false;
+        prevState = float.NaN;
+        progress.SetState(0);
+
         // A state in [0, 1) marks an unfinished download. At 1 or above the pack is done, and
-        // below 0 it has failed; in both cases the progress and buttons are left as they are.
+        // below 0 it has failed; in both cases the bar stays empty and the buttons are left as
+        // they are.
         if (packInfo.state < 1f && packInfo.state >= 0)
         {
             isDownloading = true;
@@ -83,8 +89,8 @@ public class DownloadItem : MonoBehaviour, IScrollItem, GSInstantiatePoolItem.IH
             prevPauseState = packInfo.pausedDl;
         }
 
-        // prevState starts at 1. A first update that reports exactly 1 is therefore skipped, and
-        // completion never reaches the bar.
+        // prevState starts unset (NaN), so the first update always reaches the bar, including
+        // one that reports completion.
         if (!isDownloading || prevState == packInfo.state)
         {
             return;
