@@ -114,6 +114,9 @@ namespace EvbeLio
                         // The child restarts from the current state, so relative moves accumulate
                         // across loops.
                         _action.reinit(target);
+                        if (_times == FOREVER && _action.duration <= 0.0f) {
+                            return;
+                        }
                     }
                 }
                 
