@@ -11,6 +11,7 @@ public class FadeMeshWithChildren : Action {
 		_duration	= duration;
 		_useShared = useShared;
 		fadeFrom = fadeFrom_;
+		_fadeStart = fadeFrom_;
 		fadeTo = fadeTo_;
 	}
 	public override void update(GameObject target) {
