@@ -63,8 +63,13 @@ public class FBAlbumItem : MonoBehaviour, IScrollItem, GSInstantiatePoolItem.IHa
 
 		// The cover URL needs a second Graph request. The sprite is set only when that call
 		// succeeds and returns a "picture" key.
+		string requestedCoverId = coverId;
 		FB.API(String.Format("/{0}?fields=picture", coverId), HttpMethod.GET,
 			result => {
+				if (requestedCoverId != coverId)
+				{
+					return;
+				}
 				if (result != null && string.IsNullOrEmpty(result.Error))
 				{
 					try
