@@ -181,25 +181,21 @@ public class FBManager
 		albumsCallback = null;
 	}
 	
-	private System.Action <FBPhotos> albumPreviewCallback;
-	
 	public void LoadAlbumPreview(string albumId, System.Action <FBPhotos> callback)
 	{
 		Debug.Log ("LoadAlbumPreview " + albumId );
-		albumPreviewCallback = callback;
-		FB.API(albumId + "/photos?fields=picture,id,images&limit=" + this.albumPhotosCountLimit, Facebook.Unity.HttpMethod.GET, OnAlbumsPreviewResult);
+		FB.API(albumId + "/photos?fields=picture,id,images&limit=" + this.albumPhotosCountLimit, Facebook.Unity.HttpMethod.GET, result => OnAlbumsPreviewResult(result, callback));
 	}
 
 	public void LoadAlbumPreview(string albumId, string cursorValue, bool isAfter, System.Action <FBPhotos> callback)
 	{
 		Debug.Log ("LoadAlbumPreview " + albumId );
-		albumPreviewCallback = callback;
 		// Example: "abc/photos?fields=picture,id,images&limit=20&after=X" fetches the 20 photos
 		// after cursor X.
-		FB.API(albumId + "/photos?fields=picture,id,images&limit=" + this.albumPhotosCountLimit + "&" + (isAfter ? "after" : "before") + "=" + cursorValue, Facebook.Unity.HttpMethod.GET, OnAlbumsPreviewResult);
+		FB.API(albumId + "/photos?fields=picture,id,images&limit=" + this.albumPhotosCountLimit + "&" + (isAfter ? "after" : "before") + "=" + cursorValue, Facebook.Unity.HttpMethod.GET, result => OnAlbumsPreviewResult(result, callback));
 	}
 	
-	private void OnAlbumsPreviewResult(IResult fbResult)
+	private void OnAlbumsPreviewResult(IResult fbResult, System.Action <FBPhotos> albumPreviewCallback)
 	{
 		if (fbResult != null && string.IsNullOrEmpty(fbResult.Error))
 		{	
@@ -212,8 +208,6 @@ public class FBManager
 			Debug.Log("fb alb preview error: " + (fbResult == null ? "empty error" : fbResult.Error));
 			albumPreviewCallback.Invoke(null);
 		}
-
-		albumPreviewCallback = null;
 	}
 
 	private void GetUserInfo()
