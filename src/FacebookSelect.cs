@@ -120,6 +120,8 @@ public class FacebookSelect : MonoBehaviour
     {
         currentAlbumId = item.albumId;
         currentPage = 0;
+        prevButton.interactable = false;
+        nextButton.interactable = false;
         previewController.ClearData();
         previewController.ShowLoadingState();
 
@@ -130,7 +132,11 @@ public class FacebookSelect : MonoBehaviour
 
         if (photosList == null || photosList.Count == 0)
         {
-            FBManager.Instance.LoadAlbumPreview(item.albumId, PreviewsDownloaded);
+            string requestedAlbumId = item.albumId;
+            FBManager.Instance.LoadAlbumPreview(requestedAlbumId, photos =>
+            {
+                if (requestedAlbumId == currentAlbumId) PreviewsDownloaded(photos);
+            });
         }
         else
         {
@@ -139,8 +145,8 @@ public class FacebookSelect : MonoBehaviour
     }
 
     /// <summary>
-    /// Pages are always added to currentAlbumId, so a reply that arrives after another album was
-    /// opened lands in the wrong album's cache.
+    /// Pages are always added to currentAlbumId; replies for an album that is no longer open are
+    /// dropped before reaching here.
     /// </summary>
     private void PreviewsDownloaded(FBPhotos photos)
     {
@@ -221,6 +227,9 @@ public class FacebookSelect : MonoBehaviour
         nextButton.interactable = false;
         previewController.ClearData();
         previewController.ShowLoadingState();
-        FBManager.Instance.LoadAlbumPreview(albumId, cursorValue, isNextPage, PreviewsDownloaded);
+        FBManager.Instance.LoadAlbumPreview(albumId, cursorValue, isNextPage, photos =>
+        {
+            if (albumId == currentAlbumId) PreviewsDownloaded(photos);
+        });
     }
 }
