@@ -153,12 +153,8 @@ public class GSInstantiatePool : MonoBehaviour
 		uint numRemoved = 0;
 		// Destroyed objects compare equal to null in Unity, so removing null drops items destroyed
 		// elsewhere.
-		while( _activeItems.Remove( null) ){
-			++numRemoved;
-		}
-		while( _spentObjects.Remove( null) ){
-			++numRemoved;
-		}
+		numRemoved += (uint)_activeItems.RemoveAll( x => x == null );
+		numRemoved += (uint)_spentObjects.RemoveAll( x => x == null );
 		if (local_removeObjects != null) {
 			local_removeObjects.Clear();
 		}
@@ -191,7 +187,7 @@ public class GSInstantiatePool : MonoBehaviour
 		updatePool();
 		foreach(var item in _spentObjects){
 			// Items destroyed elsewhere compare equal to null, so they are skipped here.
-			if (item.gameObject != null) {
+			if (item != null) {
 				Destroy( item.gameObject );
 			}
 		}
