@@ -51,7 +51,9 @@ public class GSPauseObject : MonoBehaviour {
           if(pauseObject.isSection && child != parent) {
             return false;
           }
-          pauseObject.pausedCounter --;
+          if(pauseObject.pausedCounter > 0) {
+            pauseObject.pausedCounter --;
+          }
         }
         return true;
       }
