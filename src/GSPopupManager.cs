@@ -171,6 +171,8 @@ public class GSPopupManager
 			case VisibilityState.Hiding:
 				piOpen.activeAction.cancelAction();
 				piOpen.activeAction = null;
+				_endPopup(piOpen);
+				_popups.Remove(piOpen);
 				break;
 			}
 		}
@@ -271,6 +273,7 @@ public class GSPopupManager
 		case VisibilityState.Opening:
 			piHide.activeAction.cancelAction();
 			piHide.activeAction = null;
+			_endPopup(piHide);
 			break;
 		case VisibilityState.Visible:
 			break;
