@@ -98,7 +98,7 @@ public class GSScrollCtrl : MonoBehaviour, GSTouchPerformer.IHandler
                 float v = _activeSize - _sizeFirst2 - _sizeLast2;
                 // Inverse of the StrongX case in _positionForOffset. v is the distance between the
                 // first and last item centres; when it is zero, 0 is returned instead of dividing.
-                return v == 0.0F ? 0.0F : -(position.x - _sizeFirst2) / v;
+                return v == 0.0F ? 0.0F : -(position.x + _sizeFirst2) / v;
             }
             case enDirection.StrongY: {
                 float v = _activeSize - _sizeFirst2 - _sizeLast2;
@@ -123,7 +123,7 @@ public class GSScrollCtrl : MonoBehaviour, GSTouchPerformer.IHandler
         {
             case enDirection.FloatX		: pos.x = -offset * (_activeSize - size.x) - size.x * 0.5F; break;
             case enDirection.FloatY		: pos.y = offset * (_activeSize - size.y) + size.y * 0.5F; break;
-            case enDirection.StrongX	: pos.x = -(offset * (_activeSize - _sizeFirst2 - _sizeLast2) - _sizeFirst2); break;
+            case enDirection.StrongX	: pos.x = -(offset * (_activeSize - _sizeFirst2 - _sizeLast2) + _sizeFirst2); break;
             case enDirection.StrongY	: pos.y = offset * (_activeSize - _sizeFirst2 - _sizeLast2) + _sizeFirst2; break;
         }
         
@@ -755,9 +755,9 @@ public class GSScrollCtrl : MonoBehaviour, GSTouchPerformer.IHandler
             // Content that fits is centred and the touch performer is disabled so it cannot be
             // dragged. Otherwise dragging is re-enabled and nothing moves.
             case enDirection.FloatX		: fitDirection = _activeSize <= size.x; pos.x = 	-_activeSize * 0.5F; break;
-            case enDirection.FloatY		: fitDirection = _activeSize <= size.y; pos.y = 	-_activeSize * 0.5F; break;
+            case enDirection.FloatY		: fitDirection = _activeSize <= size.y; pos.y = 	_activeSize * 0.5F; break;
             case enDirection.StrongX	: fitDirection = _activeSize <= size.x; pos.x = 	-_activeSize * 0.5F; break;
-            case enDirection.StrongY	: fitDirection = _activeSize <= size.y; pos.y = 	-_activeSize * 0.5F; break;
+            case enDirection.StrongY	: fitDirection = _activeSize <= size.y; pos.y = 	_activeSize * 0.5F; break;
         }
         
         if (fitDirection)
