@@ -98,9 +98,9 @@ public class GSSprite : MonoBehaviour {
 
 		_mesh.vertices = new Vector3[4];
 		_mesh.uv = uv;
-		// Two triangles over the four corners: 0-3-1 and 2-3-0, sharing the diagonal from corner 0
+		// Two triangles over the four corners: 0-1-3 and 3-2-0, sharing the diagonal from corner 0
 		// to corner 3.
-		_mesh.triangles = new int[]{0,3,1,2,3,0};
+		_mesh.triangles = new int[]{0,1,3,3,2,0};
 		_mesh.RecalculateNormals();
 	}
 
@@ -146,7 +146,9 @@ public class GSSprite : MonoBehaviour {
 			mat.mainTexture = value;
 			// Size follows the texture at 100 pixels per unit, e.g. a 256x128 texture gives a 2.56
 			// x 1.28 quad.
-			size = new Vector2(value.width / 100f, value.height / 100f);
+			if (value != null) {
+				size = new Vector2(value.width / 100f, value.height / 100f);
+			}
 		}
 	}
 
