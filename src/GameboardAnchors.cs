@@ -291,9 +291,9 @@ public class GameboardAnchors : MonoBehaviour {
                 break;
 
             case Advt.BannerPosition.Top:
-                // Stores the banner height in pixels, not world units. CalculateAnchors subtracts
+                // Stores the banner height in world units. CalculateAnchors subtracts
                 // it straight from world-space heights.
-                TabletBannerTopHeight = Advt.Intance.BannerSizePx.y;
+                TabletBannerTopHeight = adHeightWorld;
                 gb_UL.position = UL.position;
                 gb_LR.position = LR.position;
                 gbWidth = gb_LR.position.x - gb_UL.position.x;
@@ -315,7 +315,7 @@ public class GameboardAnchors : MonoBehaviour {
 
                 case Advt.BannerPosition.Bottom:
 
-                TabletBannerBottomHeight = Advt.Intance.BannerSizePx.y;
+                TabletBannerBottomHeight = adHeightWorld;
 
                 gb_UL.position = UL.position;
                 gb_LR.position = LR.position;
