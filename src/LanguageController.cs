@@ -65,11 +65,11 @@ public class LanguageController : MonoBehaviour
         if (languageItems.Count < 1) return;
 
         // Scroll offset is index times row height, e.g. index 3 with rows 80 high moves the
-        // container by 240. The offset is added to the current position.
+        // container by 240. The offset replaces the current vertical position.
         var drag = languageItems.IndexOf(languageItems.Where(i => i.toggle.isOn).FirstOrDefault());
         var height = languageItems[0].transform.GetComponent<RectTransform>().rect.height;
 
-        contentContainer.anchoredPosition = contentContainer.anchoredPosition + new Vector2(0, drag * height);
+        contentContainer.anchoredPosition = new Vector2(contentContainer.anchoredPosition.x, drag * height);
     }
 
     void FetchData()
