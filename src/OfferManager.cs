@@ -52,6 +52,7 @@ public class OfferManager : MonoBehaviour
 
     private bool forceReload = true;
     private bool forceReloadSingleOffer = true;
+    private bool singleOfferPriceRequested = false;
 
     public event EventHandler OnOffersOpened;
     public event EventHandler OnOffersClosing;
@@ -144,12 +145,13 @@ public class OfferManager : MonoBehaviour
                     LORRONEXJson json = new LORRONEXJson(jsonBufferPtr);
                     OfferInfo offerInfo = RequestData.ParseSingleOffersResponse(json);
 
-                    if (forceReloadSingleOffer)
+                    if (!singleOfferPriceRequested)
                     {
                         var offerList = new List<OfferInfo>();
                         offerList.Add(offerInfo);
                         GetOfferPrices(offerList, forceReloadSingleOffer);
                         forceReloadSingleOffer = false;
+                        singleOfferPriceRequested = true;
                     }
 
                     if (IsOfferPriceLoaded(offerInfo))
@@ -262,6 +264,7 @@ public class OfferManager : MonoBehaviour
             return;
 
         PlayOpenAnimation();
+        singleOfferPriceRequested = false;
         offerSingleLoadObject = sharedData.ContentLoadSingleOffer(offerId);
         if (offerSingleLoadObject != IntPtr.Zero)
         {

@@ -204,6 +204,8 @@ namespace Game.Tests
                 "show", "call OfferManager.Open summer", "wait 2", "show");
             Assert.Contains("lblHeader [Text \"Special offer\"]", Part(Show(output, 1), "OfferManager ["));
             Assert.Contains("Prices for Offers loaded", output);
+            // Opened again, with its content already loaded, the offer asks for its prices again.
+            Assert.Contains("Prices for Offers loaded", Show(output, 2));
             Assert.DoesNotContain("at OfferLayoutController", output);
             string first = output.Substring(0, output.LastIndexOf("scene Store", StringComparison.Ordinal));
             Assert.DoesNotContain("offerButton", Part(first, "OfferManager ["));
