@@ -95,6 +95,12 @@ public class PackItem : MonoBehaviour, IScrollItem, GSInstantiatePoolItem.IHandl
 			gameObject.GetComponent<Button>().interactable = false;
 			redownloadButton.SetActive(true);
 		}
+		else
+		{
+			isDownloading = false;
+			gameObject.GetComponent<Button>().interactable = true;
+			downloadProgress.gameObject.SetActive(false);
+		}
 
 		Processor.shared.loadSpriteFile(this.spriteIcon, packInfo.icon);
 		this.isNew = packInfo.is_new;
