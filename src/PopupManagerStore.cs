@@ -55,7 +55,16 @@ public class PopupManagerStore : MonoBehaviour {
 		// The confirmation closes itself once the download stops, so the user never cancels a
 		// finished download.
 		if(packIdToCancelDownload != -1 && !packItemToCancelDownload.isDownloading){
-			CloseConfirmCancelDownload();
+			packIdToCancelDownload = -1;
+			packItemToCancelDownload = null;
+			if (queuedPopup == cancelDownload)
+			{
+				queuedPopup = null;
+			}
+			if (activePopup == cancelDownload)
+			{
+				Close();
+			}
 		}
 	}
 
@@ -241,7 +250,7 @@ public class PopupManagerStore : MonoBehaviour {
 
             // The cancel-download popup closes through its own method so its pending pack id is
             // reset too.
-            if (activePopup == (Popup)cancelDownload)
+            if (activePopup == cancelDownload)
             {
                 CloseConfirmCancelDownload();
             } else {
