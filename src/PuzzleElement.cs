@@ -726,14 +726,15 @@ public class PuzzleElement : MonoBehaviour, GSTouchPerformer.IHandler
 
 	public void Offset(Vector3 pos, float duration)
 	{
-		// Target is taken from the current position, not the end of any running offset, while a
-		// running action just has its duration and direction extended.
+		// Target is taken from the current position when idle, while a running action has its
+		// duration and direction extended and its end becomes the new target.
 		positioned = transform.localPosition + pos;
 		if (IsOffsetActionRunning)
 		{
 			Debug.Log("extra moving added");
 			offsetElement._duration += duration;
 			offsetElement._direction += pos;
+			positioned = offsetElement._direction;
 		}
 		else
 		{
