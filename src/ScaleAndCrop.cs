@@ -522,6 +522,11 @@ public class ScaleAndCrop : MonoBehaviour, IDragHandler, IPointerDownHandler, IP
 		this.gameObject.SetActive(true);
 		if (image != null)
 			sourceImage.texture = image;
+		else
+		{
+			ErrorHandle();
+			return;
+		}
 
 
         this.pictureType = picType;
@@ -589,6 +594,17 @@ public class ScaleAndCrop : MonoBehaviour, IDragHandler, IPointerDownHandler, IP
 		WWW www = new WWW(imageUrl);
 
 		yield return www;
+
+		Texture2D probe = new Texture2D(2, 2);
+		bool isImage = string.IsNullOrEmpty(www.error) && probe.LoadImage(www.bytes);
+		Destroy(probe);
+		if (!isImage)
+		{
+			www.Dispose();
+			loadingIndicator.SetActive(false);
+			ErrorHandle();
+			yield break;
+		}
 
 		// The WWW texture is only read for its size; the image is reloaded into a new RGB24
 		// texture.

@@ -71,10 +71,13 @@ namespace UnityEngine
             {
                 if (url.StartsWith("file://")) data = File.ReadAllBytes(Uri.UnescapeDataString(url.Substring(7)));
                 else if (!url.Contains("://")) data = File.ReadAllBytes(url);
-                else Debug.LogWarning("WWW: no network in this stand-in: " + url);
+                else error = "no network in this stand-in: " + url;
             }
-            catch (Exception e) { Debug.LogWarning("WWW: " + e.Message); }
+            catch (Exception e) { error = e.Message; }
+            if (error != null) Debug.LogWarning("WWW: " + error);
         }
+        public string error { get; }
+        public byte[] bytes => data;
         public override bool keepWaiting => false;
         public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(data); return t; } }
         public void LoadImageIntoTexture(Texture2D tex) => tex.LoadImage(data);
