@@ -2,8 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Only the vertical geometry is read here. With isVertical false, positions use x but sizes and
-/// the scroll offset are still vertical.
+/// The geometry read here follows isVertical. With isVertical false, positions, sizes and
+/// the scrollbar use the horizontal axis, and x is negated so that items going right are checked
+/// as items going down are.
 /// </summary>
 public class ScrollGridDynamicLoader : ScrollDynamicLoader
 {
@@ -11,15 +12,19 @@ public class ScrollGridDynamicLoader : ScrollDynamicLoader
 
     public override void GetScrollableAreaParams()
     {
-        scrollbar = GetComponent<ScrollRect>().verticalScrollbar;
+        scrollbar = isVertical ? GetComponent<ScrollRect>().verticalScrollbar : GetComponent<ScrollRect>().horizontalScrollbar;
         var GridLayoutGroup = GetComponent<ScrollRect>().content.gameObject.GetComponent<GridLayoutGroup>();
-        itemScrollSize = GridLayoutGroup.cellSize.y + GridLayoutGroup.spacing.y;
-        visibleScrollSize = GetComponent<RectTransform>().rect.height;
+        itemScrollSize = isVertical ?
+            GridLayoutGroup.cellSize.y + GridLayoutGroup.spacing.y :
+            GridLayoutGroup.cellSize.x + GridLayoutGroup.spacing.x;
+        visibleScrollSize = isVertical ?
+            GetComponent<RectTransform>().rect.height :
+            GetComponent<RectTransform>().rect.width;
     }
 
     internal override float GetItemPosition(IScrollItem item)
     {
-        return isVertical ? item.GetRectTransform().anchoredPosition.y : item.GetRectTransform().anchoredPosition.x;
+        return isVertical ? item.GetRectTransform().anchoredPosition.y : -item.GetRectTransform().anchoredPosition.x;
     }
 
     internal override void CheckBoundsForItem(IScrollItem scrollItem)
@@ -43,9 +48,9 @@ public class ScrollGridDynamicLoader : ScrollDynamicLoader
 
     internal override float ScrolledOffset(float scrollSize)
     {
-        // A scrollbar value of 1 means the top, so the offset is inverted. Example: content 1000,
-        // view 400, value 0.25 gives 600 × 0.75 = 450.
-        return scrollSize < visibleScrollSize ? 0 : (scrollSize - visibleScrollSize) * (1 - scrollbar.value);
+        // A vertical scrollbar value of 1 means the top, so the offset is inverted. Example: content
+        // 1000, view 400, value 0.25 gives 600 × 0.75 = 450. A horizontal value of 0 is the left.
+        return scrollSize < visibleScrollSize ? 0 : (scrollSize - visibleScrollSize) * (isVertical ? 1 - scrollbar.value : scrollbar.value);
     }
 
     internal override float GetScrollSize()
