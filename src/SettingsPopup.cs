@@ -43,7 +43,7 @@ public class SettingsPopup : Popup
             float ratio = height_scale / width_scale;
 
             popup.localPosition = new Vector3(popup.localPosition.x, popup.localPosition.y + 4);
-            popup.localScale = new Vector3(width_scale, width_scale);
+            popup.localScale = new Vector3(width_scale, width_scale, 1f);
             popup.sizeDelta = new Vector3(popup.sizeDelta.x, popup.sizeDelta.y * ratio);
          
             bg.sprite = newSpr;
