@@ -338,11 +338,11 @@ public class SharedData : MonoBehaviour {
                             packInfoList[j] = pausedDlPacks[i];
                         } else {
                             Debug.Log("remove fail pause dl pack " + pausedDlPacks[i].name);
-                            // After this RemoveAt the inner loop keeps going with the same i. If
-                            // packInfoList held the same pack_id a second time, pausedDlPacks[i]
-                            // would then point at a different entry or lie past the end of the
+                            // After this RemoveAt the inner loop stops, because pausedDlPacks[i]
+                            // may now point at a different entry or lie past the end of the
                             // list.
                             pausedDlPacks.RemoveAt(i);
+                            break;
                         }
                     }
                 }
