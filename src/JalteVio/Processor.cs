@@ -116,7 +116,7 @@ public class Processor {
 		ut.loaded = true;
 		ut.loading = false;
 		// load.
-		while (ut.sprites.Remove(null)) {}
+		ut.sprites.RemoveAll(sprite => sprite == null);
 		foreach(var sprite in ut.sprites) {
 			sprite.textureLoaded( true, ut.texture, width, height);
 		}
@@ -280,7 +280,7 @@ public class Processor {
 	private void _memoryWarning( Dictionary<string, Texture> items) {
 		foreach(var item in items) {
 			bool unused = true;
-			while(item.Value.sprites.Remove(null)) {}	// remove null
+			item.Value.sprites.RemoveAll(sprite => sprite == null);	// remove null and destroyed
 			// An entry is kept while any sprite still shows it, meaning that sprite has
 			// allowUnload false.
 			foreach(var sprite in item.Value.sprites) {	// do not release if can use a object.
