@@ -118,56 +118,56 @@ public static class GSUtils
 	{
 		// Mesh array properties return copies, so each access inside the loops copies the whole
 		// array again.
-		int num = mesh.triangles.Length / 3;
-		int num2 = mesh.vertices.Length;
-		Vector3[] array = new Vector3[num2];
-		Vector3[] array2 = new Vector3[num2];
-		Vector4[] array3 = new Vector4[num2];
+		int triangleCount = mesh.triangles.Length / 3;
+		int vertexCount = mesh.vertices.Length;
+		Vector3[] sDirections = new Vector3[vertexCount];
+		Vector3[] tDirections = new Vector3[vertexCount];
+		Vector4[] tangents = new Vector4[vertexCount];
 		int i = 0;
-		while (i < num * 3)
+		while (i < triangleCount * 3)
 		{
-			long num3 = mesh.triangles[i++];
-			long num4 = mesh.triangles[i++];
-			long num5 = mesh.triangles[i++];
-			Vector3 vector = mesh.vertices[num3];
-			Vector3 vector2 = mesh.vertices[num4];
-			Vector3 vector3 = mesh.vertices[num5];
-			Vector2 vector4 = mesh.uv[num3];
-			Vector2 vector5 = mesh.uv[num4];
-			Vector2 vector6 = mesh.uv[num5];
-			float num6 = vector2.x - vector.x;
-			float num7 = vector3.x - vector.x;
-			float num8 = vector2.y - vector.y;
-			float num9 = vector3.y - vector.y;
-			float num10 = vector2.z - vector.z;
-			float num11 = vector3.z - vector.z;
-			float num12 = vector5.x - vector4.x;
-			float num13 = vector6.x - vector4.x;
-			float num14 = vector5.y - vector4.y;
-			float num15 = vector6.y - vector4.y;
+			long index1 = mesh.triangles[i++];
+			long index2 = mesh.triangles[i++];
+			long index3 = mesh.triangles[i++];
+			Vector3 vertex1 = mesh.vertices[index1];
+			Vector3 vertex2 = mesh.vertices[index2];
+			Vector3 vertex3 = mesh.vertices[index3];
+			Vector2 uv1 = mesh.uv[index1];
+			Vector2 uv2 = mesh.uv[index2];
+			Vector2 uv3 = mesh.uv[index3];
+			float x1 = vertex2.x - vertex1.x;
+			float x2 = vertex3.x - vertex1.x;
+			float y1 = vertex2.y - vertex1.y;
+			float y2 = vertex3.y - vertex1.y;
+			float z1 = vertex2.z - vertex1.z;
+			float z2 = vertex3.z - vertex1.z;
+			float s1 = uv2.x - uv1.x;
+			float s2 = uv3.x - uv1.x;
+			float t1 = uv2.y - uv1.y;
+			float t2 = uv3.y - uv1.y;
 			// A triangle with degenerate UVs gives a zero denominator and infinite tangents.
-			float num16 = 1f / (num12 * num15 - num13 * num14);
-			Vector3 vector7 = new Vector3((num15 * num6 - num14 * num7) * num16, (num15 * num8 - num14 * num9) * num16, (num15 * num10 - num14 * num11) * num16);
-			Vector3 vector8 = new Vector3((num12 * num7 - num13 * num6) * num16, (num12 * num9 - num13 * num8) * num16, (num12 * num11 - num13 * num10) * num16);
-			array[num3] += vector7;
-			array[num4] += vector7;
-			array[num5] += vector7;
-			array2[num3] += vector8;
-			array2[num4] += vector8;
-			array2[num5] += vector8;
+			float r = 1f / (s1 * t2 - s2 * t1);
+			Vector3 sDirection = new Vector3((t2 * x1 - t1 * x2) * r, (t2 * y1 - t1 * y2) * r, (t2 * z1 - t1 * z2) * r);
+			Vector3 tDirection = new Vector3((s1 * x2 - s2 * x1) * r, (s1 * y2 - s2 * y1) * r, (s1 * z2 - s2 * z1) * r);
+			sDirections[index1] += sDirection;
+			sDirections[index2] += sDirection;
+			sDirections[index3] += sDirection;
+			tDirections[index1] += tDirection;
+			tDirections[index2] += tDirection;
+			tDirections[index3] += tDirection;
 		}
 		i = 0;
-		while (i < num2)
+		while (i < vertexCount)
 		{
 			Vector3 normal = mesh.normals[i];
-			Vector3 vector9 = array[i];
+			Vector3 sSum = sDirections[i];
 			// Gram-Schmidt: removes the normal's part so the tangent is perpendicular to it.
-			array3[i] = (vector9 - normal * Vector3.Dot(normal, vector9)).normalized;
+			tangents[i] = (sSum - normal * Vector3.Dot(normal, sSum)).normalized;
 			// w holds handedness, -1 where the UVs are mirrored, for the bitangent sign.
-			array3[i].w = ((Vector3.Dot(Vector3.Cross(normal, vector9), array2[i]) < 0f) ? (-1f) : 1f);
+			tangents[i].w = ((Vector3.Dot(Vector3.Cross(normal, sSum), tDirections[i]) < 0f) ? (-1f) : 1f);
 			i++;
 		}
-		mesh.tangents = array3;
+		mesh.tangents = tangents;
 	}
 
 	public static void DestroyObject(Object obj, bool withUndo = false)
