@@ -90,8 +90,8 @@ public class OwnSelectPack : MonoBehaviour {
 	}
 
 	public void UpdateOwnData(){
-		// -7 is passed as the pack id when loading previews for this screen.
-		packPreviewController.LoadPreviewData(-7);
+		// This screen's pictures are those of the storage system pack.
+		packPreviewController.LoadPreviewData(SharedData.SystemPackStorage);
 	}
 
 	public void Open(){
