@@ -52,7 +52,7 @@ public class FBAlbums
                         {
                             // Going through ToString accepts whatever numeric type the JSON parser
                             // produced.
-                            string cString = ((object)dataValueDict["count"]).ToString();
+                            string cString = dataValueDict["count"].ToString();
                             a.count = int.Parse(cString);
                             Debug.Log("count2 " + dataValueDict["count"].ToString());
                         }

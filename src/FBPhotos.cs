@@ -84,8 +84,8 @@ public class FBPhotos
             try
             {
                 Dictionary<string, object> dataValueDict = (Dictionary<string, object>) data[i];
-                string widthString = ((object)dataValueDict["width"]).ToString();
-                string imagePath = ((object) dataValueDict["source"]).ToString();
+                string widthString = dataValueDict["width"].ToString();
+                string imagePath = dataValueDict["source"].ToString();
 
                 int width0 = int.Parse(widthString);
                 widthArray.Add(width0);

@@ -172,7 +172,7 @@ public static class GSUtils
 
 	public static void DestroyObject(Object obj, bool withUndo = false)
 	{
-		if (!(obj == null))
+		if (obj != null)
 		{
 			Object.Destroy(obj);
 		}
