@@ -55,6 +55,8 @@ public class DownloadItem : MonoBehaviour, IScrollItem, GSInstantiatePoolItem.IH
         isDownloading = false;
         prevPauseState = false;
         prevState = float.NaN;
+        // The bar is zeroed before the real value is applied, so a recycled row never shows
+        // the previous pack's fill.
         progress.SetState(0);
 
         // A state in [0, 1) marks an unfinished download. At 1 or above the pack is done, and
@@ -63,9 +65,6 @@ public class DownloadItem : MonoBehaviour, IScrollItem, GSInstantiatePoolItem.IH
         if (packInfo.state < 1f && packInfo.state >= 0)
         {
             isDownloading = true;
-            // The bar is zeroed before the real value is applied, so a recycled row never shows
-            // the previous pack's fill.
-            progress.SetState(0);
             resumeButton.SetActive(packInfo.pausedDl);
             pauseButton.SetActive(!packInfo.pausedDl);
             progress.SetState(packInfo.state);
