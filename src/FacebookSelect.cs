@@ -133,10 +133,7 @@ public class FacebookSelect : MonoBehaviour
         if (photosList == null || photosList.Count == 0)
         {
             string requestedAlbumId = item.albumId;
-            FBManager.Instance.LoadAlbumPreview(requestedAlbumId, photos =>
-            {
-                if (requestedAlbumId == currentAlbumId) PreviewsDownloaded(photos);
-            });
+            FBManager.Instance.LoadAlbumPreview(requestedAlbumId, photos => PreviewsDownloaded(requestedAlbumId, photos));
         }
         else
         {
@@ -145,11 +142,15 @@ public class FacebookSelect : MonoBehaviour
     }
 
     /// <summary>
-    /// Pages are always added to currentAlbumId; replies for an album that is no longer open are
-    /// dropped before reaching here.
+    /// Pages are always added to currentAlbumId; a reply for an album that is no longer open is
+    /// dropped.
     /// </summary>
-    private void PreviewsDownloaded(FBPhotos photos)
+    private void PreviewsDownloaded(string albumId, FBPhotos photos)
     {
+        if (albumId != currentAlbumId)
+        {
+            return;
+        }
         if (photos != null)
         {
             if (!cacheAlbums.ContainsKey(currentAlbumId))
@@ -227,9 +228,6 @@ public class FacebookSelect : MonoBehaviour
         nextButton.interactable = false;
         previewController.ClearData();
         previewController.ShowLoadingState();
-        FBManager.Instance.LoadAlbumPreview(albumId, cursorValue, isNextPage, photos =>
-        {
-            if (albumId == currentAlbumId) PreviewsDownloaded(photos);
-        });
+        FBManager.Instance.LoadAlbumPreview(albumId, cursorValue, isNextPage, photos => PreviewsDownloaded(albumId, photos));
     }
 }
