@@ -334,18 +334,18 @@ public class AchievementsManager : MonoBehaviour {
                     CompleteSizes++;
                     result.Add(achievementDict[Achivement42tiles]);
                 }
-                // Time limits are in seconds, e.g. 150 = 2 min 30 s, 510 = 8 min 30 s, 1320 = 22
-                // min.
-                if (gameboard.CompleteTimeSeconds < 150 && Submit(AchivementSmart))
-                {
-                    result.Add(achievementDict[AchivementSmart]);
-                }
                 break;
             case GameboardSettings.GameSize._7x9:
                 if (Submit(Achivement63tiles))
                 {
                     CompleteSizes++;
                     result.Add(achievementDict[Achivement63tiles]);
+                }
+                // Time limits are in seconds, e.g. 150 = 2 min 30 s, 510 = 8 min 30 s, 1320 = 22
+                // min.
+                if (gameboard.CompleteTimeSeconds < 150 && Submit(AchivementSmart))
+                {
+                    result.Add(achievementDict[AchivementSmart]);
                 }
                 // The rotation achievement is checked for every size from 63 tiles up, so the
                 // first qualifying rotated game unlocks it, whatever its size.

@@ -86,7 +86,7 @@ namespace Host
                 Get<ToggleExtended>(start, shape).GetComponent<Toggle>().group = shapes;
             var sizes = Get<System.Collections.Generic.List<GameboardSizeToggle>>(start, "toggles");
             var sizeGroup = Child<ToggleGroup>(start, "sizes");
-            foreach (var size in new[] { GameboardSettings.GameSize._3x4, GameboardSettings.GameSize._6x7, GameboardSettings.GameSize._10x12 })
+            foreach (var size in new[] { GameboardSettings.GameSize._3x4, GameboardSettings.GameSize._6x7, GameboardSettings.GameSize._7x9, GameboardSettings.GameSize._10x12 })
             {
                 var toggle = Child<GameboardSizeToggle>(start, size.ToString());
                 toggle.gameSize = size;

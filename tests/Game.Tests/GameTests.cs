@@ -168,5 +168,16 @@ namespace Game.Tests
             Run(host, ResumeGame, Solve(order, 10, 12), new[] { "wait 20" });
             Assert.Contains("AchivementSuperMemory", host.Data("profile.json"));
         }
+
+        [Fact]
+        public void AFastFinishEarnsSmartFrom63TilesNotFrom42()
+        {
+            foreach (string size in new[] { "_6x7", "_7x9" })
+            {
+                var host = new HostRun();
+                Run(host, NewGame.Select(c => c.Replace("_3x4", size)), new[] { "call GameScreen.OnPuzzleCompleted", "wait 1" });
+                Assert.Equal(size == "_7x9", host.Data("profile.json").Contains("AchivementSmart"));
+            }
+        }
     }
 }
