@@ -28,7 +28,7 @@ namespace EvbeLio
         public bool IsRunning
         {
             get;
-            private set;
+            protected set;
         }
 
         /// Initialized after reinit, useful for queued action processing

@@ -106,6 +106,7 @@ namespace EvbeLio
                     _action.process(target, _action.duration - _action.realProgressedTime, true);
                     if (_times != FOREVER && _loop >= _times) {
                         _completed = true;
+                        IsRunning = false;
                         if (delegateActionEnded != null) {
                             delegateActionEnded(this);
                         }
