@@ -32,12 +32,12 @@ public class GSMove : MonoBehaviour {
       if (destinationObject != null) {
         // и объект отключился
         if (! destinationObject.activeSelf) {
+          // останавливаем движение
+          this.stop();
           // вызываем действие
           if (actionEndMove != null) {
             actionEndMove(this);
           }
-          // останавливаем движение
-          this.stop();
         } else {
           // A followed object is chased at its current position each frame, so it is only reached
           // when it stays still long enough to be caught.
@@ -85,12 +85,12 @@ public class GSMove : MonoBehaviour {
         }
         // если точки завершены
         if (path.Count == 0) {
+          // останавливаем движение
+          this.stop();
           // вызываем действие
           if (actionEndMove != null) {
             actionEndMove(this);
           }
-          // останавливаем движение
-          this.stop();
         }
       }
     }
