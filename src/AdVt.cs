@@ -5,7 +5,7 @@ public abstract class Advt
 {
     private static Advt instance;
     /// <summary>
-    /// The first access always builds an AdvtAndroid, whatever the platform.
+    /// The first access builds an AdvtAndroid on Android, and an AdvtEditor elsewhere.
     /// </summary>
     public static Advt Intance
     {
@@ -13,8 +13,8 @@ public abstract class Advt
         {
             if (instance == null)
             {
-                instance =
-                    new AdvtAndroid();
+                instance = Application.platform == RuntimePlatform.Android ?
+                    (Advt) new AdvtAndroid() : new AdvtEditor();
             }
             return instance;
         }

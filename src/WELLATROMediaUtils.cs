@@ -42,7 +42,11 @@ public class WELLATROMediaUtils : MonoBehaviour
 	private void Initialize ()
 	{
 		SharedData.StabilityLog("uspmediaInit", string.Empty);
-		mediaUtils = new WELLATROMediaAndroid (this.gameObject.name);
+		if (Application.platform == RuntimePlatform.Android) {
+			mediaUtils = new WELLATROMediaAndroid (this.gameObject.name);
+		} else {
+			mediaUtils = new WELLATROMediaEditor ();
+		}
 		SharedData.StabilityLog("uspmediaInited", string.Empty);
 	}
 
